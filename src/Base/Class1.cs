@@ -1,0 +1,6 @@
+namespace LorroRix.Base
+{
+    internal class Class1
+    {
+    }
+}

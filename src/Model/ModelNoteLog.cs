@@ -1,0 +1,22 @@
+namespace LorroRix.Model
+{
+    /// <summary>
+    /// 便签操作日志模型
+    /// </summary>
+    public class ModelNoteLog : ModelNote
+    {
+        /// <summary>
+        /// Log row key, separate from the note's own id, so one note can have several pending
+        /// operations queued.
+        /// </summary>
+        public long id { set; get; }
+        /// <summary>
+        /// 操作：0新建，1删除，2编辑
+        /// </summary>
+        public int operation { set; get; }
+        /// <summary>
+        /// 是否提交服务器：0提交服务器成功，1未提交
+        /// </summary>
+        public int submitState { set; get; }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace LorroRix.Utils {
+    public class DateTimeUtils {
+        /// <summary>
+        ///     判断两个日期是否为同一天
+        /// </summary>
+        /// <param name="dt1"></param>
+        /// <param name="dt2"></param>
+        /// <returns></returns>
+        public static bool IsSameDate(DateTime dt1, DateTime dt2) {
+            return dt1.Year == dt2.Year && dt1.Month == dt2.Month && dt1.Day == dt2.Day;
+        }
+
+        /// <summary>
+        ///     dt2大于dt1日期
+        /// </summary>
+        /// <param name="dt1"></param>
+        /// <param name="dt2"></param>
+        /// <returns></returns>
+        public static bool IsLargeDate(DateTime dt1, DateTime dt2) {
+            return dt2.Date > dt1.Date;
+        }
+    }
+}

@@ -1,0 +1,162 @@
+using Newtonsoft.Json;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Diagnostics;
+using LorroRix.Api;
+using LorroRix.Common;
+using LorroRix.EventArg;
+using LorroRix.Info;
+using LorroRix.Model;
+using LorroRix.Module;
+using LorroRix.Utils;
+using System.IO;
+using LorroRix.Module;
+
+namespace LorroRix.View
+{
+    /// <summary>
+    /// WinMask.xaml 的交互逻辑
+    /// </summary>
+    public partial class WinMask : Window
+    {
+       
+
+        ApiV5 apiV5 = new ApiV5();
+
+     
+
+        public WinMask()
+        {
+            InitializeComponent();
+            GdVideoPlay.Background = GlobalGdiResources.GetBrush("video_play");
+            ResourceUtils.SetDynamicResourceKey(TbPayMember, TextBlock.TextProperty, "MaskTip1Text");
+            ResourceUtils.SetDynamicResourceKey(TbRefundNote, TextBlock.TextProperty, "MaskTip2Text");
+            ResourceUtils.SetDynamicResourceKey(TbPay, TextBlock.TextProperty, "ButtonUpgradeTipText");
+            ResourceUtils.SetDynamicResourceKey(TbExportData, TextBlock.TextProperty, "MaskExportDataText");
+            ResourceUtils.SetDynamicResourceKey(TbActivity, TextBlock.TextProperty, "MaskGetMembershipText");
+            // The refund note stays visible only when CState.sysArea is true.
+            if (!CState.sysArea)
+                TbRefundNote.Visibility = Visibility.Collapsed;
+        }
+
+
+        //点击视频播放
+        private void GdVideoPlay_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Process.Start(new ProcessStartInfo("https://www.deskmemo.example/%e4%bd%bf%e7%94%a8%e8%af%b4%e6%98%8e/")
+            {
+                UseShellExecute = true
+            });
+        }
+
+        // 升级会员
+        private void UpgradeMember_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // Members with remaining VIP days skip the benefits page: the mask is closed through
+            // the event and the calendar filter is refreshed.
+            if (CState.loginShare.IsValid() && CState.loginShare.mVipDays > 0)
+            {
+                CloseVipMaskClicked(new MaskEventArgs());
+                CState.windowControl.UpdateWinCalenderFilter(false);
+                return;
+            }
+
+            CState.windowControl.ShowMemberBenefits(); //显示会员权益界面
+        }
+
+        // 导出数据
+        private void ExportData_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            try
+            {
+                string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+                string fileName = $"小黄条导出{DateTime.Now:yyyyMMdd}.xlsx";
+                string fullPath = Path.Combine(desktopPath, fileName);
+                
+                // 如果文件已存在，添加序号
+                int counter = 0;
+                // Adds a counter until the name is free. If the base file and _1 exist, the export
+                // is written as _2.
+                while (File.Exists(fullPath))
+                {
+                    counter++;
+                    fileName = $"小黄条导出{DateTime.Now:yyyyMMdd}_{counter}.xlsx";
+                    fullPath = Path.Combine(desktopPath, fileName);
+                }
+
+                // If ExportFile throws, explorer is not opened. Every failure in this handler is
+                // only logged.
+                ExportEvent exportEvent = new ExportEvent();
+                exportEvent.ExportFile(fullPath);
+                
+                // 打开文件所在文件夹
+                Process.Start("explorer.exe", $"/select,\"{fullPath}\"");
+            }
+            catch (Exception ex)
+            {
+                WriteLog.Write("Mask ExportData", ex);
+            }
+        }
+
+        // 点击获取會員
+        private void ToActivity_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+
+            if (CState.loginShare.IsValid())
+            {
+                int result;
+                // The token is checked with the server first. A null or false result leaves the
+                // click without effect or feedback.
+                var tokenResult = apiV5.ApiUser.CheckToken(out result);
+                if (tokenResult != null && tokenResult.HasValue && tokenResult.Value)
+                {
+                    string baseUrl = "https://h5.deskmemo.example/?param=";
+
+                    // uid and token are serialized to JSON, then encrypted, and passed to the page
+                    // as one parameter.
+                    string encryptedParam = AesUtils.Encrypt(JsonConvert.SerializeObject(new ModelActivity
+                    {
+                        uid = CState.loginShare.myUid,
+                        token = CState.loginShare.token,
+
+                    }));
+
+                    // EscapeDataString escapes every reserved character, so the ciphertext cannot
+                    // break the query string.
+                    var escapedParam = Uri.EscapeDataString(encryptedParam);
+                    WinActivity win = new WinActivity(baseUrl + escapedParam);
+                    win.Show();
+                }
+            }
+        }
+
+        //// 关闭遮罩层
+        public delegate void CloseVipMaskEventHandler(MaskEventArgs e);
+
+        public event CloseVipMaskEventHandler CloseVipMaskClicked;
+
+        /// <summary>
+        /// 关闭窗口时触发的事件
+        /// </summary>
+        public delegate void CloseMaskEventHandler(MaskEventArgs e);
+
+        public event CloseMaskEventHandler CloseMaskClicked;
+
+        private void Close_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // The owner decides whether to close; with no handler attached nothing happens.
+            CloseMaskClicked?.Invoke(new MaskEventArgs());
+        }
+
+        // OperAnnounce公告
+        private void TbOperAnnounce_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Process.Start(new ProcessStartInfo("https://www.deskmemo.example/%e5%b0%8f%e9%bb%84%e6%9d%a1%e8%bf%90%e8%90%a5%e6%a8%a1%e5%bc%8f%e8%b0%83%e6%95%b4%e5%85%ac%e5%91%8a/")
+            {
+                UseShellExecute = true
+            });
+        }
+    }
+}
