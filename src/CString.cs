@@ -1,11 +1,9 @@
-using HelperLib;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using LorroRix.Helper;
 using LorroRix.Utils;
 using LorroRix.Module;
-using static LorroRix.Helper.CStatus;
 
 
 namespace LorroRix

@@ -14,7 +14,6 @@ using LorroRix.Common;
 using LorroRix.Local;
 using LorroRix.Login;
 using LorroRix.Module;
-using LorroRix.SyncData;
 using LorroRix.Utils;
 using LorroRix.View;
 

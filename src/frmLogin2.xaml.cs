@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using LorroRix.Model;
 using LorroRix.Helper;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
-using ScreenShotDemo;
 namespace LorroRix
 {
     /// <summary>

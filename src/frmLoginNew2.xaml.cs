@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using LorroRix.Helper;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
 using System.Windows.Resources;
-using LorroRix.Converter;
 namespace LorroRix
 {
     /// <summary>

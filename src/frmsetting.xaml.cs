@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Controls;
-using LorroRix.DB;
 using HotKey;
 using LorroRix.Helper;
 using Application = System.Windows.Application;

@@ -8,9 +8,7 @@ using LorroRix.Api;
 using LorroRix.Common;
 using LorroRix.Local;
 using LorroRix.Model;
-using LorroRix.Windows;
 using static LorroRix.Common.CEnum;
-using static LorroRix.Windows.WinTag;
 
 namespace LorroRix.Async
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using LorroRix.Api;
 using LorroRix.Common;
 using LorroRix.Local;
-using LorroRix.localDb;
 
 namespace LorroRix.Async
 {

@@ -6,7 +6,6 @@ using LorroRix.Api;
 using LorroRix.Common;
 using LorroRix.Local;
 using LorroRix.Model;
-using LorroRix.Windows;
 using static LorroRix.Common.CEnum;
 
 namespace LorroRix.Async

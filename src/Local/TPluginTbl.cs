@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using LorroRix.Common;
-using LorroRix.Http;
 using LorroRix.Model;
 
 namespace LorroRix.Local

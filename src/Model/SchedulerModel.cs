@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using LorroRix.Common;
-using LorroRix.dal;
 using LorroRix.Utils;
 
 namespace LorroRix.Model

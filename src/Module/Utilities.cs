@@ -1,4 +1,3 @@
-using LorroRix.Annotations;
 using LorroRix.Helper;
 
 namespace LorroRix.Module

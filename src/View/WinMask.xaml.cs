@@ -7,7 +7,6 @@ using System.Diagnostics;
 using LorroRix.Api;
 using LorroRix.Common;
 using LorroRix.EventArg;
-using LorroRix.Info;
 using LorroRix.Model;
 using LorroRix.Module;
 using LorroRix.Utils;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using LorroRix.Api;
 using LorroRix.Common;
-using LorroRix.CtrlValue;
 using LorroRix.EventArg;
 using LorroRix.Helper;
 using LorroRix.Model;

@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 
 using LorroRix.Module;
 
-using LorroRix.View.Wnd;
 using LorroRix.Model;
 
 namespace LorroRix.ViewCtrl

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Windows.Media;
-using LorroRix.MulLanguage;
 
 namespace LorroRix.ViewCtrl
 {

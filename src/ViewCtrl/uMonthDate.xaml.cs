@@ -5,9 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using OtherPro.ViewCtr;
 using LorroRix.Common;
-using LorroRix.DBModel;
 using LorroRix.Model;
-using LorroRix.Services;
 
 namespace LorroRix.ViewCtrl
 {

@@ -1,6 +1,5 @@
 using LorroRix.Common;
 using LorroRix.Model;
-using LorroRix.Services;
 using System;
 using System.Windows;
 using System.Windows.Controls;

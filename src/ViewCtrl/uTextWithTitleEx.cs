@@ -15,7 +15,6 @@ using System.Linq;
 using LorroRix.Common;
 using LorroRix.Model;
 using LorroRix.Module;
-using static LorroRix.Common.CState;
 
 namespace LorroRix.ViewCtrl
 {

@@ -9,7 +9,6 @@ using LorroRix.Common;
 using LorroRix.Login;
 using LorroRix.Module;
 using LorroRix.Utils;
-using LorroRix.View.NoteEditTemplates;
 
 namespace LorroRix.View.Controls
 {

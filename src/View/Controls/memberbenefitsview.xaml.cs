@@ -15,7 +15,6 @@ using System.Windows.Threading;
 using LorroRix.Api;
 using LorroRix.Base;
 using LorroRix.Common;
-using LorroRix.Database;
 using LorroRix.Local;
 using LorroRix.Model;
 using LorroRix.Module;
