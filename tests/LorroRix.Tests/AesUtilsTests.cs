@@ -13,5 +13,14 @@ namespace LorroRix.Tests
             Assert.NotEqual(json, sent);
             Assert.Equal(json, AesUtils.Decrypt(sent));
         }
+
+        [Fact]
+        public void ReplyThatIsNotEncryptedIsKeptAsItIs()
+        {
+            // A plain JSON or HTML error reply is not Base64: ApiBase passes it on unchanged.
+            Assert.Equal("{\"code\":0}", AesUtils.Decrypt("{\"code\":0}"));
+            Assert.Equal("<html>", AesUtils.Decrypt("<html>"));
+            Assert.Equal("", AesUtils.Encrypt(""));
+        }
     }
 }
