@@ -68,7 +68,7 @@ namespace LorroRix
             // The file name is "dump", a 14-digit yyyyMMddHHmmss timestamp, then the CPU id and
             // ".txt".
             string logFile = string.Format("dump{0:yyyyMMddHHmmss}{1}.txt", DateTime.Now, Common.CMethod.GetCpuID());
-            string userMessage = string.Format("uid:{0}", Common.CState.loginShare.myUid);
+            string userMessage = string.Format("uid:{0}", CState.loginShare.myUid);
             LorroRix.Module.WriteLog.Write(logFile, userMessage, e.Exception);
             LorroRix.Module.MemoryWriter.ClearMemoryMappedFile();
             // Marks the UI-thread exception as handled so the app keeps running after logging it.
@@ -78,14 +78,14 @@ namespace LorroRix
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             string logFile = string.Format("dump{0:yyyyMMddHHmmss}{1}.txt", DateTime.Now, Common.CMethod.GetCpuID());
-            string userMessage = string.Format("uid:{0}", Common.CState.loginShare.myUid);
+            string userMessage = string.Format("uid:{0}", CState.loginShare.myUid);
             LorroRix.Module.WriteLog.Write(logFile, userMessage, (Exception)e.ExceptionObject);
         }
 
         void TaskScheduler_UnobservedTaskException(object sender, System.Threading.Tasks.UnobservedTaskExceptionEventArgs e)
         {
             string logFile = string.Format("dump{0:yyyyMMddHHmmss}{1}.txt", DateTime.Now, Common.CMethod.GetCpuID());
-            string userMessage = string.Format("uid:{0}", Common.CState.loginShare.myUid);
+            string userMessage = string.Format("uid:{0}", CState.loginShare.myUid);
             LorroRix.Module.WriteLog.Write(logFile, userMessage, e.Exception);
             // Marks the task exception as observed so the runtime does not escalate it.
             e.SetObserved();

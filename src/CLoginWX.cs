@@ -176,6 +176,23 @@ namespace LorroRix
         }
     }
 
+    /// <summary>
+    /// WeChat sns/userinfo profile, also the shape the Facebook and Google sign-ins fill. The
+    /// JSON privilege array is joined into privileges by Get_userInfo.
+    /// </summary>
+    public class UserOpenWX
+    {
+        public string openid { get; set; }
+        public string unionid { get; set; }
+        public string nickname { get; set; }
+        public string sex { get; set; }
+        public string province { get; set; }
+        public string city { get; set; }
+        public string country { get; set; }
+        public string headimgurl { get; set; }
+        public string privileges { get; set; }
+    }
+
     public class QQCallBack
     {
         public string client_id { get; set; }

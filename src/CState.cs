@@ -162,6 +162,8 @@ namespace LorroRix
 
         public static LoginShare loginShare = new LoginShare();
         public static LoginShare userShareForBinding = new LoginShare();
+        // The older windows call the signed-in user userShare; it is the same object as loginShare.
+        public static LoginShare userShare { get { return loginShare; } set { loginShare = value; } }
 
         //账号类型
 
@@ -177,6 +179,20 @@ namespace LorroRix
 
         //多行便利贴字体大小
         public static double fontSize = 20;
+        public static System.Windows.Media.Brush fontColor = System.Windows.Media.Brushes.Black;
+        public static int fontMargin = 1;
+
+        // Settings, texts and flags the older windows read.
+        internal static CLanguage clan = new CLanguage();
+        internal static LorroRix.Model.CFormSetting cSetting = new LorroRix.Model.CFormSetting();
+        public static bool isTest = false;
+        public static bool is_start_up = false;
+
+        // The older code converts bitmaps through CState; same function as CMethod.CvtBmpToBsh.
+        public static System.Windows.Media.Brush CvtBmpToBsh(System.Drawing.Bitmap bmp)
+        {
+            return CMethod.CvtBmpToBsh(bmp);
+        }
 
         #region 设置项值
 		//所有标签

@@ -83,6 +83,28 @@ namespace LorroRix
 
         public static string iniChangeImg = "ChangeImg";
         public static string iniLanguage = "Language";
+        public static string iniSorption = "Sorption";
+        /// <summary>
+        /// Set to 1 once the user has closed the matching first-run mask.
+        /// </summary>
+        public static string iniMask1 = "Mask1";
+        public static string iniMask2 = "Mask2";
+        public static string iniMask3 = "Mask3";
+        public static string iniMask4 = "Mask4";
+        public static string iniMask5 = "Mask5";
+
+        /// <summary>
+        /// ModelPlan.plan_type (EnumUIPlanType); const because RepeatPlanSupport switches on them.
+        /// </summary>
+        public const int Plan_Type_RepeatDay = 1;
+        public const int Plan_Type_RepeatWeek = 2;
+        public const int Plan_Type_RepeatMonth = 3;
+        public const int Plan_Type_RepeatYear = 4;
+        public const int Plan_Type_Solar_Alarm = 5;//农历每年
+        public const int Plan_State_1 = 1;
+        public const int State_0 = 0;
+        public const string List_AllDay = "1";
+        public const string yyyy_MM_dd = "yyyy-MM-dd";
 
         //用于控制输入液价格限制
         public static string iniLimit = "PriceLimit";

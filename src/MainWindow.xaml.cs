@@ -52,6 +52,7 @@ namespace LorroRix
             // It is read here, before Window_Loaded prepares the local database.
             isInitStart = CMethod.HasDocumentPath();
             CState.isInitStart = !isInitStart;
+            CState.ini = new HelperLib.IniFileHelper(Path.Combine(CMethod.GetDocumentPath(), "Set.ini"));
         }
 
         private async void Window_Loaded(object sender, EventArgs e)

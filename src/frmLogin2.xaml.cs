@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using LorroRix.Model;
 using LorroRix.Helper;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
+using LorroRix.Module;
 namespace LorroRix
 {
     /// <summary>
@@ -139,7 +140,7 @@ namespace LorroRix
         private void DjustLoginType(string url)
         {
             // Every provider branch writes into this one profile.
-            UserOpenShare share = CState.userShare;
+            Login.LoginShare share = CState.userShare;
             if (IsBinding)
             {
                 share = CState.userShareForBinding;

@@ -8,6 +8,7 @@ using System.Windows.Media.Animation;
 using LorroRix.Helper;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
 using System.Windows.Resources;
+using LorroRix.Common;
 namespace LorroRix
 {
     /// <summary>

@@ -33,6 +33,7 @@ using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using RadioButton = System.Windows.Controls.RadioButton;
 using Keys = System.Windows.Forms.Keys;
+using LorroRix.Common;
 
 namespace LorroRix
 {

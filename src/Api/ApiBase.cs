@@ -7,9 +7,26 @@ namespace LorroRix.Api
     public class ApiBase
     {
         private static bool IsConnectSecret = true;
+        private static string configuredUrl;
+
+        /// <summary>
+        /// The App.config setting server_url; when set it replaces all three server addresses below.
+        /// </summary>
+        private static string GetConfiguredUrl()
+        {
+            if (configuredUrl == null)
+            {
+                configuredUrl = (Helper.ConfigHelper.GetAppConfig("server_url", System.Windows.Forms.Application.ExecutablePath) ?? "").Trim().TrimEnd('/');
+            }
+            return configuredUrl.Length > 0 ? configuredUrl : null;
+        }
 
         public static string GetUrl()
         {
+            if (GetConfiguredUrl() != null)
+            {
+                return GetConfiguredUrl();
+            }
             if (CState.sysArea)
             {
                 return @"https://main.server.example";
@@ -19,11 +36,19 @@ namespace LorroRix.Api
 
         public static string GetServerIpUrl()
         {
+            if (GetConfiguredUrl() != null)
+            {
+                return GetConfiguredUrl();
+            }
             return @"http://203.0.113.46:9998";
         }
 
         public static string GetHkUrl()
         {
+            if (GetConfiguredUrl() != null)
+            {
+                return GetConfiguredUrl();
+            }
             return @"https://hk.server.example:18080";
         }
 

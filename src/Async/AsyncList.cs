@@ -7,6 +7,7 @@ using LorroRix.Api;
 using LorroRix.Common;
 using LorroRix.Local;
 using LorroRix.Model;
+using OperationAction = LorroRix.EnumClass.OperationEnum;
 
 namespace LorroRix.Async
 {

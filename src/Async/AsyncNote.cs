@@ -5,7 +5,6 @@ using System.Windows;
 using LorroRix.Api;
 using LorroRix.Common;
 using LorroRix.Local;
-using LorroRix.localDb;
 using LorroRix.Model;
 using LorroRix.Module;
 

@@ -12,6 +12,15 @@ namespace LorroRix.Base
         public SortableObservableCollection(List<T> l) : base(l) { }
         public SortableObservableCollection(IEnumerable<T> l) : base(l) { }
 
+        /// <summary>
+        /// Appends the items in order, one Add (and change notification) each; null adds nothing.
+        /// </summary>
+        public void AddRange(IEnumerable<T> items)
+        {
+            if (items == null) return;
+            foreach (var item in items) Add(item);
+        }
+
         public void Sort<TKey>(Func<T, TKey> keySelector)
         {
             InternalSort(this.Items.OrderBy(keySelector));

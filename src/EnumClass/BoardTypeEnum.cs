@@ -3,7 +3,7 @@ namespace LorroRix.EnumClass
     /// <summary>
     /// Members have implicit values 0 to 5 in declaration order.
     /// </summary>
-    enum BoardTypeEnum
+    public enum BoardTypeEnum
     {
         Calendar,//日历
         Weather,//天气

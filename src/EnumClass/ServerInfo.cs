@@ -3,9 +3,9 @@ namespace LorroRix.EnumClass
     /// <summary>
     /// Implicit values follow declaration order; inserting members shifts every later value.
     /// </summary>
-    enum OperationEnum
+    public enum OperationEnum
     {
-        Create,//创建
+        Add,//创建
         Update,//更新
         Delete,//删除
         Stick,//置顶
@@ -14,7 +14,7 @@ namespace LorroRix.EnumClass
         Archive,//归档
         Recover,//恢复
     }
-    enum SubmitState//提交状态
+    public enum SubmitState//提交状态
     {
         Failure,//失败
         Success,//成功

@@ -376,6 +376,9 @@ namespace LorroRix.Local
     {
         const string AES_PWD = "YOUR_DB_PASSWORD";
 
+        protected const string DBTypeString = "TEXT";
+        protected const string DBTypeInteger = "INTEGER";
+
         /// <summary>
         /// 数据库连接
         /// </summary>

@@ -47,7 +47,7 @@ namespace LorroRix.Local
             st.Append("Select DISTINCT calendar_id from TCalendarOperationLog where ");
             st.Append("1=1");
             st.AppendFormat(" and uid = {0}", CState.loginShare.myUid);
-            st.AppendFormat(" and submit_state = {0}", (int)CalendarSubmitState.NoSubmit);
+            st.AppendFormat(" and submit_state = {0}", (int)EnumClass.SubmitState.Failure);
             DataTable dt = HandleDBSelect(st.ToString());
             if (dt == null) return;
             for (int i = 0; i < dt.Rows.Count; i++)
@@ -67,7 +67,7 @@ namespace LorroRix.Local
             st.Append("Select ID,uid,calendar_id,calendar_name,calendar_type,calendar_account,calendar_password,server_url,color,sync_state,state,create_time,operation,submit_state from TCalendarOperationLog where ");
             st.Append("1=1");
             st.AppendFormat(" and uid = {0}", CState.loginShare.myUid);
-            st.AppendFormat(" and submit_state = {0}", (int)CalendarSubmitState.NoSubmit);
+            st.AppendFormat(" and submit_state = {0}", (int)EnumClass.SubmitState.Failure);
             // create_time is TEXT, so this sort is by string. Rows with equal times have no
             // defined order, because ID is not used as a tiebreaker.
             st.Append(" order by create_time ASC");
@@ -107,7 +107,7 @@ namespace LorroRix.Local
         /// </summary>
         /// <param name="item"></param>
         /// <returns></returns>
-        public bool CreateTCalendarOperationLog(ModelCalendar item, int operation, int submitState)
+        public bool CreateTCalendarOperationLog(ModelCalendar item, int operation, int submitState = 0)
         {
             // Appends one log row for the current login. operation and submitState are stored
             // exactly as passed, without checking them.
@@ -155,7 +155,7 @@ namespace LorroRix.Local
         /// <returns></returns>
         public bool DeletePendingLog(string calendarId)
         {
-            // The literal 0 must keep matching CalendarSubmitState.NoSubmit, which the readers
+            // The literal 0 must keep matching SubmitState.Failure, which the readers
             // filter on. Only the current user's pending rows for this calendar are removed, and
             // submitted rows stay.
             string sql = string.Format("delete from TCalendarOperationLog where calendar_id='{0}' and uid={1} and submit_state=0", EscapeSql(calendarId), CState.loginShare.myUid);

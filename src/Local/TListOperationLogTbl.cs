@@ -38,7 +38,7 @@ namespace LorroRix.Local
             sb.Append("Select DISTINCT list_id from TListOperationLog where ");
             sb.Append("1=1");
             sb.AppendFormat(" and uid = {0}", CState.loginShare.myUid);
-            sb.AppendFormat(" and submit_state = {0}", (int)EListOperationState.Not_Success);
+            sb.AppendFormat(" and submit_state = {0}", (int)EnumClass.SubmitState.Failure);
             DataTable dt = HandleDBSelect(sb.ToString());
             if (dt == null)
             {
@@ -64,7 +64,7 @@ namespace LorroRix.Local
             sb.Append("Select ID,uid,list_id,content,plan_id,tag_list,state,target_date,remind_date,remind_time,list_begin_time,list_end_time,list_all_day,describe,position,create_time,operation,submit_state from TListOperationLog where ");
             sb.Append("1=1");
             sb.AppendFormat(" and uid = {0}", CState.loginShare.myUid);
-            sb.AppendFormat(" and submit_state = {0}", (int)EListOperationState.Not_Success);
+            sb.AppendFormat(" and submit_state = {0}", (int)EnumClass.SubmitState.Failure);
             sb.Append(" order by create_time ASC");
             DataTable dt = HandleDBSelect(sb.ToString());
             if (dt == null)
@@ -105,7 +105,7 @@ namespace LorroRix.Local
         /// Saves a snapshot of the to-do together with the operation code and submit state, so the
         /// change can be resent later even if the to-do itself has changed.
         /// </summary>
-        public bool CreateTListOperationLog(ModelList item, int operation, int submitState)
+        public bool CreateTListOperationLog(ModelList item, int operation, int submitState = 0)
         {
             StringBuilder sb = new StringBuilder();
             StringBuilder sb2 = new StringBuilder();

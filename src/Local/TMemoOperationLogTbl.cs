@@ -134,7 +134,7 @@ namespace LorroRix.Local
         /// <param name="operation"></param>
         /// <param name="submitState"></param>
         /// <returns></returns>
-        public bool CreateTMemoOperationLog(ModelMemo item, int operation, int submitState)
+        public bool CreateTMemoOperationLog(ModelMemo item, int operation, int submitState = 0)
         {
             StringBuilder sqlSB = new StringBuilder();
             StringBuilder sqlSB1 = new StringBuilder();

@@ -146,7 +146,7 @@ namespace LorroRix.Local
         /// <param name="operation"></param>
         /// <param name="submitState"></param>
         /// <returns></returns>
-        public bool CreateTNoteOperationLog(ModelNote item, int operation, int submitState)
+        public bool CreateTNoteOperationLog(ModelNote item, int operation, int submitState = 0)
         {
             StringBuilder strKeyTmp = new StringBuilder();
             StringBuilder strKeys = new StringBuilder();

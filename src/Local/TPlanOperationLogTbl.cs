@@ -114,7 +114,7 @@ namespace LorroRix.Local
 
         #region Create
 
-        public bool CreateTPlanOperationLog(ModelPlan item, int operation, int submitState)
+        public bool CreateTPlanOperationLog(ModelPlan item, int operation, int submitState = 0)
         {
             StringBuilder bufferStr = new StringBuilder();
             StringBuilder bufferTitle = new StringBuilder();

@@ -11,6 +11,8 @@ namespace LorroRix.Local
     /// </summary>
     public class TPlanTbl : LocalDbBase
     {
+        private const string TPlan = "TPlan";
+
         /// <summary>
         /// 创建表
         /// </summary>

@@ -11,6 +11,8 @@ namespace LorroRix.Local
     /// </summary>
     public class TProductTbl : LocalDbBase
     {
+        private const string TProduct = "TProduct";
+
         /// <summary>
         /// 创建表
         /// </summary>

@@ -13,6 +13,8 @@ namespace LorroRix.Local
     /// </summary>
     public class TProgrammeTbl : LocalDbBase
     {
+        private const string TProgramme = "TProgramme";
+
         /// <summary>
         /// 创建表
         /// </summary>

@@ -13,7 +13,7 @@ namespace LorroRix.Login
         /// <summary>
         /// Other fields keep their defaults until filled after sign-in.
         /// </summary>
-        public LoginShare(bool isEnabled)
+        public LoginShare(bool isEnabled = false)
         {
             this.enabled = isEnabled;
         }
@@ -52,6 +52,9 @@ namespace LorroRix.Login
         public string privilege { get; set; }
         public bool bTokenVerify { get; set; }
         public int registerDays { get; set; }
+        // Mail sign-in of the older login window.
+        public string mail { get; set; }
+        public string pwd { get; set; }
         /// <summary>
         /// Copies only location fields from the QQ profile.
         /// </summary>

@@ -1,3 +1,5 @@
+using UserItem = LorroRix.Login.LoginShare;
+
 namespace LorroRix.Model
 {
     /// <summary>

@@ -14,5 +14,23 @@ namespace LorroRix.Model {
         public string color { get; set; }
         public int sync_state { get; set; }
         public int list_index { get; set; }
+
+        /// <summary>
+        /// Column names of the table, for the SQL the Local classes build.
+        /// </summary>
+        public static class TableColumns
+        {
+            public const string calendar_id = "calendar_id";
+            public const string calendar_name = "calendar_name";
+            public const string calendar_type = "calendar_type";
+            public const string calendar_account = "calendar_account";
+            public const string calendar_password = "calendar_password";
+            public const string server_url = "server_url";
+            public const string color = "color";
+            public const string sync_state = "sync_state";
+            public const string state = "state";
+            public const string create_time = "create_time";
+            public const string modify_time = "modify_time";
+        }
     }
 }

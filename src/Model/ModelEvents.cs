@@ -122,5 +122,29 @@ namespace LorroRix.Model
         public string freq { get; set; }
 
         public string event_color { get; set; }
+
+        /// <summary>
+        /// Column names of the table, for the SQL the Local classes build.
+        /// </summary>
+        public static class TableColumns
+        {
+            public const string uid = "uid";
+            public const string list_id = "list_id";
+            public const string source = "source";
+            public const string content = "content";
+            public const string create_time = "create_time";
+            public const string modify_time = "modify_time";
+            public const string state = "state";
+            public const string target_date = "target_date";
+            public const string remind_date = "remind_date";
+            public const string remind_time = "remind_time";
+            public const string list_begin_time = "list_begin_time";
+            public const string list_end_time = "list_end_time";
+            public const string list_all_day = "list_all_day";
+            public const string describe = "describe";
+            public const string position = "position";
+            public const string freq = "freq";
+            public const string event_color = "event_color";
+        }
     }
 }

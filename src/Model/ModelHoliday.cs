@@ -26,6 +26,17 @@ namespace LorroRix.Model {
             }
         }
         public int is_holiday { get; set; }
+
+        /// <summary>
+        /// Column names of the table, for the SQL the Local classes build.
+        /// </summary>
+        public static class TableColumns
+        {
+            public const string id = "id";
+            public const string date = "date";
+            public const string name = "name";
+            public const string is_holiday = "is_holiday";
+        }
     }
     /// <summary>
     /// Holiday lookup result with a numeric res code and a name.

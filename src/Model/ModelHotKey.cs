@@ -12,5 +12,15 @@ namespace LorroRix.Model
         public int ControlKey { get; set; }
 
         public int FuncKey { get; set; }
+
+        /// <summary>
+        /// Column names of the table, for the SQL the Local classes build.
+        /// </summary>
+        public static class TableColumns
+        {
+            public const string type = "type";
+            public const string control_key = "control_key";
+            public const string func_key = "func_key";
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using Newtonsoft.Json;
+using UserItem = LorroRix.Login.LoginShare;
 
 namespace LorroRix.Model
 {

@@ -15,7 +15,7 @@ namespace LorroRix.Model
         /// </summary>
         public int operation { set; get; }
         /// <summary>
-        /// 是否提交服务器：0提交服务器成功，1未提交
+        /// 是否提交服务器：0未提交（待提交），1提交服务器成功
         /// </summary>
         public int submitState { set; get; }
     }

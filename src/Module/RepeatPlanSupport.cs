@@ -1,6 +1,6 @@
 using Ical.Net;
 using Ical.Net.DataTypes;
-using Ical.Net.Interfaces.DataTypes;
+using Ical.Net.CalendarComponents;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -333,7 +333,7 @@ namespace LorroRix.Module
                 case CString.Plan_Type_RepeatYear:  // 每年重复
                     {
                         // 生成虚拟待办
-                        RecurringComponent rc = new RecurringComponent();
+                        RecurringComponent rc = new CalendarEvent();
                         RecurrencePattern pattern = new RecurrencePattern(m.plan_rule);
                         rc.RecurrenceRules.Add(pattern);
 
@@ -348,16 +348,16 @@ namespace LorroRix.Module
                             {
                                 from_dt = start.AddSeconds(-1);
                             }
-                            rc.Start = new CalDateTime(from_dt);
+                            rc.Start = DateTimeUtils.ToCalDateTime(from_dt);
                         }
                         else
                         {
-                            rc.Start = new CalDateTime(target_date);
+                            rc.Start = DateTimeUtils.ToCalDateTime(target_date);
                         }
 
-                        foreach (Occurrence occurrence in rc.GetOccurrences(start, end))
+                        foreach (Occurrence occurrence in rc.GetOccurrences(DateTimeUtils.ToCalDateTime(start)).TakeWhileBefore(DateTimeUtils.ToCalDateTime(end)))
                         {
-                            DateTime dt = occurrence.Period.StartTime.AsSystemLocal;
+                            DateTime dt = occurrence.Period.StartTime.Value;
                             dates.Add(dt);
                         }
                     }

@@ -1,6 +1,6 @@
 using Ical.Net;
 using Ical.Net.DataTypes;
-using Ical.Net.Interfaces.DataTypes;
+using Ical.Net.CalendarComponents;
 using LorroRix.Common;
 using LorroRix.Model;
 using LorroRix.Scheduler;
@@ -178,19 +178,19 @@ namespace LorroRix.Module
                 return result;
             }
 
-            var calEvent = new Ical.Net.RecurringComponent();
+            var calEvent = new CalendarEvent();
             // The RecurrencePattern constructor parses the rule text. Malformed text fails here,
             // not when occurrences are read.
             var pattern = new RecurrencePattern(rule);
 
             calEvent.RecurrenceRules.Add(pattern);
-            calEvent.Start = new CalDateTime(begin);
+            calEvent.Start = DateTimeUtils.ToCalDateTime(begin);
 
             // 获取时间范围内的重复事件
-            var occurrences = calEvent.GetOccurrences(start, end);
+            var occurrences = calEvent.GetOccurrences(DateTimeUtils.ToCalDateTime(start)).TakeWhileBefore(DateTimeUtils.ToCalDateTime(end));
             foreach (var occurrence in occurrences)
             {
-                DateTime d = occurrence.Period.StartTime.AsSystemLocal;
+                DateTime d = occurrence.Period.StartTime.Value;
                 result.Add(d);
             }
 

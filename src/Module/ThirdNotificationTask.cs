@@ -1,6 +1,5 @@
 using Ical.Net;
 using Ical.Net.DataTypes;
-using Ical.Net.Interfaces.DataTypes;
 using LorroRix.Common;
 using LorroRix.Model;
 using LorroRix.Scheduler;

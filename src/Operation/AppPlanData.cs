@@ -1,6 +1,6 @@
 using Ical.Net;
 using Ical.Net.DataTypes;
-using Ical.Net.Interfaces.DataTypes;
+using Ical.Net.CalendarComponents;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -485,15 +485,15 @@ namespace LorroRix.Operation {
                             isListCretaed = true;
                         }
                         else {
-                            RecurringComponent recurringComponent = new RecurringComponent();
-                            IRecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
+                            RecurringComponent recurringComponent = new CalendarEvent();
+                            RecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
                             recurringComponent.RecurrenceRules.Add(recurrencePattern); // 可以多次添加
-                            recurringComponent.Start = new CalDateTime(dtRulesCreate);
+                            recurringComponent.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
                             // The window starts one second before midnight, so an occurrence at
                             // exactly 00:00:00 today is still returned. Any occurrence found here
                             // adds the current time, not the occurrence time, as the day to
                             // create.
-                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddSeconds(-1), dateEnd59);
+                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddSeconds(-1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59)).ToHashSet();
                             if (occurrences.Count > 0) {
                                 listStartDt.Add(CMethod.GetDateTimeNow());
                                 isListNeedCreate = true;
@@ -518,11 +518,11 @@ namespace LorroRix.Operation {
                         isListNeedCreate = true;
                     }
                     else {
-                        RecurringComponent recurringComponent = new RecurringComponent();
-                        IRecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
+                        RecurringComponent recurringComponent = new CalendarEvent();
+                        RecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
                         recurringComponent.RecurrenceRules.Add(recurrencePattern); // 可以多次添加
-                        recurringComponent.Start = new CalDateTime(dtRulesCreate);
-                        HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddSeconds(-1), dateEnd59);
+                        recurringComponent.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
+                        HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddSeconds(-1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59)).ToHashSet();
                         if (occurrences.Count > 0) {
                             listStartDt.Add(CMethod.GetDateTimeNow());
                             isListNeedCreate = true;
@@ -537,19 +537,19 @@ namespace LorroRix.Operation {
                                 // create_timeEx.Value throws if that is also missing.
                                 dtRulesCreate = m.create_timeEx.Value;
                             }
-                            RecurringComponent recurringComponent = new RecurringComponent();
-                            IRecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
+                            RecurringComponent recurringComponent = new CalendarEvent();
+                            RecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
                             recurringComponent.RecurrenceRules.Add(recurrencePattern); // 可以多次添加
-                            recurringComponent.Start = new CalDateTime(dtRulesCreate);
+                            recurringComponent.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
                             // The window reaches one day back and one day forward. Occurrences
                             // whose start time converts across midnight in local time would
                             // otherwise be missed. Every occurrence in the three days is added, so
                             // up to three items can be created in one pass.
-                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(-1), dateEnd59.AddDays(1));
+                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(1))).ToHashSet();
                             // 如果不添加天来增加时间范围则无法获取到。
                             if (occurrences.Count > 0) {
                                 foreach (var item in occurrences) {
-                                    DateTime dt = item.Period.StartTime.AsSystemLocal;
+                                    DateTime dt = item.Period.StartTime.Value;
                                     listStartDt.Add(dt);
                                 }
                                 isListNeedCreate = true;
@@ -567,19 +567,19 @@ namespace LorroRix.Operation {
                         }
                         // 需要显示今天创建的任务，防止点击“今天”按钮是获取不到时间区间内的任务
                         if (m.plan_create_note_time.HasValue) {
-                            RecurringComponent recurringComponent = new RecurringComponent();
-                            IRecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
+                            RecurringComponent recurringComponent = new CalendarEvent();
+                            RecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
                             recurringComponent.RecurrenceRules.Add(recurrencePattern); // 可以多次添加
-                            recurringComponent.Start = new CalDateTime(dtRulesCreate);
+                            recurringComponent.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
                             // 计划最后创建时间
                             if (m.plan_create_note_time.Value.Date == dateStart00) {
                                 // The last creation was already today, so only tomorrow is
                                 // searched. This lets a to-do after midnight be made ahead of time
                                 // without duplicating today's item.
-                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(1), dateEnd59.AddDays(1));
+                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(1))).ToHashSet();
                                 if (occurrences.Count > 0) {
                                     foreach (var item in occurrences) {
-                                        DateTime dt = item.Period.StartTime.AsSystemLocal;
+                                        DateTime dt = item.Period.StartTime.Value;
                                         listStartDt.Add(dt);
                                     }
                                     isListNeedCreate = true;
@@ -588,10 +588,10 @@ namespace LorroRix.Operation {
                             }
                             else if (m.plan_create_note_time.Value.Date == dateStart00.AddDays(-1)) {
                                 // 处理完成完成任务后创建任务，防止取不到24点之后任务
-                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00, dateEnd59.AddDays(1));
+                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00)).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(1))).ToHashSet();
                                 if (occurrences.Count > 0) {
                                     foreach (var item in occurrences) {
-                                        DateTime dt = item.Period.StartTime.AsSystemLocal;
+                                        DateTime dt = item.Period.StartTime.Value;
                                         listStartDt.Add(dt);
                                     }
                                     isListNeedCreate = true;
@@ -599,10 +599,10 @@ namespace LorroRix.Operation {
                                 }
                             }
                             else {
-                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(-1), dateEnd59.AddDays(1));
+                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(1))).ToHashSet();
                                 if (occurrences.Count > 0) {
                                     foreach (var item in occurrences) {
-                                        DateTime dt = item.Period.StartTime.AsSystemLocal;
+                                        DateTime dt = item.Period.StartTime.Value;
                                         listStartDt.Add(dt);
                                     }
                                     isListNeedCreate = true;
@@ -617,17 +617,17 @@ namespace LorroRix.Operation {
                             if (dtRulesCreate == DateTime.MinValue) {
                                 dtRulesCreate = m.create_timeEx.Value;
                             }
-                            RecurringComponent recurringComponent = new RecurringComponent();
-                            IRecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
+                            RecurringComponent recurringComponent = new CalendarEvent();
+                            RecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
                             recurringComponent.RecurrenceRules.Add(recurrencePattern); // 可以多次添加
-                            recurringComponent.Start = new CalDateTime(dtRulesCreate);
+                            recurringComponent.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
                             // Monthly plans look five days either side of today. Any plan-created
                             // date inside that window blocks a new run, so one run can cover
                             // occurrences up to five days ahead.
-                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(-5), dateEnd59.AddDays(5));
+                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-5))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(5))).ToHashSet();
                             if (occurrences.Count > 0) {
                                 foreach (var item in occurrences) {
-                                    DateTime dt = item.Period.StartTime.AsSystemLocal;
+                                    DateTime dt = item.Period.StartTime.Value;
                                     listStartDt.Add(dt);
                                 }
                                 isListNeedCreate = true;
@@ -645,14 +645,14 @@ namespace LorroRix.Operation {
                                 break;
                             }
                         }
-                        RecurringComponent recurringComponentEditActive = new RecurringComponent();
-                        IRecurrencePattern recurrencePatternEditActive = new RecurrencePattern(m.plan_rule);
+                        RecurringComponent recurringComponentEditActive = new CalendarEvent();
+                        RecurrencePattern recurrencePatternEditActive = new RecurrencePattern(m.plan_rule);
                         recurringComponentEditActive.RecurrenceRules.Add(recurrencePatternEditActive); // 可以多次添加
-                        recurringComponentEditActive.Start = new CalDateTime(dtRulesCreate);
-                        HashSet<Occurrence> occurrencesEditActive = recurringComponentEditActive.GetOccurrences(dateStart00.AddDays(-5), dateEnd59.AddDays(5));
+                        recurringComponentEditActive.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
+                        HashSet<Occurrence> occurrencesEditActive = recurringComponentEditActive.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-5))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(5))).ToHashSet();
                         if (occurrencesEditActive.Count > 0) {
                             foreach (var item in occurrencesEditActive) {
-                                DateTime dt = item.Period.StartTime.AsSystemLocal;
+                                DateTime dt = item.Period.StartTime.Value;
                                 listStartDt.Add(dt);
                             }
                             isListNeedCreate = true;
@@ -664,16 +664,16 @@ namespace LorroRix.Operation {
                             if (dtRulesCreate == DateTime.MinValue) {
                                 dtRulesCreate = m.create_timeEx.Value;
                             }
-                            RecurringComponent recurringComponent = new RecurringComponent();
-                            IRecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
-                            recurringComponent.Start = new CalDateTime(dtRulesCreate);
+                            RecurringComponent recurringComponent = new CalendarEvent();
+                            RecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
+                            recurringComponent.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
                             recurringComponent.RecurrenceRules.Add(recurrencePattern); // 可以多次添加
                             // Yearly plans use a window of thirty days either side of today.
                             // Creation inside the same window suppresses a second run.
-                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(-30), dateEnd59.AddDays(30));
+                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-30))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(30))).ToHashSet();
                             if (occurrences.Count > 0) {
                                 foreach (var item in occurrences) {
-                                    DateTime dt = item.Period.StartTime.AsSystemLocal;
+                                    DateTime dt = item.Period.StartTime.Value;
                                     listStartDt.Add(dt);
                                 }
                                 isListNeedCreate = true;
@@ -688,14 +688,14 @@ namespace LorroRix.Operation {
                                 break;
                             }
                         }
-                        RecurringComponent recurringComponentEditActive = new RecurringComponent();
-                        IRecurrencePattern recurrencePatternEditActive = new RecurrencePattern(m.plan_rule);
-                        recurringComponentEditActive.Start = new CalDateTime(dtRulesCreate);
+                        RecurringComponent recurringComponentEditActive = new CalendarEvent();
+                        RecurrencePattern recurrencePatternEditActive = new RecurrencePattern(m.plan_rule);
+                        recurringComponentEditActive.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
                         recurringComponentEditActive.RecurrenceRules.Add(recurrencePatternEditActive); // 可以多次添加
-                        HashSet<Occurrence> occurrencesEditActive = recurringComponentEditActive.GetOccurrences(dateStart00.AddDays(-30), dateEnd59.AddDays(30));
+                        HashSet<Occurrence> occurrencesEditActive = recurringComponentEditActive.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-30))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(30))).ToHashSet();
                         if (occurrencesEditActive.Count > 0) {
                             foreach (var item in occurrencesEditActive) {
-                                DateTime dt = item.Period.StartTime.AsSystemLocal;
+                                DateTime dt = item.Period.StartTime.Value;
                                 listStartDt.Add(dt);
                             }
                             isListNeedCreate = true;

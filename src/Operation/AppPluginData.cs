@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LorroRix.Common;
 using LorroRix.Model;
+using PluginContentType = LorroRix.EnumClass.BoardTypeEnum;
 
 namespace LorroRix.Operation
 {
@@ -106,7 +107,7 @@ namespace LorroRix.Operation
                     else
                     {
                         board_id = ret;
-                        board_type = (int)PluginContentType.Schedule;
+                        board_type = (int)PluginContentType.Programme;
                     }
                 }
             }

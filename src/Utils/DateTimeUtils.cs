@@ -1,4 +1,5 @@
 using System;
+using Ical.Net.DataTypes;
 
 namespace LorroRix.Utils {
     public class DateTimeUtils {
@@ -20,6 +21,15 @@ namespace LorroRix.Utils {
         /// <returns></returns>
         public static bool IsLargeDate(DateTime dt1, DateTime dt2) {
             return dt2.Date > dt1.Date;
+        }
+
+        /// <summary>
+        ///     Floating CalDateTime (wall-clock time, no zone); Ical.Net refuses DateTimeKind.Local
+        /// </summary>
+        /// <param name="dt"></param>
+        /// <returns></returns>
+        public static CalDateTime ToCalDateTime(DateTime dt) {
+            return new CalDateTime(DateTime.SpecifyKind(dt, DateTimeKind.Unspecified));
         }
     }
 }

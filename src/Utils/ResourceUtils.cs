@@ -1,7 +1,7 @@
 using System.Windows;
 
 namespace LorroRix.Utils {
-    public class ResourceUtils {
+    public static class ResourceUtils {
         /// <summary>
         ///     获取资源
         /// </summary>
@@ -16,7 +16,7 @@ namespace LorroRix.Utils {
             return string.Empty;
         }
 
-        public static void SetDynamicResourceKey(DependencyObject obj,
+        public static void SetDynamicResourceKey(this DependencyObject obj,
             DependencyProperty prop, object resourceKey) {
             object res = new DynamicResourceExtension(resourceKey).ProvideValue(null);
             obj.SetValue(prop, res);

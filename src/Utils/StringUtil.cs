@@ -3,7 +3,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Ical.Net;
 using Ical.Net.DataTypes;
-using Ical.Net.Interfaces.DataTypes;
+using Ical.Net.CalendarComponents;
 using Newtonsoft.Json;
 
 namespace LorroRix.Utils {
@@ -92,12 +92,9 @@ namespace LorroRix.Utils {
             }
 
             try {
-                var icalEvent = new RecurringComponent();
+                var icalEvent = new CalendarEvent();
                 var pattern = new RecurrencePattern(rule);
                 icalEvent.RecurrenceRules.Add(pattern);
-                if (pattern.Frequency == Ical.Net.FrequencyType.None) {
-                    return string.Empty;
-                }
 
                 // 不支持按年且只按月中日期（未指定月份）的规则，过于复杂
                 if (pattern.Frequency == Ical.Net.FrequencyType.Yearly &&
@@ -113,14 +110,14 @@ namespace LorroRix.Utils {
                 // 只有一个星期
                 if (pattern.ByDay.Count == 1) {
                     // 如果头部无数字表示不是每月第几星期 无头部数字是代表每周
-                    if (pattern.ByDay[0].Offset == int.MinValue) {
+                    if (pattern.ByDay[0].Offset == null) {
                         return rule;
                     }
 
                     // 记录是第几周
-                    var setPos = pattern.ByDay[0].Offset;
+                    var setPos = pattern.ByDay[0].Offset.Value;
                     // 清除头部数字，这样序列化时星期信息就不带第几周了
-                    pattern.ByDay[0].Offset = int.MinValue;
+                    pattern.ByDay[0].Offset = null;
                     // 最后再加上第几周
                     pattern.BySetPosition =
                         new System.Collections.Generic.List<int> {
@@ -131,10 +128,10 @@ namespace LorroRix.Utils {
 
                 // 有多个星期 如:FREQ=MONTHLY;BYDAY=1TU;BYDAY=2TU;BYDAY=4TU;INTERVAL=15;
                 var atlist = new System.Collections.Generic.List<int>();
-                foreach (IWeekDay day in pattern.ByDay) {
-                    if (day.Offset != int.MinValue) {
-                        var pos = day.Offset;
-                        day.Offset = int.MinValue;
+                foreach (WeekDay day in pattern.ByDay) {
+                    if (day.Offset != null) {
+                        var pos = day.Offset.Value;
+                        day.Offset = null;
                         atlist.Add(pos);
                     }
                 }
@@ -144,6 +141,7 @@ namespace LorroRix.Utils {
                     return rule;
                 }
 
+                pattern.BySetPosition = atlist;
                 return pattern.ToString();
             } catch {
                 // 忽略报错

@@ -4,8 +4,8 @@ namespace LorroRix.Utils {
     /// <summary>
     ///     时区转换
     /// </summary>
-    public class TimeZoneUtils {
-        public static DateTime ConversionTimeZone(DateTime? dateTime) {
+    public static class TimeZoneUtils {
+        public static DateTime ConversionTimeZone(this DateTime? dateTime) {
             if (!dateTime.HasValue) {
                 return DateTime.MinValue;
             }
@@ -22,6 +22,9 @@ namespace LorroRix.Utils {
             return TimeZoneInfo.ConvertTime(dt, utcTimeZone, localTimeZone);
         }
 
+        // Extension form for a plain DateTime (a DateTime? receiver does not bind to a DateTime).
+        public static DateTime ConversionTimeZone(this DateTime dateTime) => ConversionTimeZone((DateTime?)dateTime);
+
         public static string ConversionTimeZoneEx(DateTime dt) {
             if (dt.Kind == DateTimeKind.Local) {
                 return dt.ToString("yyyy-MM-dd HH:mm:ss");
@@ -34,7 +37,7 @@ namespace LorroRix.Utils {
                 .ToString("yyyy-MM-dd HH:mm:ss");
         }
 
-        public static string ConversionTimeZoneByStr(string dt) {
+        public static string ConversionTimeZoneByStr(this string dt) {
             if (string.IsNullOrEmpty(dt)) {
                 return string.Empty;
             }

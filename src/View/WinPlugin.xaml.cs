@@ -190,7 +190,7 @@ namespace LorroRix.View
         {
             // The model is re-read from app data, so settings changed elsewhere replace the
             // instance passed to the constructor.
-            this.modelPlugin = LorroRix.Common.CState.appData.listPlugin[this.pluginId];
+            this.modelPlugin = LorroRix.CState.appData.listPlugin[this.pluginId];
 
             this.pageLock = this.modelPlugin.isLock == 1 ? true : false;
 
@@ -386,9 +386,9 @@ namespace LorroRix.View
                 // If the board is gone, ChangeContentList picks a replacement and re-enters
                 // InitData itself. Execution then continues here with the new boardId and
                 // boardType.
-                if (LorroRix.Common.CState.appData.listBingObsBoard.ContainsKey(this.boardId))
+                if (LorroRix.CState.appData.listBingObsBoard.ContainsKey(this.boardId))
                 {
-                    LorroRix.Model.ModelBoard modelBoard = LorroRix.Common.CState.appData.listBingObsBoard[this.boardId];
+                    LorroRix.Model.ModelBoard modelBoard = LorroRix.CState.appData.listBingObsBoard[this.boardId];
                     this.TbTitle.Text = modelBoard.board_name;
                 }
                 else
@@ -401,9 +401,9 @@ namespace LorroRix.View
                 this.scheduleTimeTimer.Stop();
                 this.scheduleTime = null;
                 this.UpdateTitleMaxWidth(); // 清除时间标题对最大宽度的影响
-                if (LorroRix.Common.CState.appData.listBingObsNote.ContainsKey(this.boardId))
+                if (LorroRix.CState.appData.listBingObsNote.ContainsKey(this.boardId))
                 {
-                    LorroRix.Model.ModelNote modelNote = LorroRix.Common.CState.appData.listBingObsNote[this.boardId];
+                    LorroRix.Model.ModelNote modelNote = LorroRix.CState.appData.listBingObsNote[this.boardId];
                     this.TbTitle.Text = modelNote.board_name;
                 }
                 else
@@ -504,15 +504,15 @@ namespace LorroRix.View
         /// <returns></returns>
         private string[] GetWeekDays()
         {
-            if (LorroRix.Common.CState.sysLanguage)
+            if (LorroRix.CState.sysLanguage)
             {
                 //中简
-                return LorroRix.Common.CState.weekdaysZhSim;
+                return LorroRix.CState.weekdaysZhSim;
             }
             else
             {
                 //英文
-                return LorroRix.Common.CState.weekdayEnSim;
+                return LorroRix.CState.weekdayEnSim;
             }
         }
 
@@ -574,7 +574,7 @@ namespace LorroRix.View
             // Callers on other threads are marshalled synchronously to the UI thread.
             if (this.Dispatcher.CheckAccess())
             {
-                if (LorroRix.Common.CState.isNetworkDisconnected)
+                if (LorroRix.CState.isNetworkDisconnected)
                 {
                     this.BtnNetwork.Visibility = System.Windows.Visibility.Visible;
                     return;
@@ -588,7 +588,7 @@ namespace LorroRix.View
                     new Action(
                         delegate
                         {
-                            if (LorroRix.Common.CState.isNetworkDisconnected)
+                            if (LorroRix.CState.isNetworkDisconnected)
                             {
                                 this.BtnNetwork.Visibility = System.Windows.Visibility.Visible;
                                 return;
@@ -733,7 +733,7 @@ namespace LorroRix.View
                 {
                     // In the list view, archive changes reach the schedule widget only when the
                     // schedule board setting has Sorption or DoneSorption set.
-                    LorroRix.Model.ModelBoardSetting scheduleBoardSetting = LorroRix.Common.CState.appData.appFixBoard.GetBoardSetting(LorroRix.Common.CString.schedule);
+                    LorroRix.Model.ModelBoardSetting scheduleBoardSetting = LorroRix.CState.appData.appFixBoard.GetBoardSetting(LorroRix.CString.schedule);
                     if (scheduleBoardSetting.Sorption || scheduleBoardSetting.DoneSorption)
                     {
                         this.RefreshScheduleData();
@@ -816,7 +816,7 @@ namespace LorroRix.View
             var daListMenu = (this.Resources["ExpandListMenu"] as System.Windows.Media.Animation.Storyboard).Children[0] as System.Windows.Media.Animation.DoubleAnimation;
             if (daListMenu != null)
             {
-                if (LorroRix.Common.CState.sysLanguage)//中简
+                if (LorroRix.CState.sysLanguage)//中简
                 {
                     // English menu labels need a wider panel, 175 instead of 148 or 122. A menu
                     // that is open is collapsed so that it reopens at the new width.
@@ -839,7 +839,7 @@ namespace LorroRix.View
             var daSetMenu = (this.Resources["ExpandSetMenu"] as System.Windows.Media.Animation.Storyboard).Children[0] as System.Windows.Media.Animation.DoubleAnimation;
             if (daSetMenu != null)
             {
-                if (LorroRix.Common.CState.sysLanguage)//中简
+                if (LorroRix.CState.sysLanguage)//中简
                 {
                     daSetMenu.To = 122;
                     if (this.SettingMenu.Width > 0)
@@ -903,7 +903,7 @@ namespace LorroRix.View
             this.modelPlugin.board_id = listMenuRoutedEventArgs.boardId;
             this.modelPlugin.board_type = listMenuRoutedEventArgs.boardType;
             // The new board choice is persisted before the content is rebuilt.
-            LorroRix.Common.CState.appData.appPluginData.UpdatePluginBoard(this.modelPlugin);
+            LorroRix.CState.appData.appPluginData.UpdatePluginBoard(this.modelPlugin);
 
             this.InitData(true);
             (this.Resources["CollapseListMenu"] as System.Windows.Media.Animation.Storyboard).Begin();
@@ -1059,9 +1059,9 @@ namespace LorroRix.View
 
             // A to-do board that is missing, or has state 2, makes the widget switch to another
             // board. This is the same filter ChangeContentList applies.
-            if (LorroRix.Common.CState.appData.listBingObsBoard.ContainsKey(this.boardId))
+            if (LorroRix.CState.appData.listBingObsBoard.ContainsKey(this.boardId))
             {
-                LorroRix.Model.ModelBoard modelBoard = LorroRix.Common.CState.appData.listBingObsBoard[this.boardId];
+                LorroRix.Model.ModelBoard modelBoard = LorroRix.CState.appData.listBingObsBoard[this.boardId];
                 if (modelBoard.state == 2)
                 {
                     this.ChangeContentList();
@@ -1082,9 +1082,9 @@ namespace LorroRix.View
             }
 
             // Same rule as RefreshTodoList, applied to note boards.
-            if (LorroRix.Common.CState.appData.listBingObsNote.ContainsKey(this.boardId))
+            if (LorroRix.CState.appData.listBingObsNote.ContainsKey(this.boardId))
             {
-                LorroRix.Model.ModelNote modelNote = LorroRix.Common.CState.appData.listBingObsNote[this.boardId];
+                LorroRix.Model.ModelNote modelNote = LorroRix.CState.appData.listBingObsNote[this.boardId];
                 if (modelNote.state == 2)
                 {
                     this.ChangeContentList();
@@ -1105,7 +1105,7 @@ namespace LorroRix.View
             // never picked.
             LorroRix.Base.SortableObservableCollection<LorroRix.Model.ModelBoard> listModelBoard1 = new
             LorroRix.Base.SortableObservableCollection<LorroRix.Model.ModelBoard>(
-                    LorroRix.Common.CState.appData.listBingObsBoard
+                    LorroRix.CState.appData.listBingObsBoard
                     .Where<KeyValuePair<string, LorroRix.Model.ModelBoard>>(item => item.Value.state
                             != 2)
                     .OrderBy(item => item.Value.create_timeEx)
@@ -1113,7 +1113,7 @@ namespace LorroRix.View
             );
             LorroRix.Base.SortableObservableCollection<LorroRix.Model.ModelNote> listModelNote1 = new
             LorroRix.Base.SortableObservableCollection<LorroRix.Model.ModelNote>(
-                    LorroRix.Common.CState.appData.listBingObsNote
+                    LorroRix.CState.appData.listBingObsNote
                     .Where<KeyValuePair<string, LorroRix.Model.ModelNote>>(item => item.Value.state
                             != 2)
                     .OrderBy(item => item.Value.create_timeEx)
@@ -1131,7 +1131,7 @@ namespace LorroRix.View
                 this.boardType = 2;
                 this.modelPlugin.board_id = modelBoard1.board_id;
                 this.modelPlugin.board_type = 2;
-                LorroRix.Common.CState.appData.appPluginData.UpdatePluginBoard(this.modelPlugin);
+                LorroRix.CState.appData.appPluginData.UpdatePluginBoard(this.modelPlugin);
 
                 this.InitData(false);
             }
@@ -1146,7 +1146,7 @@ namespace LorroRix.View
                 this.boardType = 3;
                 this.modelPlugin.board_id = modelNote1.board_id;
                 this.modelPlugin.board_type = 3;
-                LorroRix.Common.CState.appData.appPluginData.UpdatePluginBoard(this.modelPlugin);
+                LorroRix.CState.appData.appPluginData.UpdatePluginBoard(this.modelPlugin);
 
                 this.InitData(false);
             }
@@ -1154,7 +1154,7 @@ namespace LorroRix.View
             {
                 // Only this branch passes true to InitData, since the schedule board is always
                 // present.
-                string boardId = LorroRix.Common.CState.FixBoard[LorroRix.Common.CString.schedule];
+                string boardId = LorroRix.CState.FixBoard[LorroRix.CString.schedule];
 
                 this.ListMenu.UpdateChooseData(boardId, 4);
                 this.SettingMenu.UpdateBoardId(boardId);
@@ -1165,7 +1165,7 @@ namespace LorroRix.View
                 this.boardType = 4;
                 this.modelPlugin.board_id = boardId;
                 this.modelPlugin.board_type = 4;
-                LorroRix.Common.CState.appData.appPluginData.UpdatePluginBoard(this.modelPlugin);
+                LorroRix.CState.appData.appPluginData.UpdatePluginBoard(this.modelPlugin);
 
                 this.InitData(true);
             }
@@ -1178,7 +1178,7 @@ namespace LorroRix.View
                 // The mask is shown unless the login is valid and mVipDays is above 0. It is added
                 // only while the window is Visible, so a widget collapsed to its edge strip gets
                 // no mask.
-                if (LorroRix.Common.CState.loginShare.IsValid() && LorroRix.Common.CState.loginShare.mVipDays > 0)
+                if (LorroRix.CState.loginShare.IsValid() && LorroRix.CState.loginShare.mVipDays > 0)
                 {
                     if (this.winMask != null)
                     {
@@ -1204,7 +1204,7 @@ namespace LorroRix.View
                     new Action(
                         delegate
                         {
-                            if (LorroRix.Common.CState.loginShare.IsValid() && LorroRix.Common.CState.loginShare.mVipDays > 0)
+                            if (LorroRix.CState.loginShare.IsValid() && LorroRix.CState.loginShare.mVipDays > 0)
                             {
                                 if (this.winMask != null)
                                 {
@@ -1559,18 +1559,18 @@ namespace LorroRix.View
                 this.winSorption.Close();
                 this.winSorption = new LorroRix.View.WinSorption(this);
             }
-            LorroRix.Common.ETypeLayer typeLayer = LorroRix.Common.ETypeLayer.normal;
+            LorroRix.ETypeLayer typeLayer = LorroRix.ETypeLayer.normal;
             // WinMode maps 0 to embed, 1 to normal and 2 to topmost. Any other value keeps normal.
             switch (this.modelPlugin.WinMode)
             {
                 case 0:
-                    typeLayer = LorroRix.Common.ETypeLayer.embed;
+                    typeLayer = LorroRix.ETypeLayer.embed;
                     break;
                 case 1:
-                    typeLayer = LorroRix.Common.ETypeLayer.normal;
+                    typeLayer = LorroRix.ETypeLayer.normal;
                     break;
                 case 2:
-                    typeLayer = LorroRix.Common.ETypeLayer.topmost;
+                    typeLayer = LorroRix.ETypeLayer.topmost;
                     break;
             }
             // Collapsing to an edge strip is re-evaluated here each time. The strip window is
@@ -1873,7 +1873,7 @@ namespace LorroRix.View
             this.pageLock = !this.pageLock;
             this.modelPlugin.isLock = this.pageLock == true ? 1 : 0;
 
-            LorroRix.Common.CState.appData.appPluginData.UpdatePluginLock(this.modelPlugin);
+            LorroRix.CState.appData.appPluginData.UpdatePluginLock(this.modelPlugin);
             this.SettingMenu.UpdateLockStatus(this.pageLock);
             this.RefreshContentControlPageLock();
             // The lock button is visible only when locked. The drag grip is visible only when
@@ -1946,7 +1946,7 @@ namespace LorroRix.View
                     (int)this.Top
                 );
 
-                LorroRix.Common.CState.appData.appPluginData.UpdatePluginPosition(this.modelPlugin);
+                LorroRix.CState.appData.appPluginData.UpdatePluginPosition(this.modelPlugin);
             }
         }
     }

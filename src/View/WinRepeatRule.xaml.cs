@@ -168,11 +168,11 @@ namespace LorroRix.View
             RecurrencePattern pattern = this.pattern;
             TbFreq.TbFreqNum.Text = pattern.Interval.ToString();
 
-            // A fresh RecurrencePattern leaves Until at DateTime.MinValue, which is read here as
+            // A fresh RecurrencePattern leaves Until null, which is read here as
             // "no end"; Save leaves Until unset for the same meaning.
-            if (pattern.Until != DateTime.MinValue)
+            if (pattern.Until != null)
             {
-                EndDateTime = pattern.Until;
+                EndDateTime = pattern.Until.Value;
                 TbEndDate.TbText.Text = EndDateTime.Value.ToString("yyyy-MM-dd");
                 ComboEnd.Visibility = Visibility.Collapsed;
                 TbEndDate.Visibility = Visibility.Visible;
@@ -787,7 +787,7 @@ namespace LorroRix.View
             // The frequency text must hold an integer, because Convert.ToInt32 throws on anything
             // else.
             pattern.Interval = Convert.ToInt32(TbFreq.TbFreqNum.Text);
-            if (EndDateTime.HasValue && EndDateTime != null) pattern.Until = EndDateTime.Value;
+            if (EndDateTime.HasValue && EndDateTime != null) pattern.Until = DateTimeUtils.ToCalDateTime(EndDateTime.Value);
 
             if (TbDay.IsChecked())
             {
@@ -805,12 +805,12 @@ namespace LorroRix.View
                 // none of them, no BYxxx part is set.
                 if (WhichChk.IsChecked)
                 {
-                    pattern.ByDay = new List<Ical.Net.Interfaces.DataTypes.IWeekDay>
+                    pattern.ByDay = new List<WeekDay>
                         { new WeekDay(MonthWeek, MonthWeekNum) };
                 }
                 else if (LastChk.IsChecked)
                 {
-                    pattern.ByDay = new List<Ical.Net.Interfaces.DataTypes.IWeekDay> { new WeekDay(MonthWeek, -1) };
+                    pattern.ByDay = new List<WeekDay> { new WeekDay(MonthWeek, -1) };
                 }
                 else if (MonthDateTime.HasValue && MonthDateTime != null)
                 {
@@ -832,14 +832,14 @@ namespace LorroRix.View
                 {
                     describe = DateWhichChk.Text;
                     pattern.ByMonth = new List<int> { StartDateTime.Value.Month };
-                    pattern.ByDay = new List<Ical.Net.Interfaces.DataTypes.IWeekDay>
+                    pattern.ByDay = new List<WeekDay>
                         { new WeekDay(MonthWeek, MonthWeekNum) };
                 }
                 else if (DateLastChk.IsChecked)
                 {
                     describe = DateLastChk.Text;
                     pattern.ByMonth = new List<int> { StartDateTime.Value.Month };
-                    pattern.ByDay = new List<Ical.Net.Interfaces.DataTypes.IWeekDay> { new WeekDay(MonthWeek, -1) };
+                    pattern.ByDay = new List<WeekDay> { new WeekDay(MonthWeek, -1) };
                 }
                 else if (ChineseDateChk.IsChecked)
                 {
@@ -864,9 +864,9 @@ namespace LorroRix.View
         /// <summary>
         /// Returns the checked weekdays in Monday-to-Sunday order without offsets.
         /// </summary>
-        private List<Ical.Net.Interfaces.DataTypes.IWeekDay> GetWeekByDay()
+        private List<WeekDay> GetWeekByDay()
         {
-            List<Ical.Net.Interfaces.DataTypes.IWeekDay> days = new List<Ical.Net.Interfaces.DataTypes.IWeekDay>();
+            List<WeekDay> days = new List<WeekDay>();
             if (TbMonday.IsChecked()) days.Add(new WeekDay(DayOfWeek.Monday));
             if (TbTuesday.IsChecked()) days.Add(new WeekDay(DayOfWeek.Tuesday));
             if (TbWednesday.IsChecked()) days.Add(new WeekDay(DayOfWeek.Wednesday));

@@ -7,7 +7,9 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using LorroRix.Base;
 using LorroRix.Model;
+using ModelScheduleTag = LorroRix.Model.ModelFilterTag;
 using LorroRix.ViewCtrl;
+using LorroRix.Common;
 
 namespace LorroRix.View
 {

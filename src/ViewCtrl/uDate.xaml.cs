@@ -54,7 +54,7 @@ namespace LorroRix.ViewCtrl
             //清空日期内容
             uniformDate.Children.Clear();
             //设置当前年月
-            tbDateMonthTitle.Text = Common.CState.sysLanguage ? dtRef.ToString("yyyy年MM月") : dtRef.ToString("yyyy-MM");
+            tbDateMonthTitle.Text = CState.sysLanguage ? dtRef.ToString("yyyy年MM月") : dtRef.ToString("yyyy-MM");
 
             //获取第一天与最后一天
             DateTime firstdt = new DateTime(dtRef.Year, dtRef.Month, 1);
@@ -80,9 +80,9 @@ namespace LorroRix.ViewCtrl
             uniformDate.Rows = 6;
 
             //插入头部周几
-            string[] weekStrs = Common.CState.weekdaysZhSimple;
+            string[] weekStrs = CState.weekdaysZhSimple;
             // Headers run Monday to Sunday to match the blank-cell offset below.
-            if (Common.CState.sysLanguage == false)
+            if (CState.sysLanguage == false)
             {
                 weekStrs = new string[] { "Mon", "Tue", "Wed", "Thu", "Fri", "Sat", "Sun" };
             }

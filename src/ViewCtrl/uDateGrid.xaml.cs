@@ -28,7 +28,7 @@ namespace LorroRix.ViewCtrl
         {
             TbDateNum.Text = dt.Day.ToString();
             // The lunar line is filled only when sysLanguage is true and is blank otherwise.
-            TbDateZh.Text = Common.CState.sysLanguage ? SolarToLunar(dt) : string.Empty;
+            TbDateZh.Text = CState.sysLanguage ? SolarToLunar(dt) : string.Empty;
         }
         /// <summary>
         /// Returns the lunar day, or the lunar month name on the first day of a lunar month. Dates

@@ -29,7 +29,7 @@ namespace LorroRix.ViewCtrl
         {
             TbDateNum.Text = dt.Day.ToString();
             // The lunar text appears only when sysLanguage is true and is empty otherwise.
-            TbDateZh.Text = Common.CState.sysLanguage ? SolarToLunar(dt) : string.Empty;
+            TbDateZh.Text = CState.sysLanguage ? SolarToLunar(dt) : string.Empty;
         }
 
         /// <summary>

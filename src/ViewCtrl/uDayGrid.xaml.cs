@@ -10,6 +10,7 @@ using LorroRix.Model;
 using LorroRix.View;
 using LorroRix.Helper;
 using System.Windows.Interop;
+using LorroRix.Module;
 
 namespace LorroRix.ViewCtrl
 {

@@ -9,6 +9,7 @@ using LorroRix.EventArg;
 using LorroRix.Model;
 using LorroRix.Module;
 using LorroRix.Utils;
+using ModuleID = LorroRix.EnumClass.BoardTypeEnum;
 
 namespace LorroRix.ViewCtrl
 {
@@ -349,13 +350,13 @@ namespace LorroRix.ViewCtrl
         private void CountDownChk_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // BoardId is left as it was and the event carries no boardId, only the type.
-            BoardType = (int)ModuleID.CountDown;
+            BoardType = (int)ModuleID.Countdown;
             DisplayBoardList();
             DisaplyNoteList();
             ProgrammeChk.IsChecked = false;
             CountDownChk.IsChecked = true;
             ListMenuRoutedEventArgs eventArg = new ListMenuRoutedEventArgs(ChooseListMenuEvent, this);
-            eventArg.boardType = (int)ModuleID.CountDown;
+            eventArg.boardType = (int)ModuleID.Countdown;
             this.RaiseEvent(eventArg);
             e.Handled = true;
         }

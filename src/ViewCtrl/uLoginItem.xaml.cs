@@ -19,7 +19,7 @@ namespace LorroRix.ViewCtrl
         /// </summary>
         public void InitData(Brush icon, string loginTxt, string loginBtn, int val = 40, int left = 66)
         {
-            if (Common.CState.sysLanguage)
+            if (CState.sysLanguage)
             {
                 this.TbLogin.FontSize = 15;
             }

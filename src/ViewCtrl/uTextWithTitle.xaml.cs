@@ -381,7 +381,7 @@ namespace LorroRix.ViewCtrl
             {
                 tags.Clear();
             }
-            var acc = LorroRix.Common.CState.appData.listBingObsTag;
+            var acc = LorroRix.CState.appData.listBingObsTag;
             // With no time text the time line is hidden but still takes its space.
             if (string.IsNullOrEmpty(this.EssayTime))
             {
@@ -505,7 +505,7 @@ namespace LorroRix.ViewCtrl
             btnChange.Visibility = Visibility.Collapsed;
             btnStick.Visibility = Visibility.Collapsed;
             btnDel.Visibility = Visibility.Collapsed;
-            var acc = LorroRix.Common.CState.appData.listBingObsTag;
+            var acc = LorroRix.CState.appData.listBingObsTag;
             GridBackground = new SolidColorBrush { Color = Colors.Black, Opacity = 0.4 };
 
             // The border's binding is replaced by this local value, for the same reason as in
@@ -598,7 +598,7 @@ namespace LorroRix.ViewCtrl
         {
             this.sp.Children.Clear();
             listCtr.Clear();
-            var acc = LorroRix.Common.CState.appData.listBingObsTag;
+            var acc = LorroRix.CState.appData.listBingObsTag;
             int i = 0;
             // Edit mode lists every known tag in the dictionary's enumeration order, not just the
             // memo's own tags. That order then decides the order of Tags written back on mouse
@@ -657,7 +657,7 @@ namespace LorroRix.ViewCtrl
         {
             this.sp.Children.Clear();
             listCtr.Clear();
-            var acc = LorroRix.Common.CState.appData.listBingObsTag;
+            var acc = LorroRix.CState.appData.listBingObsTag;
             int i = 0;
             foreach (KeyValuePair<string, ModelTag> item in acc)
             {

@@ -23,6 +23,7 @@ using LorroRix.Module;
 using LorroRix.Utils;
 using LorroRix.ViewCtrl;
 using Keys = System.Windows.Forms.Keys;
+using Switch = Panuon.WPF.UI.Switch;
 
 namespace LorroRix.View.Controls
 {
@@ -516,7 +517,7 @@ namespace LorroRix.View.Controls
             }
             else
             {
-                changeLanguage.ChangeUILanguage();
+                changeLanguage.ChangeUILanguage(false);
                 InitHotKey();
             }
             FitterUi();

@@ -218,7 +218,7 @@ namespace LorroRix.View.Controls
                             // InitData drops the item from the rebuilt list.
                             calendarItem.state = (int)ECalendarState.Delete;
                             CState.appData.appCalendarData.DeleteCalendar(calendarItem);
-                            CState.windowControl.UpdateWinCalenderFilter(manual: false);
+                            CState.windowControl.UpdateWinCalenderFilter(false);
                             CState.windowControl.RefreshPluginScheduleData();
                             InitData();
                         }
@@ -236,7 +236,7 @@ namespace LorroRix.View.Controls
                         // plugin schedule, then rebuild the list.
                         calendarItem.state = (int)ECalendarState.Delete;
                         CState.appData.appCalendarData.DeleteCalendar(calendarItem);
-                        CState.windowControl.UpdateWinCalenderFilter(manual: false);
+                        CState.windowControl.UpdateWinCalenderFilter(false);
                         CState.windowControl.RefreshPluginScheduleData();
                         InitData();
                     }

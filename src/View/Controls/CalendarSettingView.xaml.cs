@@ -24,7 +24,7 @@ namespace LorroRix.View.Controls
     {
         ModelBoard modelBoard = null;
         ModelBoardSetting boardSetting = null;
-        ModelSet modelSet = null;
+        ModelBoardSetting modelSet = null;
         bool isInit = false;
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -1,5 +1,4 @@
 using LorroRix.Common;
-using LorroRix.Controls;
 using LorroRix.Local;
 using LorroRix.Model;
 using LorroRix.Module;

@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Ical.Net.DataTypes;
-using Ical.Net.Interfaces.DataTypes;
 using Newtonsoft.Json;
 using Panuon.WPF.UI;
 using LorroRix.Common;
@@ -359,7 +358,7 @@ namespace LorroRix.View.Controls
         private void parseConversationRule(string rule)
         {
             RecurrencePattern rulePattern = new RecurrencePattern(rule);
-            if (rulePattern.Interval == 1 && rulePattern.Frequency == Ical.Net.FrequencyType.Daily && rulePattern.Until == DateTime.MinValue)
+            if (rulePattern.Interval == 1 && rulePattern.Frequency == Ical.Net.FrequencyType.Daily && rulePattern.Until == null)
             {
                 ComboRepeat.SelectedIndex = 0;
                 customFreq = string.Empty;
@@ -371,7 +370,7 @@ namespace LorroRix.View.Controls
             }
             // Workdays means BYDAY lists Monday to Friday with no weekend day; see
             // IsWorkDayRepeat.
-            if (rulePattern.Interval == 1 && rulePattern.Frequency == Ical.Net.FrequencyType.Weekly && IsWorkDayRepeat(rulePattern) && rulePattern.Until == DateTime.MinValue)
+            if (rulePattern.Interval == 1 && rulePattern.Frequency == Ical.Net.FrequencyType.Weekly && IsWorkDayRepeat(rulePattern) && rulePattern.Until == null)
             {
                 ComboRepeat.SelectedIndex = 1;
                 customFreq = string.Empty;
@@ -385,7 +384,7 @@ namespace LorroRix.View.Controls
             {
                 if (rulePattern.ByDay == null || rulePattern.ByDay.Count == 0)
                 {
-                    if (rulePattern.Until == DateTime.MinValue)
+                    if (rulePattern.Until == null)
                     {
                         ComboRepeat.SelectedIndex = 2;
                         customFreq = string.Empty;
@@ -401,7 +400,7 @@ namespace LorroRix.View.Controls
             {
                 if (rulePattern.ByDay == null || rulePattern.ByDay.Count == 0)
                 {
-                    if (rulePattern.Until == DateTime.MinValue)
+                    if (rulePattern.Until == null)
                     {
                         ComboRepeat.SelectedIndex = 3;
                         customFreq = string.Empty;
@@ -419,7 +418,7 @@ namespace LorroRix.View.Controls
                 {
                     if (rulePattern.ByMonthDay == null || rulePattern.ByMonthDay.Count == 0)
                     {
-                        if (rulePattern.Until == DateTime.MinValue)
+                        if (rulePattern.Until == null)
                         {
                             ComboRepeat.SelectedIndex = 4;
                             customFreq = string.Empty;
@@ -440,7 +439,7 @@ namespace LorroRix.View.Controls
                     {
                         if (rulePattern.ByMonthDay == null || rulePattern.ByMonthDay.Count == 0)
                         {
-                            if (rulePattern.Until == DateTime.MinValue)
+                            if (rulePattern.Until == null)
                             {
                                 ComboRepeat.SelectedIndex = 5;
                                 customFreq = string.Empty;
@@ -615,8 +614,8 @@ namespace LorroRix.View.Controls
         }
         /// <summary>
         /// Matches the saved rule against the presets in the same order as the combo. Anything that
-        /// fits none is shown as custom. Every preset branch requires Until to equal
-        /// DateTime.MinValue, so a rule with an end date always falls to custom.
+        /// fits none is shown as custom. Every preset branch requires Until to be null, so a
+        /// rule with an end date always falls to custom.
         /// </summary>
         private void InitRepeatRule(bool IsTargeDate = false)
         {
@@ -642,7 +641,7 @@ namespace LorroRix.View.Controls
             }
 
             RecurrencePattern rulePattern = new RecurrencePattern(modelPlan.plan_rule);
-            if (rulePattern.Interval == 1 && rulePattern.Frequency == Ical.Net.FrequencyType.Daily && rulePattern.Until == DateTime.MinValue)
+            if (rulePattern.Interval == 1 && rulePattern.Frequency == Ical.Net.FrequencyType.Daily && rulePattern.Until == null)
             {
                 ComboRepeat.SelectedIndex = 0;
                 customFreq = string.Empty;
@@ -654,7 +653,7 @@ namespace LorroRix.View.Controls
             }
             // The workday test comes before plain weekly because both are weekly with interval 1.
             // Plain weekly also requires an empty BYDAY.
-            if (rulePattern.Interval == 1 && rulePattern.Frequency == Ical.Net.FrequencyType.Weekly && IsWorkDayRepeat(rulePattern) && rulePattern.Until == DateTime.MinValue)
+            if (rulePattern.Interval == 1 && rulePattern.Frequency == Ical.Net.FrequencyType.Weekly && IsWorkDayRepeat(rulePattern) && rulePattern.Until == null)
             {
                 ComboRepeat.SelectedIndex = 1;
                 customFreq = string.Empty;
@@ -668,7 +667,7 @@ namespace LorroRix.View.Controls
             {
                 if (rulePattern.ByDay == null || rulePattern.ByDay.Count == 0)
                 {
-                    if (rulePattern.Until == DateTime.MinValue)
+                    if (rulePattern.Until == null)
                     {
                         ComboRepeat.SelectedIndex = 2;
                         customFreq = string.Empty;
@@ -684,7 +683,7 @@ namespace LorroRix.View.Controls
             {
                 if (rulePattern.ByDay == null || rulePattern.ByDay.Count == 0)
                 {
-                    if (rulePattern.Until == DateTime.MinValue)
+                    if (rulePattern.Until == null)
                     {
                         ComboRepeat.SelectedIndex = 3;
                         customFreq = string.Empty;
@@ -702,7 +701,7 @@ namespace LorroRix.View.Controls
                 {
                     if (rulePattern.ByMonthDay == null || rulePattern.ByMonthDay.Count == 0)
                     {
-                        if (rulePattern.Until == DateTime.MinValue)
+                        if (rulePattern.Until == null)
                         {
                             ComboRepeat.SelectedIndex = 4;
                             customFreq = string.Empty;
@@ -725,7 +724,7 @@ namespace LorroRix.View.Controls
                     {
                         if (rulePattern.ByMonthDay == null || rulePattern.ByMonthDay.Count == 0)
                         {
-                            if (rulePattern.Until == DateTime.MinValue)
+                            if (rulePattern.Until == null)
                             {
                                 ComboRepeat.SelectedIndex = 5;
                                 customFreq = string.Empty;
@@ -772,7 +771,7 @@ namespace LorroRix.View.Controls
             {
                 return false;
             }
-            IList<IWeekDay> weekDays= rulePattern.ByDay;
+            IList<WeekDay> weekDays= rulePattern.ByDay;
             int count = 0;
             foreach(var dayOfWeek in weekDays)
             {
@@ -2108,7 +2107,7 @@ namespace LorroRix.View.Controls
                 case 1:
                     repeatPattern.Frequency = Ical.Net.FrequencyType.Weekly;
                     repeatPattern.Interval = 1;
-                    repeatPattern.ByDay = new List<IWeekDay>(){new WeekDay(DayOfWeek.Monday), new WeekDay(DayOfWeek.Tuesday), new WeekDay(DayOfWeek.Wednesday), new WeekDay(DayOfWeek.Thursday), new WeekDay(DayOfWeek.Friday) };
+                    repeatPattern.ByDay = new List<WeekDay>(){new WeekDay(DayOfWeek.Monday), new WeekDay(DayOfWeek.Tuesday), new WeekDay(DayOfWeek.Wednesday), new WeekDay(DayOfWeek.Thursday), new WeekDay(DayOfWeek.Friday) };
                     selectFreq = repeatPattern.ToString();
                     break;
                 case 2:
@@ -2118,14 +2117,14 @@ namespace LorroRix.View.Controls
                     {
                         // DayOfWeek numbers Sunday as 0, and GetDayOfWeek maps the number back.
                         week = (int)CMethod.GetDateTimeNow().DayOfWeek;
-                        repeatPattern.ByDay = new List<IWeekDay>() { new WeekDay(GetDayOfWeek(week)) };
+                        repeatPattern.ByDay = new List<WeekDay>() { new WeekDay(GetDayOfWeek(week)) };
                     }                   
                     else if (RepeatTabIndex == 1)
                     {
                         if (StartDateTime.HasValue)
                         {
                             week = (int)StartDateTime.Value.DayOfWeek;
-                            repeatPattern.ByDay = new List<IWeekDay>() { new WeekDay(GetDayOfWeek(week)) };
+                            repeatPattern.ByDay = new List<WeekDay>() { new WeekDay(GetDayOfWeek(week)) };
                         }
                     }
                     else if (RepeatTabIndex == 2)
@@ -2133,7 +2132,7 @@ namespace LorroRix.View.Controls
                         if (TargetDateTime.HasValue)
                         {
                             week = (int)TargetDateTime.Value.DayOfWeek;
-                            repeatPattern.ByDay = new List<IWeekDay>() { new WeekDay(GetDayOfWeek(week)) };
+                            repeatPattern.ByDay = new List<WeekDay>() { new WeekDay(GetDayOfWeek(week)) };
                         }
                     }
                     selectFreq = repeatPattern.ToString();
@@ -2144,14 +2143,14 @@ namespace LorroRix.View.Controls
                     if (RepeatTabIndex == 0)
                     {
                         week = (int)CMethod.GetDateTimeNow().DayOfWeek;
-                        repeatPattern.ByDay = new List<IWeekDay>() { new WeekDay(GetDayOfWeek(week)) };
+                        repeatPattern.ByDay = new List<WeekDay>() { new WeekDay(GetDayOfWeek(week)) };
                     }                    
                     else if (RepeatTabIndex == 1)
                     {
                         if (StartDateTime.HasValue)
                         {
                             week = (int)StartDateTime.Value.DayOfWeek;
-                            repeatPattern.ByDay = new List<IWeekDay>() { new WeekDay(GetDayOfWeek(week)) };
+                            repeatPattern.ByDay = new List<WeekDay>() { new WeekDay(GetDayOfWeek(week)) };
                         }
                     }
                     else if (RepeatTabIndex == 2)
@@ -2159,7 +2158,7 @@ namespace LorroRix.View.Controls
                         if (TargetDateTime.HasValue)
                         {
                             week = (int)TargetDateTime.Value.DayOfWeek;
-                            repeatPattern.ByDay = new List<IWeekDay>() { new WeekDay(GetDayOfWeek(week)) };
+                            repeatPattern.ByDay = new List<WeekDay>() { new WeekDay(GetDayOfWeek(week)) };
                         }
                     }
                     selectFreq = repeatPattern.ToString();
@@ -2452,7 +2451,7 @@ namespace LorroRix.View.Controls
             if (cutomPattern.Frequency == Ical.Net.FrequencyType.Daily)
             {
                 string IntervalStr = cutomPattern.Interval == 1 ? string.Empty : cutomPattern.Interval.ToString();
-                DateTime Until = cutomPattern.Until;
+                DateTime Until = cutomPattern.Until?.Value ?? DateTime.MinValue;
                 if (CState.sysLanguage)
                 {
                     text = "每" + IntervalStr + "日重复";
@@ -2480,8 +2479,8 @@ namespace LorroRix.View.Controls
             else if (cutomPattern.Frequency == Ical.Net.FrequencyType.Weekly)
             {
                 string IntervalStr = cutomPattern.Interval == 1 ? string.Empty : cutomPattern.Interval.ToString();
-                DateTime Until = cutomPattern.Until;
-                IList<IWeekDay> byDays = cutomPattern.ByDay;
+                DateTime Until = cutomPattern.Until?.Value ?? DateTime.MinValue;
+                IList<WeekDay> byDays = cutomPattern.ByDay;
                 // Day names follow BYDAY's order. A weekday listed twice makes ParserWeekDay
                 // throw.
                 Dictionary<int, string> weekHash = ParserWeekDay(byDays);
@@ -2522,8 +2521,8 @@ namespace LorroRix.View.Controls
             else if (cutomPattern.Frequency == Ical.Net.FrequencyType.Monthly)
             {
                 string IntervalStr = cutomPattern.Interval == 1 ? string.Empty : cutomPattern.Interval.ToString();
-                DateTime Until = cutomPattern.Until;
-                IList<IWeekDay> byDays = cutomPattern.ByDay;
+                DateTime Until = cutomPattern.Until?.Value ?? DateTime.MinValue;
+                IList<WeekDay> byDays = cutomPattern.ByDay;
                 if (byDays == null || byDays.Count == 0)
                 {
                     IList<int> ByMonthDay = cutomPattern.ByMonthDay;
@@ -2571,7 +2570,7 @@ namespace LorroRix.View.Controls
                         }
                         else
                         {
-                            text = "每" + IntervalStr + "月第" + ConvertToChineseNumber(byDay.Offset) + "个" + weekStr + "重复";
+                            text = "每" + IntervalStr + "月第" + ConvertToChineseNumber(byDay.Offset ?? int.MinValue) + "个" + weekStr + "重复";
                         }
                         if (Until != DateTime.MinValue)
                         {
@@ -2612,7 +2611,7 @@ namespace LorroRix.View.Controls
             else if (cutomPattern.Frequency == Ical.Net.FrequencyType.Yearly)
             {
                 string IntervalStr = cutomPattern.Interval == 1 ? string.Empty : cutomPattern.Interval.ToString();
-                DateTime Until = cutomPattern.Until;
+                DateTime Until = cutomPattern.Until?.Value ?? DateTime.MinValue;
                 IList<int> ByMonth = cutomPattern.ByMonth;
                 if (ByMonth != null && ByMonth.Count > 0)
                 {
@@ -2678,7 +2677,7 @@ namespace LorroRix.View.Controls
                     }
                     else
                     {
-                        IList<IWeekDay> ByDay = cutomPattern.ByDay;
+                        IList<WeekDay> ByDay = cutomPattern.ByDay;
                         if (ByDay != null && ByDay.Count > 0)
                         {
                             WeekDay byDay = (WeekDay)ByDay.FirstOrDefault();
@@ -2693,7 +2692,7 @@ namespace LorroRix.View.Controls
                                 }
                                 else
                                 {
-                                    text = "每" + IntervalStr + "年" + GetWholeTime(month) + "月第" + ConvertToChineseNumber(byDay.Offset) + "个" + weekStr + "重复";
+                                    text = "每" + IntervalStr + "年" + GetWholeTime(month) + "月第" + ConvertToChineseNumber(byDay.Offset ?? int.MinValue) + "个" + weekStr + "重复";
                                 }
                                 if (Until != DateTime.MinValue)
                                 {
@@ -2760,7 +2759,7 @@ namespace LorroRix.View.Controls
         /// Keys run from Monday 0 to Sunday 6, unlike DayOfWeek, where Sunday is 0. Null input
         /// gives an empty map. A weekday listed twice makes Add throw ArgumentException.
         /// </summary>
-        private Dictionary<int, string> ParserWeekDay(IList<IWeekDay> byDays)
+        private Dictionary<int, string> ParserWeekDay(IList<WeekDay> byDays)
         {
             Dictionary<int, string> hash = new Dictionary<int, string>();
             if (byDays == null)

@@ -9,7 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using LorroRix.Model;
-using static LorroRix.Common.Enum;
+using static LorroRix.Common.CEnum;
 using LorroRix.Html;
 using Panuon.WPF.UI;
 using LorroRix.Login;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Ical.Net.ExtensionMethods;
 using LorroRix.Base;
 using LorroRix.Common;
 using LorroRix.EventArg;

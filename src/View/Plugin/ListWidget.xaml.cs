@@ -1,4 +1,3 @@
-using Ical.Net.ExtensionMethods;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

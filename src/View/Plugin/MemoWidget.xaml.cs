@@ -8,7 +8,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Ical.Net.ExtensionMethods;
 using LorroRix.Base;
 using LorroRix.Common;
 using LorroRix.EventArg;

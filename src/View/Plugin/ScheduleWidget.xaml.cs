@@ -1,5 +1,4 @@
 using Ical.Net;
-using Ical.Net.ExtensionMethods;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Web.WebView2.Wpf;
 using Newtonsoft.Json;
@@ -27,7 +26,6 @@ using Point = System.Windows.Point;
 using ScrollViewer = System.Windows.Controls.ScrollViewer;
 using Screen = System.Windows.Forms.Screen;
 using LorroRix.Base;
-using static LorroRix.Api.ModelCloudApi;
 
 using System.Dynamic;
 using System.Text.Json;
