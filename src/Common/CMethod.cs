@@ -138,14 +138,24 @@ namespace LorroRix.Common
                 return;
             }
             CState.isNetworkDisconnected = disconnected;
-            try
+            // Posted to the UI thread: the calls come from request threads, which must not wait
+            // for the UI, and the board list belongs to the UI thread.
+            System.Windows.Application app = System.Windows.Application.Current;
+            if (app == null)
             {
-                CState.windowControl.UpdateNetworkStatus();
+                return;
             }
-            catch (Exception ex)
+            app.Dispatcher.BeginInvoke(new Action(() =>
             {
-                WriteLog.Write("CMethod.RefreshNetworkDisconnected", ex);
-            }
+                try
+                {
+                    CState.windowControl.UpdateNetworkStatus();
+                }
+                catch (Exception ex)
+                {
+                    WriteLog.Write("CMethod.RefreshNetworkDisconnected", ex);
+                }
+            }));
         }
 
         #endregion

@@ -56,7 +56,7 @@ namespace LorroRix.Local
                         WeekStart = string.IsNullOrEmpty(string.Format("{0}", r["WeekStart"])) ? 0 : Convert.ToInt32(string.Format("{0}", r["WeekStart"])),
                         DisplayHoliday = string.IsNullOrEmpty(string.Format("{0}", r["DisplayHoliday"])) || (!string.IsNullOrEmpty(string.Format("{0}", r["DisplayHoliday"])) && string.Format("{0}", r["DisplayHoliday"]) == "1"),
                         DisplayLunar = string.IsNullOrEmpty(string.Format("{0}", r["DisplayLunar"])) || (!string.IsNullOrEmpty(string.Format("{0}", r["DisplayLunar"])) && string.Format("{0}", r["DisplayLunar"]) == "1"),
-                        RealSorption = !(string.Format("{0}", r["RealSorption"]) != "1"),
+                        Sorption = !(string.Format("{0}", r["RealSorption"]) != "1"),
                         TodoSorption = string.IsNullOrEmpty(string.Format("{0}", r["TodoSorption"])) || (string.Format("{0}", r["TodoSorption"]) == "1"),
                         DoneSorption = string.IsNullOrEmpty(string.Format("{0}", r["DoneSorption"])) || (string.Format("{0}", r["DoneSorption"]) == "1"),
                         HiddenMemoTime = string.IsNullOrEmpty(string.Format("{0}", r["HiddenMemoTime"])) ? 1 : Convert.ToInt32(string.Format("{0}", r["HiddenMemoTime"])),
@@ -90,7 +90,7 @@ namespace LorroRix.Local
             // loader compares against.
             variableDic.Add("DisplayHoliday", item.DisplayHoliday ? "1" : "0");
             variableDic.Add("DisplayLunar", item.DisplayLunar ? "1" : "0");
-            variableDic.Add("RealSorption", item.RealSorption ? "1" : "0");
+            variableDic.Add("RealSorption", item.Sorption ? "1" : "0");
             variableDic.Add("TodoSorption", item.TodoSorption ? "1" : "0");
             variableDic.Add("DoneSorption", item.DoneSorption ? "1" : "0");
             variableDic.Add("HiddenMemoTime", string.Format("'{0}'", item.HiddenMemoTime));
@@ -130,7 +130,7 @@ namespace LorroRix.Local
             strSql += GetPair("WeekStart", item.WeekStart.ToString()) + ",";
             strSql += GetPair("DisplayHoliday", item.DisplayHoliday ? "1" : "0") + ",";
             strSql += GetPair("DisplayLunar", item.DisplayLunar ? "1" : "0") + ",";
-            strSql += GetPair("RealSorption", item.RealSorption ? "1" : "0") + ",";
+            strSql += GetPair("RealSorption", item.Sorption ? "1" : "0") + ",";
             strSql += GetPair("TodoSorption", item.TodoSorption ? "1" : "0") + ",";
             strSql += GetPair("DoneSorption", item.DoneSorption ? "1" : "0") + ",";
             strSql += GetPair("HiddenMemoTime", item.HiddenMemoTime) + ",";

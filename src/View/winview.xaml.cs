@@ -72,6 +72,7 @@ namespace LorroRix.View
             try
             {
                 CMethodWin.SetFormStyle(this, ETypeLayer.normal);
+                titleBar.InitNotice();
                 // The notice request runs on a thread-pool thread so loading does not block the UI
                 // thread. GetAppNoticeAsync catches its own errors.
                 await Task.Run(() =>

@@ -301,9 +301,9 @@ namespace LorroRix.ViewCtrl
         static void TextPropertyChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             uTextBoxWithIco m = sender as uTextBoxWithIco;
-            if (m != null)
+            if (m != null && m.IsChangeTextBox)
             {
-                m.Text = string.Format("{0}", e.NewValue);
+                m.tb.Text = string.Format("{0}", e.NewValue);
 
             }
         }

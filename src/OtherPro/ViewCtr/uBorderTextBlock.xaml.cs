@@ -290,7 +290,7 @@ namespace OtherPro.ViewCtr
         }
 
         //自定义事件
-        public static readonly RoutedEvent IsCheckedChangeEvent = EventManager.RegisterRoutedEvent("IsCheckedChangeEvent", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<object>), typeof(int));
+        public static readonly RoutedEvent IsCheckedChangeEvent = EventManager.RegisterRoutedEvent("IsCheckedChangeEvent", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<object>), typeof(uBorderTextBlock));
 
         public event RoutedEventHandler IsCheckedChange
         {

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using LorroRix.Common;
 using LorroRix.Module;
 using LorroRix.Utils;
-using LorroRix.View.Pages;
 
 namespace LorroRix.View.Controls
 {

@@ -12,7 +12,6 @@ using LorroRix.Common;
 using LorroRix.Model;
 using LorroRix.Module;
 using LorroRix.Utils;
-using LorroRix.View.Controls.CalendarFilter;
 using LorroRix.ViewCtrl;
 using ButtonShape = Panuon.WPF.UI.ButtonShape;
 

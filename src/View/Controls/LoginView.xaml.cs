@@ -592,6 +592,8 @@ namespace LorroRix.View.Controls
                     CState.loginShare.enabled = true;
                     InitLoginStatus();
                     CState.windowControl.winView.InitLoginStatus();
+                    // Sign-out unregisters the hotkeys; signing in registers them again.
+                    CState.hotKeyTask.InitHotKey();
 
                     bool hasLocalData = false;
                     // A first start or a newly created database counts as having no local data

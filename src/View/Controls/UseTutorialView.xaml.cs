@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using LorroRix.Model;
 using static LorroRix.Common.CEnum;
-using LorroRix.Html;
 using Panuon.WPF.UI;
 using LorroRix.Login;
 using Newtonsoft.Json;
