@@ -187,6 +187,8 @@ namespace LorroRix
         internal static LorroRix.Model.CFormSetting cSetting = new LorroRix.Model.CFormSetting();
         public static bool isTest = false;
         public static bool is_start_up = false;
+        // The older windows' main window is MainWindow.
+        public static MainWindow fStart { get { return windowControl.mainWindow; } }
 
         // The older code converts bitmaps through CState; same function as CMethod.CvtBmpToBsh.
         public static System.Windows.Media.Brush CvtBmpToBsh(System.Drawing.Bitmap bmp)

@@ -32,7 +32,7 @@ namespace LorroRix
             IsBinding = isBinding;
             this.Width = 600;
             this.Height = 600;
-            this.Title = CState.cTipTxt.loginTitle;
+            this.Title = CState.clan.GetLanFromEnum(EMulLanguage.login);
             useQQ = eTypeLogin;
             switch (useQQ)
             {
@@ -43,7 +43,7 @@ namespace LorroRix
                     webBrowser1.Navigate(CLoginWX.GetUrl());
                     break;
                 case ETypeLoginNew.facebook:
-                    webBrowser1.Navigate(CLoginFaceBook.GetUrl());
+                    webBrowser1.Navigate(Login.CLoginFacebook.GetUrl());
                     break;
                 case ETypeLoginNew.google:
                     webBrowser1.Navigate(CLoginGoogle.GetUrl());
@@ -224,7 +224,7 @@ namespace LorroRix
                     }
                 case ETypeLoginNew.facebook:
                     {
-                        CLoginFaceBook clogin = new CLoginFaceBook();
+                        Login.CLoginFacebook clogin = new Login.CLoginFacebook();
                         // The Facebook callback value comes from Get_TokenNew rather than
                         // Get_Code.
                         string code = clogin.Get_TokenNew(url);

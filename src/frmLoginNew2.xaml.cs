@@ -38,7 +38,7 @@ namespace LorroRix
         /// </summary>
         private void IniUI()
         {
-            this.Title = CState.cTipTxt.loginTitle;
+            this.Title = CState.clan.GetLanFromEnum(EMulLanguage.login);
             gridClose.Background = CState.CvtBmpToBsh(Properties.Resources.NClose);
             gridLogin.Background = CState.CvtBmpToBsh(Properties.Resources.Nlogo);
             gridBack.Background = CState.CvtBmpToBsh(Properties.Resources.NBack);
@@ -153,7 +153,7 @@ namespace LorroRix
                     CState.userShare.unionid = CState.userShare.mail;
                 }
                 // Profile is saved before the dialog closes.
-                CDB.SetUserInfo(CState.userShare);
+                new LorroRix.Local.LocalDb().TUserInfo.SetUserInfo(CState.userShare);
                 this.DialogResult = true;
                 this.Close();
                 CState.userShare.enabled = true;

@@ -12,12 +12,12 @@ namespace LorroRix
     /// </summary>
     public partial class frmShortCut : Window
     {
-        public frmMain f;
+        public MainWindow f;
         public frmShortCut()
         {
             InitializeComponent();
         }
-        public frmShortCut(frmMain _f)
+        public frmShortCut(MainWindow _f)
         {
             InitializeComponent();
             f = _f;

@@ -46,10 +46,10 @@ namespace LorroRix
         private List<Keys> listKeyUser = new List<Keys>();          //本地当前按键 
         Brush b = null;
         ImageSource bbkg = null;
-        frmMain frmMainPara;
+        MainWindow frmMainPara;
         private DispatcherTimer t1;
-        private frmActivity f;
-        public frmSetting(frmMain frmMain)
+        private WinActivity f;
+        public frmSetting(MainWindow frmMain)
         {
             InitializeComponent();
             this.DataContext = CState.frmViewModelEntity;
@@ -85,7 +85,7 @@ namespace LorroRix
         /// Re-points this window at a new main window and refreshes the account row. Unlike the
         /// constructor, it does not fetch VIP days or the activity status.
         /// </summary>
-        public void SetNewFrmMain(frmMain frmMain)
+        public void SetNewFrmMain(MainWindow frmMain)
         {
             frmMainPara = frmMain;
             this.DataContext = CState.frmViewModelEntity;
@@ -140,7 +140,7 @@ namespace LorroRix
             // the list does not write the language back or rebuild the texts.
             chkLanguage.SelectionChanged += chkLanguage_SelectionChanged;
 
-            CState.is_start_up = CRegistry.GetAutoRunNew(System.Windows.Forms.Application.ExecutablePath);
+            CState.is_start_up = new LorroRix.Module.AutoRun().GetAutoRunNew(System.Windows.Forms.Application.ExecutablePath);
             mychkAutoRun.IsChecked = CState.is_start_up;
 
             int iType = CState.ini.IniReadInt("Form", "lType", (int)ETypeLayer.topmost);
@@ -777,7 +777,9 @@ namespace LorroRix
         /// <param name="e"></param>
         private void RechargeBorder_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            f = new frmActivity();
+            // The activity page, opened as the app opens it: uid and token AES-encrypted in the query.
+            string param = LorroRix.Utils.AesUtils.Encrypt(Newtonsoft.Json.JsonConvert.SerializeObject(new ModelActivity { uid = CState.userShare.myUid, token = CState.userShare.token }));
+            f = new WinActivity("https://activity.example/?param=" + Uri.EscapeDataString(param));
             // Centres the activity window over this one. For example, with this window at 420 wide
             // and the child at 300, the child's left edge sits 60 to the right of this window's
             // left edge.
@@ -810,7 +812,7 @@ namespace LorroRix
         {
             // Clears the main window's static reference so a new settings window can be created
             // the next time.
-            frmMain.frmSetting = null;
+            MainWindow.frmSetting = null;
         }
 
         /// <summary>

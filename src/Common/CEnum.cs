@@ -38,9 +38,9 @@ namespace LorroRix.Common
         public enum ResponseCode
         {
             Success = 0,
-            // The server's code for a QQ bind whose app id it does not know; no client line
-            // fixes the number, the server replacement answers with this one.
-            QQNotFoundAppId = 10801,
+            // The bind refusal shown as BindAccountErrorMsg; LoginView.BindAccount tests the
+            // same reply for 15, which the server replacement answers.
+            QQNotFoundAppId = 15,
         }
 
         /// <summary>

@@ -171,7 +171,9 @@ namespace LorroRix.Common
 
                 winView.Topmost = true;
 
-                // 直接激活客服页面
+                // 直接激活客服页面; pageIndex follows, so UpdateLoginPageStatus and RefreshData
+                // do not cast this page as the one shown before.
+                winView.pageIndex = 12;
                 winView.UpdateActivePage(12);
                 winView.Show();
                 winView.Activate();

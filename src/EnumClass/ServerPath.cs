@@ -78,6 +78,7 @@ namespace LorroRix.EnumClass
         update,
         updateboardsort,
         vip_days,
+        activity_status,
     }
 
     /// <summary>

@@ -3,7 +3,7 @@ using System.Windows;
 namespace LorroRix.EventArg
 {
     /// <summary>
-    /// An action on a to-do or memo item: a key in its text (KeyDownType 1 Enter, 2 another key),
+    /// An action on a to-do or memo item: a key in its text (KeyDownType 1 Enter, 2 Escape),
     /// its edited text, or pinning.
     /// </summary>
     public class ListOperationEventArgs : RoutedEventArgs

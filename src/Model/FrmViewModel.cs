@@ -63,5 +63,39 @@ namespace LorroRix.Model
                 RaisePropertyChanged("Url");
             }
         }
+
+        // The older settings and recharge windows' texts.
+        private int _mVipDays;
+        public int mVipDays
+        {
+            get { return _mVipDays; }
+            set
+            {
+                _mVipDays = value;
+                RaisePropertyChanged("mVipDays");
+            }
+        }
+
+        private string _mRechargeTip;
+        public string mRechargeTip
+        {
+            get { return _mRechargeTip; }
+            set
+            {
+                _mRechargeTip = value;
+                RaisePropertyChanged("mRechargeTip");
+            }
+        }
+
+        private string _mTxtRechargeAmountInfo;
+        public string mTxtRechargeAmountInfo
+        {
+            get { return _mTxtRechargeAmountInfo; }
+            set
+            {
+                _mTxtRechargeAmountInfo = value;
+                RaisePropertyChanged("mTxtRechargeAmountInfo");
+            }
+        }
     }
 }

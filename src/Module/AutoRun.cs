@@ -50,6 +50,14 @@ namespace LorroRix.Module
         }
 
         /// <summary>
+        /// True when a start-up folder shortcut points at exePath (the older settings window asks).
+        /// </summary>
+        public bool GetAutoRunNew(string exePath)
+        {
+            return GetQuickFromFolder(systemStartPath, exePath).Count > 0;
+        }
+
+        /// <summary>
         /// Returns every .lnk in the folder whose target equals this executable's path, compared by
         /// exact string.
         /// </summary>

@@ -65,6 +65,12 @@ namespace LorroRix.View
 
         }
 
+        // The older settings window hands the message to the constructor.
+        public WinMessage(string message) : this()
+        {
+            ShowMessage(message);
+        }
+
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Kept above other windows so the message cannot be hidden behind the note windows.

@@ -22,7 +22,7 @@ namespace LorroRix.View
         private ModelBoardSetting mSet;
         private SortableObservableCollection<ModelScheduleTag> scheduleTags = new SortableObservableCollection<ModelScheduleTag>();
 
-        private CDBV3 operateDBLoc = CState.fStart.db;
+        private LorroRix.Operation.AppBoardData operateDBLoc = CState.appData.appBoardData;
         public WinCalendarTag()
         {
          
@@ -105,8 +105,8 @@ namespace LorroRix.View
 
             // Both the board and its settings are written before the month and week views are
             // rebuilt, so the redraw reads the new filter.
-            operateDBLoc.ModifyESCBoard(modelBoard);
-            operateDBLoc.ModifyBoardSet(mSet);
+            operateDBLoc.ModifyFixBoard(modelBoard);
+            CState.appData.appFixBoard.UpdateBoardSetting(CString.calender, mSet);
             CState.fStart.SetCalendarBoardMonthView();
             CState.fStart.setCalendarBoardWeekView();
             this.Close();
@@ -161,7 +161,7 @@ namespace LorroRix.View
                 scheduleTags.Add(mst);
             }
 
-            operateDBLoc.getESCBoard(out var _ESCBoard);
+            var _ESCBoard = CState.appData.listFixBoard;
             modelBoard = _ESCBoard[CString.calender];
 
             // The settings are looked up by the board id, so the calendar board must be loaded

@@ -17,8 +17,9 @@ namespace LorroRix.ViewCtrl
     public partial class uDayGrid : UserControl, System.ComponentModel.INotifyPropertyChanged
     {
         private WinCalendarTips winTips;
-        private WinFloat winFloat;
-        private WinCalendarControl winCalendarControl;
+        // The float window and the click window are both the item window WinCalendarTips.
+        private WinCalendarTips winFloat;
+        private WinCalendarTips winCalendarControl;
         public uDayGrid()
         {
             InitializeComponent();
@@ -140,9 +141,9 @@ namespace LorroRix.ViewCtrl
                         {
                             if (winFloat == null)
                             {
-                                winFloat = new WinFloat();
+                                winFloat = new WinCalendarTips();
                                 // The first float window is shown off-screen at -1000,-1000 so it
-                                // exists before the Show overload below places it at the cursor.
+                                // exists before the lines below place it at the cursor.
                                 winFloat.Left = -1000;
                                 winFloat.Top = -1000;
                                 winFloat.Show();
@@ -164,7 +165,10 @@ namespace LorroRix.ViewCtrl
                             float scaleY = T.DpiY / 96;
                             // The window is placed 5 units below the cursor so it does not sit
                             // under the pointer.
-                            winFloat.Show(null, m.Model, point.X / scaleX, point.Y / scaleY + 5, 340);
+                            winFloat.Left = point.X / scaleX;
+                            winFloat.Top = point.Y / scaleY + 5;
+                            winFloat.Width = 340;
+                            winFloat.Show(m.Model);
                         }
                     }
                 }
@@ -253,7 +257,7 @@ namespace LorroRix.ViewCtrl
                             }
                             if (winCalendarControl == null)
                             {
-                                winCalendarControl = new WinCalendarControl();
+                                winCalendarControl = new WinCalendarTips();
                                 
                             }
                             POINT point;

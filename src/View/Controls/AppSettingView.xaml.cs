@@ -500,7 +500,7 @@ namespace LorroRix.View.Controls
                 Directory.CreateDirectory(bingCacheDir);
             }
 
-            Process.Start(bingCacheDir);
+            Process.Start(new ProcessStartInfo(bingCacheDir) { UseShellExecute = true });
         }
 
         /// <summary>

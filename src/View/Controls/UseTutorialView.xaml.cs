@@ -83,6 +83,10 @@ namespace LorroRix.View.Controls
 
             GdVideoPlay.Background = GlobalGdiResources.GetBrush("video_play");
 
+            // Polls once a second for the Google result, as LoginView does.
+            timerOther.Interval = new TimeSpan(0, 0, 1);
+            timerOther.Tick += TimerOther_Tick;
+
             //标题链接
             ResourceUtils.SetDynamicResourceKey(TbAppSetting, TextBlock.TextProperty, "TrayUseTutorialText");
 
@@ -221,6 +225,7 @@ namespace LorroRix.View.Controls
 
         private void ReleaseResources()
         {
+            timerOther.Stop();
             // 释放图片资源
             GdVideoPlay.Background = null;
             TbPrev = null;
@@ -1138,6 +1143,33 @@ namespace LorroRix.View.Controls
         }
 
         #region 绑定账户
+        /// <summary>
+        /// Links the Google account once GetInfo on its thread has set user, then stops polling.
+        /// </summary>
+        private void TimerOther_Tick(object sender, EventArgs e)
+        {
+            UserOpenWX user = cLoginGoogle.user;
+            if (user == null)
+            {
+                return;
+            }
+            timerOther.Stop();
+            CState.userShareForBinding = new LoginShare(false);
+            CState.userShareForBinding.GetFromWeiXin(user);
+            CState.userShareForBinding.openid = user.openid;
+            CState.userShareForBinding.unionid = user.unionid;
+            CState.userShareForBinding.nickname = user.nickname;
+            CState.userShareForBinding.open_type = "google";
+            CState.userShareForBinding.mlogin = new DataLogin
+            {
+                open_id = user.openid,
+                open_nick = user.nickname,
+                union_id = user.unionid
+            };
+            CState.userShareForBinding.eTypeLogin = ETypeLoginNew.google;
+            BindAccount(ETypeLoginNew.google);
+        }
+
         /// <summary>
         /// 跳转登录
         /// </summary>
