@@ -1336,7 +1336,7 @@ namespace LorroRix.View
         private void LocationSetting_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Opens the Windows location privacy page through its ms-settings URI.
-            System.Diagnostics.Process.Start("ms-settings:privacy-location");
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ms-settings:privacy-location") { UseShellExecute = true });
         }
 
         private void WeatherAlert_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -469,19 +469,17 @@ namespace LorroRix.Server
         }
 
         /// <summary>
-        /// Weather from Files/weather.json: the days from today on, for the asked position or for "*".
+        /// Weather from Files/weather.json: its days, in order, dated from today on.
         /// </summary>
         private IEnumerable<JObject> Weather(JObject body)
         {
-            string position = FirstString(body, "position");
-            string today = ServerStore.Now().ToString("yyyy-MM-dd");
+            DateTime today = ServerStore.Now().Date;
             return ReadFile("weather.json").Children<JObject>()
-                .Where(w => ((string)w["position"] == "*" || (string)w["position"] == position) && string.CompareOrdinal((string)w["date"], today) >= 0)
-                .OrderBy(w => (string)w["date"], StringComparer.Ordinal)
-                .Select(w =>
+                .Select((w, i) =>
                 {
                     var day = (JObject)w.DeepClone();
-                    day.Remove("position");
+                    day["date"] = today.AddDays(i).ToString("yyyy-MM-dd");
+                    day["index"] = i;
                     return day;
                 });
         }
