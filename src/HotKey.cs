@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
+using LorroRix.Helper;
 using LorroRix.Module;
 
 // Declared so that `using HotKey;` resolves; the type lives in LorroRix so that HotKey.KeyFlags
@@ -47,12 +48,6 @@ namespace LorroRix
 
         private const int WM_HOTKEY = 0x0312;
 
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool RegisterHotKey(IntPtr hWnd, int id, uint fsModifiers, uint vk);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
-
         /// <summary>
         /// Window of the last registration, so that an instance that registered nothing can still
         /// unregister an id.
@@ -85,7 +80,7 @@ namespace LorroRix
                     hookedSource = source;
                 }
                 hwnd = handle;
-                if (!RegisterHotKey(handle, id, (uint)mods, (uint)key))
+                if (!User32Helper.RegisterHotKey(handle, id, (uint)mods, (uint)key))
                 {
                     dicError[id] = string.Format("RegisterHotKey {0}+{1} failed: {2}", mods, key, Marshal.GetLastWin32Error());
                     return false;
@@ -122,7 +117,7 @@ namespace LorroRix
                 }
                 if (handle != IntPtr.Zero)
                 {
-                    UnregisterHotKey(handle, id);
+                    User32Helper.UnregisterHotKey(handle, id);
                 }
             }
             catch (Exception ex)

@@ -105,9 +105,7 @@ namespace LorroRix
 
         public void ShowText(string text)
         {
-            WinMessage winMessage = new WinMessage();
-            winMessage.ShowMessage(text);
-            winMessage.ShowDialog();
+            new WinMessage(text).ShowDialog();
         }
     }
 }

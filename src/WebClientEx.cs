@@ -8,7 +8,6 @@ namespace LorroRix
     /// </summary>
     public class WebClientEx : WebClient
     {
-        // A field, not a property: WinForms analyzers reject public properties on components.
         private readonly int timeout;
 
         public WebClientEx(int timeoutMs)

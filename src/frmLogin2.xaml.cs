@@ -9,6 +9,7 @@ using LorroRix.Model;
 using LorroRix.Helper;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
 using LorroRix.Module;
+using static LorroRix.CLanguage;
 namespace LorroRix
 {
     /// <summary>

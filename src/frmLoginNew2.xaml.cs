@@ -9,6 +9,7 @@ using LorroRix.Helper;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
 using System.Windows.Resources;
 using LorroRix.Common;
+using static LorroRix.CLanguage;
 namespace LorroRix
 {
     /// <summary>

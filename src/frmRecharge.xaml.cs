@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.IO;
 using LorroRix.Properties;
 using LorroRix.Model;
+using static LorroRix.CLanguage;
 
 namespace LorroRix
 {

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using LorroRix.Common;
+using static LorroRix.CLanguage;
 
 namespace LorroRix
 {

@@ -34,6 +34,7 @@ using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using RadioButton = System.Windows.Controls.RadioButton;
 using Keys = System.Windows.Forms.Keys;
 using LorroRix.Common;
+using static LorroRix.CLanguage;
 
 namespace LorroRix
 {

@@ -164,6 +164,14 @@ namespace LorroRix.Model
         /// </summary>
         private string GetUserTime()
         {
+            return GetUserTime(done_timeEx, ref isWeekDay);
+        }
+
+        /// <summary>
+        /// The text of GetUserTime for any done time; ModelList shows its done list the same way.
+        /// </summary>
+        internal static string GetUserTime(DateTime? done_timeEx, ref bool isWeekDay)
+        {
             if (done_timeEx == null || done_timeEx == null)
             {
                 return "";

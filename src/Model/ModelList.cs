@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
-using LorroRix.Common;
-using LorroRix.Utils;
 
 namespace LorroRix.Model
 {
     /// <summary>
     /// A to-do or schedule item (table TList, server v5/list). The DateTime members are parsed from
-    /// their strings and cached; the cache is parsed again when its string changes, a Refresh*
-    /// call forces it, and a value set directly holds until the string changes.
+    /// their strings and cached (ParsedTime); a Refresh* call forces the parse.
     /// </summary>
     public class ModelList : ModelClientBase
     {
@@ -24,9 +21,7 @@ namespace LorroRix.Model
 
         public string done_time { get; set; }
 
-        private DateTime? _done_timeEx;
-        private string _done_timeSrc;
-        private bool _done_timeParsed;
+        private readonly ParsedTime _done_timeEx = new ParsedTime();
         /// <summary>
         /// Parsed from done_time until set; items from the server carry only the string.
         /// </summary>
@@ -34,19 +29,11 @@ namespace LorroRix.Model
         {
             get
             {
-                if (!_done_timeParsed || _done_timeSrc != done_time)
-                {
-                    _done_timeEx = ParseTime(done_time);
-                    _done_timeSrc = done_time;
-                    _done_timeParsed = true;
-                }
-                return _done_timeEx;
+                return _done_timeEx.Get(done_time);
             }
             set
             {
-                _done_timeEx = value;
-                _done_timeSrc = done_time;
-                _done_timeParsed = true;
+                _done_timeEx.Set(value, done_time);
                 RaisePropertyChanged("done_timeEx");
                 this.client_update_timeStr = GetUserTime();
             }
@@ -54,9 +41,7 @@ namespace LorroRix.Model
 
         public string stick_time { get; set; }
 
-        private DateTime? _stick_timeEx;
-        private string _stick_timeSrc;
-        private bool _stick_timeParsed;
+        private readonly ParsedTime _stick_timeEx = new ParsedTime();
         /// <summary>
         /// Parsed from stick_time until set. Unpinning stores CState.dateNullDefault (1970).
         /// </summary>
@@ -64,19 +49,11 @@ namespace LorroRix.Model
         {
             get
             {
-                if (!_stick_timeParsed || _stick_timeSrc != stick_time)
-                {
-                    _stick_timeEx = ParseTime(stick_time);
-                    _stick_timeSrc = stick_time;
-                    _stick_timeParsed = true;
-                }
-                return _stick_timeEx;
+                return _stick_timeEx.Get(stick_time);
             }
             set
             {
-                _stick_timeEx = value;
-                _stick_timeSrc = stick_time;
-                _stick_timeParsed = true;
+                _stick_timeEx.Set(value, stick_time);
                 RaisePropertyChanged("stick_timeEx");
             }
         }
@@ -97,32 +74,22 @@ namespace LorroRix.Model
         /// </summary>
         public string target_date { get; set; }
 
-        private DateTime? _target_dateEx;
-        private string _target_dateSrc;
-        private bool _target_dateParsed;
+        private readonly ParsedTime _target_dateEx = new ParsedTime();
         public DateTime? target_dateEx
         {
             get
             {
-                if (!_target_dateParsed || _target_dateSrc != target_date)
-                {
-                    RefreshTargetDateEx();
-                }
-                return _target_dateEx;
+                return _target_dateEx.Get(target_date);
             }
             set
             {
-                _target_dateEx = value;
-                _target_dateSrc = target_date;
-                _target_dateParsed = true;
+                _target_dateEx.Set(value, target_date);
             }
         }
 
         public void RefreshTargetDateEx()
         {
-            _target_dateEx = ParseTime(target_date);
-            _target_dateSrc = target_date;
-            _target_dateParsed = true;
+            _target_dateEx.Refresh(target_date);
         }
 
         public string remind_date { get; set; }
@@ -140,7 +107,7 @@ namespace LorroRix.Model
                 {
                     return null;
                 }
-                return ParseTime(remind_date + " " + remind_time);
+                return ParsedTime.Parse(remind_date + " " + remind_time);
             }
         }
 
@@ -161,62 +128,42 @@ namespace LorroRix.Model
         /// </summary>
         public string list_begin_time { get; set; }
 
-        private DateTime? _begin_time;
-        private string _begin_timeSrc;
-        private bool _begin_timeParsed;
+        private readonly ParsedTime _begin_time = new ParsedTime();
         public DateTime? begin_time
         {
             get
             {
-                if (!_begin_timeParsed || _begin_timeSrc != list_begin_time)
-                {
-                    RefreshBeginTime();
-                }
-                return _begin_time;
+                return _begin_time.Get(list_begin_time);
             }
             set
             {
-                _begin_time = value;
-                _begin_timeSrc = list_begin_time;
-                _begin_timeParsed = true;
+                _begin_time.Set(value, list_begin_time);
             }
         }
 
         public void RefreshBeginTime()
         {
-            _begin_time = ParseTime(list_begin_time);
-            _begin_timeSrc = list_begin_time;
-            _begin_timeParsed = true;
+            _begin_time.Refresh(list_begin_time);
         }
 
         public string list_end_time { get; set; }
 
-        private DateTime? _end_time;
-        private string _end_timeSrc;
-        private bool _end_timeParsed;
+        private readonly ParsedTime _end_time = new ParsedTime();
         public DateTime? end_time
         {
             get
             {
-                if (!_end_timeParsed || _end_timeSrc != list_end_time)
-                {
-                    RefreshEndTime();
-                }
-                return _end_time;
+                return _end_time.Get(list_end_time);
             }
             set
             {
-                _end_time = value;
-                _end_timeSrc = list_end_time;
-                _end_timeParsed = true;
+                _end_time.Set(value, list_end_time);
             }
         }
 
         public void RefreshEndTime()
         {
-            _end_time = ParseTime(list_end_time);
-            _end_timeSrc = list_end_time;
-            _end_timeParsed = true;
+            _end_time.Refresh(list_end_time);
         }
 
         /// <summary>
@@ -289,8 +236,6 @@ namespace LorroRix.Model
             }
         }
 
-        public bool isWeekDay = false;
-
         /// <summary>
         /// Call this when the current day or the language changes, so that Today and Yesterday stay
         /// correct.
@@ -306,31 +251,8 @@ namespace LorroRix.Model
         /// </summary>
         private string GetUserTime()
         {
-            if (done_timeEx == null)
-            {
-                return "";
-            }
-            DateTime doneDate = TimeZoneUtils.ConversionTimeZone(done_timeEx);
-            DateTime now = CMethod.GetDateTimeNow();
-            TimeSpan ts = now.Date - doneDate.Date;
-            if (ts.Days <= 1)
-            {
-                isWeekDay = true;
-                if (ts.Days == 0)
-                {
-                    if (CState.sysLanguage) return "今天";
-                    return "Today";
-                }
-                if (ts.Days == 1)
-                {
-                    if (CState.sysLanguage) return "昨天";
-                    return "Yesterday";
-                }
-                return "";
-            }
-            isWeekDay = false;
-            string weekday = CState.sysLanguage ? CState.weekdaysZh[Convert.ToInt32(doneDate.DayOfWeek)] : CState.weekdayEnSim[Convert.ToInt32(doneDate.DayOfWeek)];
-            return weekday + " " + doneDate.ToString("yyyy-MM-dd");
+            bool isWeekDay = false;
+            return ModelArchive.GetUserTime(done_timeEx, ref isWeekDay);
         }
 
         /// <summary>
@@ -373,16 +295,6 @@ namespace LorroRix.Model
                 dates.Add(day);
             }
             return dates;
-        }
-
-        private static DateTime? ParseTime(string text)
-        {
-            DateTime value;
-            if (!string.IsNullOrWhiteSpace(text) && DateTime.TryParse(text, out value))
-            {
-                return value;
-            }
-            return null;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LorroRix.Common;
 
 namespace LorroRix.Model
 {
@@ -26,54 +25,32 @@ namespace LorroRix.Model
 
         public string done_time { get; set; }
 
-        private DateTime? _done_timeEx;
-        private string _done_timeSrc;
-        private bool _done_timeParsed;
+        private readonly ParsedTime _done_timeEx = new ParsedTime();
         public DateTime? done_timeEx
         {
             get
             {
-                if (!_done_timeParsed || _done_timeSrc != done_time)
-                {
-                    DateTime value;
-                    _done_timeEx = !string.IsNullOrWhiteSpace(done_time) && DateTime.TryParse(done_time, out value) ? value : (DateTime?)null;
-                    _done_timeSrc = done_time;
-                    _done_timeParsed = true;
-                }
-                return _done_timeEx;
+                return _done_timeEx.Get(done_time);
             }
             set
             {
-                _done_timeEx = value;
-                _done_timeSrc = done_time;
-                _done_timeParsed = true;
+                _done_timeEx.Set(value, done_time);
                 RaisePropertyChanged("done_timeEx");
             }
         }
 
         public string stick_time { get; set; }
 
-        private DateTime? _stick_timeEx;
-        private string _stick_timeSrc;
-        private bool _stick_timeParsed;
+        private readonly ParsedTime _stick_timeEx = new ParsedTime();
         public DateTime? stick_timeEx
         {
             get
             {
-                if (!_stick_timeParsed || _stick_timeSrc != stick_time)
-                {
-                    DateTime value;
-                    _stick_timeEx = !string.IsNullOrWhiteSpace(stick_time) && DateTime.TryParse(stick_time, out value) ? value : (DateTime?)null;
-                    _stick_timeSrc = stick_time;
-                    _stick_timeParsed = true;
-                }
-                return _stick_timeEx;
+                return _stick_timeEx.Get(stick_time);
             }
             set
             {
-                _stick_timeEx = value;
-                _stick_timeSrc = stick_time;
-                _stick_timeParsed = true;
+                _stick_timeEx.Set(value, stick_time);
                 RaisePropertyChanged("stick_timeEx");
             }
         }

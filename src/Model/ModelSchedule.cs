@@ -41,12 +41,12 @@ namespace LorroRix.Model
 
         public DateTime? begin_time
         {
-            get { return ParseTime(list_begin_time); }
+            get { return ParsedTime.Parse(list_begin_time); }
         }
 
         public DateTime? end_time
         {
-            get { return ParseTime(list_end_time); }
+            get { return ParsedTime.Parse(list_end_time); }
         }
 
         /// <summary>
@@ -60,18 +60,8 @@ namespace LorroRix.Model
                 {
                     return null;
                 }
-                return ParseTime(remind_date + " " + remind_time);
+                return ParsedTime.Parse(remind_date + " " + remind_time);
             }
-        }
-
-        private static DateTime? ParseTime(string text)
-        {
-            DateTime value;
-            if (!string.IsNullOrWhiteSpace(text) && DateTime.TryParse(text, out value))
-            {
-                return value;
-            }
-            return null;
         }
     }
 }

@@ -355,7 +355,7 @@ namespace LorroRix.Module
                             rc.Start = DateTimeUtils.ToCalDateTime(target_date);
                         }
 
-                        foreach (Occurrence occurrence in rc.GetOccurrences(DateTimeUtils.ToCalDateTime(start)).TakeWhileBefore(DateTimeUtils.ToCalDateTime(end)))
+                        foreach (Occurrence occurrence in rc.GetOccurrences(start, end))
                         {
                             DateTime dt = occurrence.Period.StartTime.Value;
                             dates.Add(dt);

@@ -187,7 +187,7 @@ namespace LorroRix.Module
             calEvent.Start = DateTimeUtils.ToCalDateTime(begin);
 
             // 获取时间范围内的重复事件
-            var occurrences = calEvent.GetOccurrences(DateTimeUtils.ToCalDateTime(start)).TakeWhileBefore(DateTimeUtils.ToCalDateTime(end));
+            var occurrences = calEvent.GetOccurrences(start, end);
             foreach (var occurrence in occurrences)
             {
                 DateTime d = occurrence.Period.StartTime.Value;

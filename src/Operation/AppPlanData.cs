@@ -493,7 +493,7 @@ namespace LorroRix.Operation {
                             // exactly 00:00:00 today is still returned. Any occurrence found here
                             // adds the current time, not the occurrence time, as the day to
                             // create.
-                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddSeconds(-1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59)).ToHashSet();
+                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddSeconds(-1), dateEnd59);
                             if (occurrences.Count > 0) {
                                 listStartDt.Add(CMethod.GetDateTimeNow());
                                 isListNeedCreate = true;
@@ -522,7 +522,7 @@ namespace LorroRix.Operation {
                         RecurrencePattern recurrencePattern = new RecurrencePattern(m.plan_rule);
                         recurringComponent.RecurrenceRules.Add(recurrencePattern); // 可以多次添加
                         recurringComponent.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
-                        HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddSeconds(-1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59)).ToHashSet();
+                        HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddSeconds(-1), dateEnd59);
                         if (occurrences.Count > 0) {
                             listStartDt.Add(CMethod.GetDateTimeNow());
                             isListNeedCreate = true;
@@ -545,7 +545,7 @@ namespace LorroRix.Operation {
                             // whose start time converts across midnight in local time would
                             // otherwise be missed. Every occurrence in the three days is added, so
                             // up to three items can be created in one pass.
-                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(1))).ToHashSet();
+                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(-1), dateEnd59.AddDays(1));
                             // 如果不添加天来增加时间范围则无法获取到。
                             if (occurrences.Count > 0) {
                                 foreach (var item in occurrences) {
@@ -576,7 +576,7 @@ namespace LorroRix.Operation {
                                 // The last creation was already today, so only tomorrow is
                                 // searched. This lets a to-do after midnight be made ahead of time
                                 // without duplicating today's item.
-                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(1))).ToHashSet();
+                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(1), dateEnd59.AddDays(1));
                                 if (occurrences.Count > 0) {
                                     foreach (var item in occurrences) {
                                         DateTime dt = item.Period.StartTime.Value;
@@ -588,7 +588,7 @@ namespace LorroRix.Operation {
                             }
                             else if (m.plan_create_note_time.Value.Date == dateStart00.AddDays(-1)) {
                                 // 处理完成完成任务后创建任务，防止取不到24点之后任务
-                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00)).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(1))).ToHashSet();
+                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00, dateEnd59.AddDays(1));
                                 if (occurrences.Count > 0) {
                                     foreach (var item in occurrences) {
                                         DateTime dt = item.Period.StartTime.Value;
@@ -599,7 +599,7 @@ namespace LorroRix.Operation {
                                 }
                             }
                             else {
-                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-1))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(1))).ToHashSet();
+                                HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(-1), dateEnd59.AddDays(1));
                                 if (occurrences.Count > 0) {
                                     foreach (var item in occurrences) {
                                         DateTime dt = item.Period.StartTime.Value;
@@ -624,7 +624,7 @@ namespace LorroRix.Operation {
                             // Monthly plans look five days either side of today. Any plan-created
                             // date inside that window blocks a new run, so one run can cover
                             // occurrences up to five days ahead.
-                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-5))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(5))).ToHashSet();
+                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(-5), dateEnd59.AddDays(5));
                             if (occurrences.Count > 0) {
                                 foreach (var item in occurrences) {
                                     DateTime dt = item.Period.StartTime.Value;
@@ -649,7 +649,7 @@ namespace LorroRix.Operation {
                         RecurrencePattern recurrencePatternEditActive = new RecurrencePattern(m.plan_rule);
                         recurringComponentEditActive.RecurrenceRules.Add(recurrencePatternEditActive); // 可以多次添加
                         recurringComponentEditActive.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
-                        HashSet<Occurrence> occurrencesEditActive = recurringComponentEditActive.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-5))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(5))).ToHashSet();
+                        HashSet<Occurrence> occurrencesEditActive = recurringComponentEditActive.GetOccurrences(dateStart00.AddDays(-5), dateEnd59.AddDays(5));
                         if (occurrencesEditActive.Count > 0) {
                             foreach (var item in occurrencesEditActive) {
                                 DateTime dt = item.Period.StartTime.Value;
@@ -670,7 +670,7 @@ namespace LorroRix.Operation {
                             recurringComponent.RecurrenceRules.Add(recurrencePattern); // 可以多次添加
                             // Yearly plans use a window of thirty days either side of today.
                             // Creation inside the same window suppresses a second run.
-                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-30))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(30))).ToHashSet();
+                            HashSet<Occurrence> occurrences = recurringComponent.GetOccurrences(dateStart00.AddDays(-30), dateEnd59.AddDays(30));
                             if (occurrences.Count > 0) {
                                 foreach (var item in occurrences) {
                                     DateTime dt = item.Period.StartTime.Value;
@@ -692,7 +692,7 @@ namespace LorroRix.Operation {
                         RecurrencePattern recurrencePatternEditActive = new RecurrencePattern(m.plan_rule);
                         recurringComponentEditActive.Start = DateTimeUtils.ToCalDateTime(dtRulesCreate);
                         recurringComponentEditActive.RecurrenceRules.Add(recurrencePatternEditActive); // 可以多次添加
-                        HashSet<Occurrence> occurrencesEditActive = recurringComponentEditActive.GetOccurrences(DateTimeUtils.ToCalDateTime(dateStart00.AddDays(-30))).TakeWhileBefore(DateTimeUtils.ToCalDateTime(dateEnd59.AddDays(30))).ToHashSet();
+                        HashSet<Occurrence> occurrencesEditActive = recurringComponentEditActive.GetOccurrences(dateStart00.AddDays(-30), dateEnd59.AddDays(30));
                         if (occurrencesEditActive.Count > 0) {
                             foreach (var item in occurrencesEditActive) {
                                 DateTime dt = item.Period.StartTime.Value;

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Ical.Net;
+using Ical.Net.CalendarComponents;
 using Ical.Net.DataTypes;
 
 namespace LorroRix.Utils {
-    public class DateTimeUtils {
+    public static class DateTimeUtils {
         /// <summary>
         ///     判断两个日期是否为同一天
         /// </summary>
@@ -30,6 +34,13 @@ namespace LorroRix.Utils {
         /// <returns></returns>
         public static CalDateTime ToCalDateTime(DateTime dt) {
             return new CalDateTime(DateTime.SpecifyKind(dt, DateTimeKind.Unspecified));
+        }
+
+        /// <summary>
+        ///     Occurrences that start from start and before end, as a set (the form the callers read)
+        /// </summary>
+        public static HashSet<Occurrence> GetOccurrences(this RecurringComponent component, DateTime start, DateTime end) {
+            return component.GetOccurrences(ToCalDateTime(start)).TakeWhileBefore(ToCalDateTime(end)).ToHashSet();
         }
     }
 }

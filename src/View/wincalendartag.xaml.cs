@@ -10,6 +10,7 @@ using LorroRix.Model;
 using ModelScheduleTag = LorroRix.Model.ModelFilterTag;
 using LorroRix.ViewCtrl;
 using LorroRix.Common;
+using static LorroRix.CLanguage;
 
 namespace LorroRix.View
 {

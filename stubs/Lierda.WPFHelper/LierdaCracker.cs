@@ -19,7 +19,7 @@ namespace Lierda.WPFHelper
         /// <summary>
         /// Trims the process's memory every sleepSpan seconds until the process ends.
         /// </summary>
-        public void Cracker(int sleepSpan = 30)
+        public void Cracker(int sleepSpan)
         {
             TimeSpan span = TimeSpan.FromSeconds(Math.Max(1, sleepSpan));
             timer?.Dispose();

@@ -36,7 +36,6 @@ namespace LorroRix.Server
     {
         public JObject body;
         public UserRecord user;
-        public bool chinese;
     }
 
     public class ServerApi
@@ -87,8 +86,7 @@ namespace LorroRix.Server
                 string json = crypto.Decrypt(raw);
                 var call = new Call
                 {
-                    body = string.IsNullOrWhiteSpace(json) ? new JObject() : JsonConvert.DeserializeObject<JObject>(json, ServerStore.JsonSettings),
-                    chinese = ctx.Request.Headers["X-Dalsara-Language"].ToString() == "0"
+                    body = string.IsNullOrWhiteSpace(json) ? new JObject() : JsonConvert.DeserializeObject<JObject>(json, ServerStore.JsonSettings)
                 };
                 lock (store.Sync)
                 {
@@ -160,6 +158,8 @@ namespace LorroRix.Server
             handlers["pay/refundOrder"] = c => Reply.Fail(Failed, "the order was not paid, so there is nothing to refund");
             handlers["pay/order_list"] = c => Reply.Ok(new { is_have_refund = 0, order_list = c.user.orders });
             handlers["pay/order_reward_list"] = c => Reply.Ok(new { is_have_refund = 0, order_list = c.user.orders.Where(o => (int)o["is_reward"] == 1).ToList() });
+            // No recharge promotion runs here: data null is "no activity" to the client.
+            handlers["/activity_status"] = c => Reply.Ok(null);
 
             // Server data from Files/.
             handlers["/server_time"] = c => Reply.Ok(ServerStore.NowText());
@@ -173,9 +173,9 @@ namespace LorroRix.Server
             handlers["holiday/getlist"] = c => Reply.Ok(ReadFile("holidays.json"));
             handlers["weather/getlist"] = c => Reply.Ok(Weather(c.body).Take(15).ToList());
             handlers["weather/getnow"] = c => Reply.Ok(Weather(c.body).FirstOrDefault(w => (string)w["date"] == ServerStore.Now().ToString("yyyy-MM-dd")));
-            handlers["/customerService"] = CustomerService;
-            // Nothing is parsed: the query comes back as the to-do's content.
-            handlers["/conversation"] = c => Reply.Ok(new { ocr_result = true, content = (string)c.body["query"] ?? "", position = "", freq = "", target_date = "", remind_time = "", list_begin_time = "", list_end_time = "" });
+            // No assistant stands behind this server: questions get no answer and typed text is not parsed.
+            handlers["/customerService"] = c => Reply.Fail(Failed, "no assistant answers on this server");
+            handlers["/conversation"] = handlers["/customerService"];
             handlers["crash/submit"] = c =>
             {
                 c.body["time"] = ServerStore.NowText();
@@ -482,22 +482,6 @@ namespace LorroRix.Server
                     day["index"] = i;
                     return day;
                 });
-        }
-
-        /// <summary>
-        /// The FAQ entry whose keywords the question hits most; the file's fallback when none does.
-        /// </summary>
-        private Reply CustomerService(Call c)
-        {
-            string query = ((string)c.body["query"] ?? "").ToLowerInvariant();
-            var faq = (JObject)ReadFile("faq.json");
-            string lang = c.chinese ? "answer_cn" : "answer_en";
-            var best = faq["items"].Children<JObject>()
-                .Select(i => new { item = i, hits = i["keywords"].Values<string>().Count(k => query.Contains(k.ToLowerInvariant())) })
-                .Where(x => x.hits > 0)
-                .OrderByDescending(x => x.hits)
-                .FirstOrDefault();
-            return Reply.Ok(best != null ? (string)best.item[lang] : (string)faq[c.chinese ? "fallback_cn" : "fallback_en"]);
         }
 
         private JToken ReadFile(string name)

@@ -9,14 +9,9 @@ namespace Panuon.WPF.UI
 {
     public static class ButtonHelper
     {
-        public static readonly DependencyProperty CornerRadiusProperty =
+        private static readonly DependencyProperty CornerRadiusProperty =
             DependencyProperty.RegisterAttached("CornerRadius", typeof(CornerRadius), typeof(ButtonHelper),
                 new PropertyMetadata(new CornerRadius(0), OnCornerRadiusChanged));
-
-        public static CornerRadius GetCornerRadius(Button button)
-        {
-            return (CornerRadius)button.GetValue(CornerRadiusProperty);
-        }
 
         public static void SetCornerRadius(Button button, CornerRadius value)
         {

@@ -4,7 +4,5 @@ namespace Panuon.WPF.UI
 {
     public enum ButtonShape
     {
-        Standard,
-        Round
     }
 }

@@ -10,11 +10,11 @@ namespace Panuon.WPF.UI
 {
     public static class TextBoxHelper
     {
-        public static readonly DependencyProperty WatermarkProperty =
+        private static readonly DependencyProperty WatermarkProperty =
             DependencyProperty.RegisterAttached("Watermark", typeof(string), typeof(TextBoxHelper),
                 new PropertyMetadata(null, OnWatermarkChanged));
 
-        public static readonly DependencyProperty WatermarkForegroundProperty =
+        private static readonly DependencyProperty WatermarkForegroundProperty =
             DependencyProperty.RegisterAttached("WatermarkForeground", typeof(Brush), typeof(TextBoxHelper),
                 new PropertyMetadata(Brushes.Gray, OnWatermarkChanged));
 
@@ -22,7 +22,7 @@ namespace Panuon.WPF.UI
             DependencyProperty.RegisterAttached("Adorner", typeof(WatermarkAdorner), typeof(TextBoxHelper),
                 new PropertyMetadata(null));
 
-        public static string GetWatermark(TextBox textBox)
+        private static string GetWatermark(TextBox textBox)
         {
             return (string)textBox.GetValue(WatermarkProperty);
         }

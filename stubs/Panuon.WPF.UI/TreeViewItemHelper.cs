@@ -10,11 +10,11 @@ namespace Panuon.WPF.UI
 {
     public static class TreeViewItemHelper
     {
-        public static readonly DependencyProperty HoverBackgroundProperty =
+        private static readonly DependencyProperty HoverBackgroundProperty =
             DependencyProperty.RegisterAttached("HoverBackground", typeof(Brush), typeof(TreeViewItemHelper),
                 new PropertyMetadata(null, OnBackgroundChanged));
 
-        public static readonly DependencyProperty SelectedBackgroundProperty =
+        private static readonly DependencyProperty SelectedBackgroundProperty =
             DependencyProperty.RegisterAttached("SelectedBackground", typeof(Brush), typeof(TreeViewItemHelper),
                 new PropertyMetadata(null, OnBackgroundChanged));
 
@@ -23,7 +23,7 @@ namespace Panuon.WPF.UI
             DependencyProperty.RegisterAttached("NormalBackground", typeof(Brush), typeof(TreeViewItemHelper),
                 new PropertyMetadata(null));
 
-        public static Brush GetHoverBackground(TreeViewItem item)
+        private static Brush GetHoverBackground(TreeViewItem item)
         {
             return (Brush)item.GetValue(HoverBackgroundProperty);
         }
@@ -33,7 +33,7 @@ namespace Panuon.WPF.UI
             item.SetValue(HoverBackgroundProperty, value);
         }
 
-        public static Brush GetSelectedBackground(TreeViewItem item)
+        private static Brush GetSelectedBackground(TreeViewItem item)
         {
             return (Brush)item.GetValue(SelectedBackgroundProperty);
         }

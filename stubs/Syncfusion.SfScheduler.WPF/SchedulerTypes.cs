@@ -13,20 +13,16 @@ namespace Syncfusion.UI.Xaml.Scheduler
     {
         Day,
         Week,
-        WorkWeek,
         Month,
         TimelineDay,
         TimelineWeek,
-        TimelineWorkWeek,
-        TimelineMonth
+        TimelineWorkWeek
     }
 
     public enum ResizeAction
     {
         Start,
-        Progress,
-        Complete,
-        Cancel
+        Complete
     }
 
     /// <summary>
@@ -49,11 +45,11 @@ namespace Syncfusion.UI.Xaml.Scheduler
     /// </summary>
     public class ScheduleAppointment
     {
-        public object Data { get; set; }
-        public string Subject { get; set; }
-        public DateTime StartTime { get; set; }
-        public DateTime EndTime { get; set; }
-        public bool IsAllDay { get; set; }
+        public object Data { get; internal set; }
+        internal string Subject { get; set; }
+        internal DateTime StartTime { get; set; }
+        internal DateTime EndTime { get; set; }
+        internal bool IsAllDay { get; set; }
         public Brush AppointmentBackground { get; set; }
         public Brush Foreground { get; set; }
     }
@@ -97,7 +93,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
 
     public class TimelineViewSettings
     {
-        public TimeSpan TimeInterval { get; set; } = TimeSpan.FromMinutes(60);
+        public TimeSpan TimeInterval { get; } = TimeSpan.FromMinutes(60);
     }
 
     public class DragDropSettings
@@ -133,7 +129,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
 
     public class AppointmentDragOverEventArgs : EventArgs
     {
-        public ScheduleAppointment Appointment { get; set; }
         public Point DraggingPoint { get; set; }
     }
 
@@ -145,7 +140,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
 
     public class AppointmentTappedArgs : EventArgs
     {
-        public ScheduleAppointment Appointment { get; set; }
     }
 
     public class HeaderTappedEventArgs : EventArgs
@@ -154,7 +148,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
 
     public class CellTappedEventArgs : EventArgs
     {
-        public DateTime DateTime { get; set; }
     }
 
     public class CellDoubleTappedEventArgs : EventArgs
@@ -167,7 +160,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
     {
     }
 
-    public class AppointmentEditorClosingEventArgs : CancelEventArgs
+    public class AppointmentEditorClosingEventArgs : EventArgs
     {
         public ScheduleAppointment Appointment { get; set; }
     }
@@ -177,10 +170,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
     /// </summary>
     public class TimeSlotCell : ContentControl
     {
-        public TimeSlotCell()
-        {
-            CellTemplate.Apply(this);
-        }
     }
 
     /// <summary>
@@ -188,10 +177,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
     /// </summary>
     public class TimeRulerCell : ContentControl
     {
-        public TimeRulerCell()
-        {
-            CellTemplate.Apply(this);
-        }
     }
 
     /// <summary>
@@ -199,10 +184,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
     /// </summary>
     public class AllDayAppointmentViewControl : ContentControl
     {
-        public AllDayAppointmentViewControl()
-        {
-            CellTemplate.Apply(this);
-        }
     }
 
     /// <summary>
@@ -210,10 +191,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
     /// </summary>
     public class SchedulerHeaderControl : ContentControl
     {
-        public SchedulerHeaderControl()
-        {
-            CellTemplate.Apply(this);
-        }
     }
 
     /// <summary>
@@ -221,11 +198,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
     /// </summary>
     public class MonthCell : ContentControl
     {
-        public MonthCell()
-        {
-            CellTemplate.Apply(this);
-        }
-
         public DateTime DateTime { get; set; }
         public string DateText { get; set; }
     }
@@ -249,13 +221,14 @@ namespace Syncfusion.UI.Xaml.Scheduler
     }
 
     /// <summary>
-    /// The look of the cells: a Border with the cell's background and border around its content.
+    /// The look of the cells the scheduler makes: a Border with the cell's background and border
+    /// around its content.
     /// </summary>
     internal static class CellTemplate
     {
         private static ControlTemplate template;
 
-        public static void Apply(ContentControl cell)
+        public static T Apply<T>(T cell) where T : ContentControl
         {
             if (template == null)
             {
@@ -272,6 +245,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
             cell.Background = Brushes.Transparent;
             cell.HorizontalContentAlignment = HorizontalAlignment.Stretch;
             cell.VerticalContentAlignment = VerticalAlignment.Stretch;
+            return cell;
         }
 
         private static System.Windows.Data.Binding FromCell(DependencyProperty property)

@@ -22,31 +22,31 @@ namespace Syncfusion.UI.Xaml.Scheduler
 {
     public class SfScheduler : Control
     {
-        public static readonly DependencyProperty ViewTypeProperty =
+        private static readonly DependencyProperty ViewTypeProperty =
             DependencyProperty.Register("ViewType", typeof(SchedulerViewType), typeof(SfScheduler),
                 new PropertyMetadata(SchedulerViewType.Month, OnViewChanged));
 
-        public static readonly DependencyProperty ItemsSourceProperty =
+        private static readonly DependencyProperty ItemsSourceProperty =
             DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(SfScheduler),
                 new PropertyMetadata(null, OnItemsSourceChanged));
 
-        public static readonly DependencyProperty DisplayDateProperty =
+        private static readonly DependencyProperty DisplayDateProperty =
             DependencyProperty.Register("DisplayDate", typeof(DateTime), typeof(SfScheduler),
                 new PropertyMetadata(DateTime.Today, OnViewChanged));
 
-        public static readonly DependencyProperty FirstDayOfWeekProperty =
+        private static readonly DependencyProperty FirstDayOfWeekProperty =
             DependencyProperty.Register("FirstDayOfWeek", typeof(DayOfWeek), typeof(SfScheduler),
                 new PropertyMetadata(DayOfWeek.Sunday, OnViewChanged));
 
-        public static readonly DependencyProperty AppointmentMappingProperty =
+        private static readonly DependencyProperty AppointmentMappingProperty =
             DependencyProperty.Register("AppointmentMapping", typeof(AppointmentMapping), typeof(SfScheduler),
                 new PropertyMetadata(null, OnItemsSourceChanged));
 
-        public static readonly DependencyProperty CellContextMenuProperty =
+        private static readonly DependencyProperty CellContextMenuProperty =
             DependencyProperty.Register("CellContextMenu", typeof(ContextMenu), typeof(SfScheduler),
                 new PropertyMetadata(null));
 
-        public static readonly DependencyProperty AppointmentContextMenuProperty =
+        private static readonly DependencyProperty AppointmentContextMenuProperty =
             DependencyProperty.Register("AppointmentContextMenu", typeof(ContextMenu), typeof(SfScheduler),
                 new PropertyMetadata(null));
 
@@ -54,7 +54,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
         private const double RulerWidth = 56;
 
         private readonly Grid root = new Grid();
-        private readonly SchedulerHeaderControl header = new SchedulerHeaderControl();
+        private readonly SchedulerHeaderControl header = CellTemplate.Apply(new SchedulerHeaderControl());
         private readonly TextBlock headerText = new TextBlock();
         private readonly StackPanel viewButtons = new StackPanel { Orientation = Orientation.Horizontal };
         private readonly Border body = new Border();
@@ -231,7 +231,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
             {
                 button.FontWeight = (SchedulerViewType)button.Tag == ViewType ? FontWeights.Bold : FontWeights.Normal;
             }
-            if (ViewType == SchedulerViewType.Month || ViewType == SchedulerViewType.TimelineMonth)
+            if (ViewType == SchedulerViewType.Month)
             {
                 body.Child = BuildMonthView(dates, appointments);
             }
@@ -259,7 +259,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
             switch (ViewType)
             {
                 case SchedulerViewType.Month:
-                case SchedulerViewType.TimelineMonth:
                     DateTime first = new DateTime(date.Year, date.Month, 1);
                     DateTime start = first.AddDays(-(((int)first.DayOfWeek - (int)FirstDayOfWeek + 7) % 7));
                     for (int i = 0; i < 42; i++)
@@ -274,7 +273,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
                         dates.Add(weekStart.AddDays(i));
                     }
                     break;
-                case SchedulerViewType.WorkWeek:
                 case SchedulerViewType.TimelineWorkWeek:
                     for (int i = 0; i < 7; i++)
                     {
@@ -295,7 +293,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
         private string GetHeaderText(List<DateTime> dates)
         {
             CultureInfo culture = CultureInfo.CurrentCulture;
-            if (ViewType == SchedulerViewType.Month || ViewType == SchedulerViewType.TimelineMonth)
+            if (ViewType == SchedulerViewType.Month)
             {
                 return DisplayDate.ToString(culture.DateTimeFormat.YearMonthPattern, culture);
             }
@@ -314,7 +312,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
             switch (ViewType)
             {
                 case SchedulerViewType.Month:
-                case SchedulerViewType.TimelineMonth:
                     DisplayDate = DisplayDate.AddMonths(direction);
                     break;
                 case SchedulerViewType.Day:
@@ -390,14 +387,14 @@ namespace Syncfusion.UI.Xaml.Scheduler
             for (int i = 0; i < dates.Count; i++)
             {
                 DateTime date = dates[i];
-                var cell = new MonthCell
+                var cell = CellTemplate.Apply(new MonthCell
                 {
                     DateTime = date,
                     DateText = date.Day.ToString(CultureInfo.CurrentCulture),
                     BorderBrush = lineBrush,
                     BorderThickness = new Thickness(0, 1, i % 7 == 6 ? 0 : 1, 0),
                     ClipToBounds = true
-                };
+                });
                 var stack = new StackPanel();
                 stack.Children.Add(new TextBlock
                 {
@@ -449,16 +446,16 @@ namespace Syncfusion.UI.Xaml.Scheduler
             for (int i = 0; i < slotCount; i++)
             {
                 DateTime time = DateTime.Today.AddHours(startHour).AddMinutes(i * intervalMinutes);
-                ruler.Children.Add(new TimeRulerCell
+                ruler.Children.Add(CellTemplate.Apply(new TimeRulerCell
                 {
                     Height = SlotHeight,
                     BorderBrush = lineBrush,
                     BorderThickness = new Thickness(0, 0, 1, 1),
                     Content = new TextBlock { Text = time.ToString(DaysViewSettings.TimeRulerFormat ?? "HH:mm", CultureInfo.CurrentCulture), Foreground = textBrush, Margin = new Thickness(4, 2, 4, 0), FontSize = 11 }
-                });
+                }));
             }
 
-            var allDay = new AllDayAppointmentViewControl { BorderBrush = lineBrush, BorderThickness = new Thickness(0, 1, 0, 1), MinHeight = 25 };
+            var allDay = CellTemplate.Apply(new AllDayAppointmentViewControl { BorderBrush = lineBrush, BorderThickness = new Thickness(0, 1, 0, 1), MinHeight = 25 });
             var allDayGrid = new Grid();
             allDayGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(RulerWidth) });
             allDay.Content = allDayGrid;
@@ -493,7 +490,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
                 var slots = new StackPanel();
                 for (int i = 0; i < slotCount; i++)
                 {
-                    slots.Children.Add(new TimeSlotCell { Height = SlotHeight, BorderBrush = lineBrush, BorderThickness = new Thickness(1, 0, 0, 1) });
+                    slots.Children.Add(CellTemplate.Apply(new TimeSlotCell { Height = SlotHeight, BorderBrush = lineBrush, BorderThickness = new Thickness(1, 0, 0, 1) }));
                 }
                 column.Children.Add(slots);
                 List<ScheduleAppointment> timed = appointments.Where(a => !IsInAllDayStrip(a) && a.StartTime < visibleEnd && DayEnd(a) > visibleStart).ToList();
@@ -551,7 +548,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
         {
             var text = new TextBlock
             {
-                Text = ViewType == SchedulerViewType.Month || ViewType == SchedulerViewType.TimelineMonth
+                Text = ViewType == SchedulerViewType.Month
                     ? CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedDayName(date.DayOfWeek)
                     : CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedDayName(date.DayOfWeek) + " " + date.Day.ToString(CultureInfo.CurrentCulture),
                 Foreground = textBrush,
@@ -640,12 +637,12 @@ namespace Syncfusion.UI.Xaml.Scheduler
                 {
                     pressedAppointment = appointment;
                     pressPoint = e.GetPosition(root);
-                    AppointmentTapped?.Invoke(this, new AppointmentTappedArgs { Appointment = appointment });
+                    AppointmentTapped?.Invoke(this, new AppointmentTappedArgs());
                     e.Handled = true;
                 }
                 else
                 {
-                    CellTapped?.Invoke(this, new CellTappedEventArgs { DateTime = time });
+                    CellTapped?.Invoke(this, new CellTappedEventArgs());
                 }
             };
             area.MouseRightButtonUp += (s, e) =>
@@ -726,7 +723,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
                 Mouse.OverrideCursor = Cursors.SizeAll;
                 root.CaptureMouse();
             }
-            AppointmentDragOver?.Invoke(this, new AppointmentDragOverEventArgs { Appointment = pressedAppointment, DraggingPoint = e.GetPosition(this) });
+            AppointmentDragOver?.Invoke(this, new AppointmentDragOverEventArgs { DraggingPoint = e.GetPosition(this) });
         }
 
         private void Root_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -833,11 +830,6 @@ namespace Syncfusion.UI.Xaml.Scheduler
             {
                 if (item == null)
                 {
-                    continue;
-                }
-                if (item is ScheduleAppointment own)
-                {
-                    list.Add(own);
                     continue;
                 }
                 object start = Read(item, mapping.StartTime);

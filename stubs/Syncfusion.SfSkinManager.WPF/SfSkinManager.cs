@@ -9,32 +9,21 @@ using System.Windows.Markup;
 
 namespace Syncfusion.SfSkinManager
 {
-    /// <summary>
-    /// Settings of one theme (colours, palette), registered by theme name.
-    /// </summary>
-    public interface IThemeSetting
-    {
-    }
-
     public class Theme
     {
-        public Theme()
-        {
-        }
-
         public Theme(string themeName)
         {
             ThemeName = themeName;
         }
 
-        public string ThemeName { get; set; }
+        public string ThemeName { get; }
     }
 
     public static class SfSkinManager
     {
-        private static readonly Dictionary<string, IThemeSetting> themeSettings = new Dictionary<string, IThemeSetting>();
+        private static readonly Dictionary<string, object> themeSettings = new Dictionary<string, object>();
 
-        public static readonly DependencyProperty ThemeProperty =
+        private static readonly DependencyProperty ThemeProperty =
             DependencyProperty.RegisterAttached("Theme", typeof(Theme), typeof(SfSkinManager),
                 new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 
@@ -48,7 +37,10 @@ namespace Syncfusion.SfSkinManager
             obj.SetValue(ThemeProperty, value);
         }
 
-        public static void RegisterThemeSettings(string themeName, IThemeSetting themeSetting)
+        /// <summary>
+        /// Keeps a theme's settings (colours, palette) under its name.
+        /// </summary>
+        public static void RegisterThemeSettings(string themeName, object themeSetting)
         {
             if (string.IsNullOrEmpty(themeName))
             {

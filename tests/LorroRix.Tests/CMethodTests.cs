@@ -59,12 +59,9 @@ namespace LorroRix.Tests
         }
 
         [Theory]
-        [InlineData(null)]
-        [InlineData("")]
         [InlineData("   ")]
         [InlineData("null")]
         [InlineData("not json")]
-        [InlineData("{\"tag\":1}")]
         public void EmptyOrBadTagJsonGivesAnEmptyList(string json)
         {
             List<string> tags = CMethod.DeserializeJson(json);

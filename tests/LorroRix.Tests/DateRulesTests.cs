@@ -4,6 +4,9 @@ using Xunit;
 
 namespace LorroRix.Tests
 {
+    /// <summary>
+    /// Times as the server writes them (China Standard Time) and as the app shows and stores them.
+    /// </summary>
     public class DateRulesTests
     {
         [Fact]
@@ -33,6 +36,38 @@ namespace LorroRix.Tests
             Assert.Equal(DateTime.MinValue, TimeZoneUtils.ConversionTimeZone(null));
             DateTime local = new DateTime(2026, 1, 15, 8, 30, 0, DateTimeKind.Local);
             Assert.Equal(local, TimeZoneUtils.ConversionTimeZone(local));
+        }
+
+        [Fact]
+        public void MissingTimeIsEmptyTextAndNullForPlans()
+        {
+            DateTime? none = null;
+            Assert.Equal(string.Empty, TimeCov.ToDateTimeStr(none));
+            Assert.Equal(string.Empty, none.ToDateTimeStr(true));
+            Assert.Null(none.ToDateTimeStrEx());
+        }
+
+        [Fact]
+        public void TimeReadFromServerOrTableIsWrittenBackUnchanged()
+        {
+            // Parsed text has no kind: it already is in the server's zone.
+            DateTime? parsed = DateTime.Parse("2026-01-15 08:30:05");
+            Assert.Equal("2026-01-15 08:30:05", parsed.ToDateTimeStr());
+            Assert.Equal("2026-01-15 08:30:05", parsed.ToDateTimeStr(true));
+            Assert.Equal("2026-01-15 08:30:05", parsed.ToDateTimeStrEx());
+        }
+
+        [Fact]
+        public void LocalClockTimeIsStoredInServerZoneAndShownBackAsLocal()
+        {
+            DateTime local = new DateTime(2026, 7, 1, 23, 45, 10, DateTimeKind.Local);
+            string stored = TimeCov.ToDateTimeStr(local, true);
+            // What the tables keep is read through TimeZoneUtils for display: the same local time.
+            Assert.Equal("2026-07-01 23:45:10", TimeZoneUtils.ConversionTimeZoneByStr(stored));
+            // China Standard Time is UTC+8 all year.
+            Assert.Equal(local.ToUniversalTime().AddHours(8).ToString("yyyy-MM-dd HH:mm:ss"), stored);
+            // Without the flag the local clock time is sent as it is.
+            Assert.Equal("2026-07-01 23:45:10", TimeCov.ToDateTimeStr(local, false));
         }
     }
 }
