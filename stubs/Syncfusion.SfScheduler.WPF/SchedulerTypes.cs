@@ -96,6 +96,14 @@ namespace Syncfusion.UI.Xaml.Scheduler
         public TimeSpan TimeInterval { get; } = TimeSpan.FromMinutes(60);
     }
 
+    /// <summary>
+    /// The month view's settings; a MonthCellTemplateSelector picks each day cell's template.
+    /// </summary>
+    public class MonthViewSettings
+    {
+        public DataTemplateSelector MonthCellTemplateSelector { get; set; }
+    }
+
     public class DragDropSettings
     {
         public bool AllowNavigate { get; set; } = true;

@@ -1,6 +1,7 @@
 // Stand-in for Syncfusion.SfScheduler.WPF's SfScheduler (the scheduler control).
 // A plain stand-in: it lays out the ItemsSource appointments of the displayed range by the
-// AppointmentMapping names and raises the events the app handles.
+// AppointmentMapping names, heads each month-view day with the MonthViewSettings selector's
+// template, and raises the events the app handles.
 
 using System;
 using System.Collections;
@@ -14,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
@@ -142,6 +144,8 @@ namespace Syncfusion.UI.Xaml.Scheduler
         public TimelineViewSettings TimelineViewSettings { get; } = new TimelineViewSettings();
 
         public DragDropSettings DragDropSettings { get; } = new DragDropSettings();
+
+        public MonthViewSettings MonthViewSettings { get; set; } = new MonthViewSettings();
 
         public event EventHandler<SchedulerContextMenuOpeningEventArgs> SchedulerContextMenuOpening;
         public event EventHandler<AppointmentResizingEventArgs> AppointmentResizing;
@@ -396,14 +400,18 @@ namespace Syncfusion.UI.Xaml.Scheduler
                     ClipToBounds = true
                 });
                 var stack = new StackPanel();
-                stack.Children.Add(new TextBlock
+                FrameworkElement dayHeader = new TextBlock { Text = cell.DateText, Margin = new Thickness(4, 2, 4, 2) };
+                // A selector's template replaces the day number; it binds to what the selector wrote into the cell.
+                DataTemplate dayTemplate = MonthViewSettings?.MonthCellTemplateSelector?.SelectTemplate(date, cell);
+                if (dayTemplate?.LoadContent() is FrameworkElement templated)
                 {
-                    Text = cell.DateText,
-                    Margin = new Thickness(4, 2, 4, 2),
-                    Foreground = textBrush,
-                    Opacity = date.Month == DisplayDate.Month ? 1 : 0.45,
-                    FontWeight = date == DateTime.Today ? FontWeights.Bold : FontWeights.Normal
-                });
+                    templated.DataContext = cell;
+                    dayHeader = templated;
+                }
+                TextElement.SetForeground(dayHeader, textBrush);
+                TextElement.SetFontWeight(dayHeader, date == DateTime.Today ? FontWeights.Bold : FontWeights.Normal);
+                dayHeader.Opacity = date.Month == DisplayDate.Month ? 1 : 0.45;
+                stack.Children.Add(dayHeader);
                 foreach (ScheduleAppointment appointment in appointments.Where(a => a.StartTime < date.AddDays(1) && DayEnd(a) > date))
                 {
                     stack.Children.Add(MakeChip(appointment, true));
