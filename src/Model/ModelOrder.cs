@@ -70,7 +70,7 @@ namespace LorroRix.Model
         /// </summary>
         public string unit { set; get; }
         /// <summary>
-        /// 支付渠道 xwpay（微信）  huaweipay（华为）
+        /// 支付渠道 wxpay（微信）  huaweipay（华为）
         /// </summary>
         public string pay_channel { set; get; }
         /// <summary>
@@ -119,7 +119,7 @@ namespace LorroRix.Model
         public bool IsDisplayRefund()
         {
             // Exact, case-sensitive match; a null or any other channel hides the refund button.
-            if (pay_channel == "xwpay") //微信
+            if (pay_channel == "wxpay") //微信
             {
                 return true;
             }
@@ -189,7 +189,7 @@ namespace LorroRix.Model
             // Maps the channel code to a display name; the switch matches exact strings only.
             switch (pay_channel)
             {
-                case "xwpay":
+                case "wxpay":
                     return "微信支付";
                 case "huaweipay":
                     return "华为支付";

@@ -1,6 +1,6 @@
 // Stands for the app's cloud server (the addresses in src/Api/ApiBase.cs). Start it with
 //   dotnet run --project stubs/LorroRix.Server -- --urls http://127.0.0.1:5080
-// and set server_url in the app's App.config to that address.
+// the address that server_url in the app's App.config ships with.
 using System;
 using System.IO;
 using Microsoft.AspNetCore.Builder;

@@ -18,8 +18,6 @@ namespace LorroRix.Server
         public int code { get; set; }
         public string msg { get; set; }
         public object data { get; set; }
-        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
-        public string tradeNo { get; set; }
 
         public static Reply Ok(object data)
         {
@@ -152,12 +150,14 @@ namespace LorroRix.Server
             handlers["/register_days"] = c => Reply.Ok((ServerStore.Now().Date - DateTime.Parse(c.user.create_time, CultureInfo.InvariantCulture).Date).Days + 1);
             handlers["/product_list"] = c => Reply.Ok(ReadFile("products.json").Children<JObject>()
                 .Where(p => c.body["product_type"] == null || (string)p["cur_type"] == (string)c.body["product_type"]).ToList());
-            handlers["pay/unified_order"] = UnifiedOrder;
+            // No payment provider stands behind this server: no QR code is made, and the attempt's
+            // order is the one the client records through add_order.
+            handlers["pay/unified_order"] = c => Reply.Fail(Failed, "online payment is not available on this server");
             handlers["pay/add_order"] = c => Reply.Ok(new { transaction_id = (string)AddOrder(c.user, c.body, (string)c.body["pay_channel"], (string)c.body["price"], (string)c.body["price_unit"])["transaction_id"] });
             handlers["pay/queryOrder"] = c => c.user.orders.Exists(o => (string)o["transaction_id"] == FirstString(c.body, "tradeNo", "trade_no", "transaction_id")) ? Reply.Ok(0) : Reply.Fail(Failed, "order not found");
             handlers["pay/refundOrder"] = c => Reply.Fail(Failed, "the order was not paid, so there is nothing to refund");
             handlers["pay/order_list"] = c => Reply.Ok(new { is_have_refund = 0, order_list = c.user.orders });
-            handlers["pay/order_reward_list"] = c => Reply.Ok(new { is_have_refund = 0, order_list = c.user.orders.Where(o => (int)o["is_reward"] == 1).ToList() });
+            handlers["pay/order_reward_list"] = handlers["pay/order_list"];
             // No recharge promotion runs here: data null is "no activity" to the client.
             handlers["/activity_status"] = c => Reply.Ok(null);
 
@@ -436,13 +436,6 @@ namespace LorroRix.Server
                 key = key,
                 passwd_hash = openType == "mail" ? ServerStore.HashPassword((string)data["passwd"]) : null
             };
-        }
-
-        private Reply UnifiedOrder(Call c)
-        {
-            var order = AddOrder(c.user, c.body, "wxpay", null, null);
-            // No payment provider stands behind this server: the order stays unpaid and no QR code is made.
-            return new Reply { code = Failed, msg = "online payment is not available on this server", tradeNo = (string)order["transaction_id"] };
         }
 
         private JObject AddOrder(UserRecord user, JObject body, string payChannel, string amount, string unit)

@@ -137,12 +137,15 @@ namespace LorroRix.Tests
         public async Task OrdersStayUnpaidAndVipDaysStayZero()
         {
             string token = await Login("code-4");
+            // One WeChat attempt, as the membership page makes it: add_order, then unified_order.
+            await Post("pay/secret/add_order", new { product_id = "pro_year_cny", price = "9800", price_unit = "CNY", pay_channel = "wxpay", trade_type = "NATIVE", client_type = "pc", nonce = "n" }, token);
             var order = await Post("pay/secret/unified_order", new { product_id = "pro_year_cny", trade_type = "NATIVE", client_type = "pc", nonce_str = "n" }, token);
             Assert.NotEqual(0, (int)order["code"]);
             await Post("pay/secret/add_order", new { product_id = "pro_year_usd", price = "1999", price_unit = "USD", pay_channel = "paypal", trade_type = "", client_type = "pc", nonce = "n" }, token);
 
-            var orders = (JArray)(await Post("pay/secret/order_list", new { }, token))["data"]["order_list"];
-            Assert.Equal(2, orders.Count);
+            // The Orders tab asks order_reward_list: every order the user made, one per attempt.
+            var orders = (JArray)(await Post("pay/secret/order_reward_list", new { }, token))["data"]["order_list"];
+            Assert.Equal(new[] { "wxpay", "paypal" }, orders.Select(o => (string)o["pay_channel"]));
             Assert.All(orders, o => Assert.Equal(0, (int)o["is_over"]));
             Assert.NotEqual(0, (int)(await Post("pay/secret/refundOrder", new { transaction_id = (string)orders[0]["transaction_id"], nonce = "n" }, token))["code"]);
             Assert.Equal(0, (int)(await Post("secret/vip_days", null, token))["data"]["vip_days"]);
