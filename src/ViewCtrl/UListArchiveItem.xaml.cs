@@ -18,14 +18,14 @@ namespace LorroRix.ViewCtrl
     public partial class uListArchiveItem : System.Windows.Controls.UserControl,INotifyPropertyChanged
     {
 
-        public static readonly DependencyProperty PageLockProperty = DependencyProperty.Register("PageLock", typeof(bool), typeof(uListArchiveItem), new PropertyMetadata(null));
-        public static readonly DependencyProperty IsShowControlProperty = DependencyProperty.Register("IsShowControl", typeof(bool), typeof(uListArchiveItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty PageLockProperty = DependencyProperty.Register("PageLock", typeof(bool), typeof(uListArchiveItem), new PropertyMetadata(false));
+        public static readonly DependencyProperty IsShowControlProperty = DependencyProperty.Register("IsShowControl", typeof(bool), typeof(uListArchiveItem), new PropertyMetadata(false));
         public static readonly DependencyProperty DoneContentProperty = DependencyProperty.Register(
            "DoneContent", typeof(string), typeof(uListArchiveItem), new PropertyMetadata(DoneContentPropertyChangedCallback));
         public static readonly DependencyProperty mFontSizeProperty = DependencyProperty.Register(
             "mFontSize", typeof(int), typeof(uListArchiveItem), new PropertyMetadata(mFontSizePropertyChangedCallback));
-        public static readonly DependencyProperty mBoardMarginMainProperty = DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uListArchiveItem), new PropertyMetadata(null));
-        public static readonly DependencyProperty mEllipseMarginProperty = DependencyProperty.Register("mEllipseMargin", typeof(Thickness), typeof(uListArchiveItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty mBoardMarginMainProperty = DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uListArchiveItem), new PropertyMetadata(new Thickness()));
+        public static readonly DependencyProperty mEllipseMarginProperty = DependencyProperty.Register("mEllipseMargin", typeof(Thickness), typeof(uListArchiveItem), new PropertyMetadata(new Thickness()));
 
         public static readonly RoutedEvent DoubleClickEvent = EventManager.RegisterRoutedEvent(
             "DoubleClick", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<object>), typeof(uListArchiveItem));

@@ -31,12 +31,12 @@ namespace LorroRix.ViewCtrl
         /// <summary>
         /// 最小值属性
         /// </summary>
-        public static readonly DependencyProperty MinNumberProperty = DependencyProperty.Register("MinNumber", typeof(int), typeof(uChooseNumberEx), new PropertyMetadata(null));
+        public static readonly DependencyProperty MinNumberProperty = DependencyProperty.Register("MinNumber", typeof(int), typeof(uChooseNumberEx), new PropertyMetadata(0));
 
         /// <summary>
         /// 最大值属性
         /// </summary>
-        public static readonly DependencyProperty MaxNumberProperty = DependencyProperty.Register("MaxNumber", typeof(int), typeof(uChooseNumberEx), new PropertyMetadata(null));
+        public static readonly DependencyProperty MaxNumberProperty = DependencyProperty.Register("MaxNumber", typeof(int), typeof(uChooseNumberEx), new PropertyMetadata(0));
 
         #endregion
 

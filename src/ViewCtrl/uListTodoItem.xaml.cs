@@ -113,7 +113,7 @@ public partial class uListTodoItem : UserControl, INotifyPropertyChanged
     }
     // 依赖属性的注册应该使用静态只读字段
     public static readonly DependencyProperty IsShowControlProperty =
-        DependencyProperty.Register("IsShowControl", typeof(bool), typeof(uListTodoItem), new PropertyMetadata(null));
+        DependencyProperty.Register("IsShowControl", typeof(bool), typeof(uListTodoItem), new PropertyMetadata(false));
 
 
 
@@ -154,7 +154,7 @@ public partial class uListTodoItem : UserControl, INotifyPropertyChanged
     /// Defaults to Visible, so the reminder badge shows unless the host collapses it.
     /// </summary>
     public static readonly DependencyProperty IsShowRemindProperty =
-        DependencyProperty.Register("IsShowRemind", typeof(Visibility), typeof(uListTodoItem), new PropertyMetadata(null));
+        DependencyProperty.Register("IsShowRemind", typeof(Visibility), typeof(uListTodoItem), new PropertyMetadata(Visibility.Visible));
 
 
 
@@ -255,7 +255,7 @@ public partial class uListTodoItem : UserControl, INotifyPropertyChanged
         set { SetValue(mBoardMarginMainProperty, value); }
     }
     public static readonly DependencyProperty mBoardMarginMainProperty =
-        DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uListTodoItem), new PropertyMetadata(null));
+        DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uListTodoItem), new PropertyMetadata(new Thickness()));
 
 
     public Thickness mEllipseMargin
@@ -264,7 +264,7 @@ public partial class uListTodoItem : UserControl, INotifyPropertyChanged
         set { SetValue(mEllipseMarginProperty, value); }
     }
     public static readonly DependencyProperty mEllipseMarginProperty =
-        DependencyProperty.Register("mEllipseMargin", typeof(Thickness), typeof(uListTodoItem), new PropertyMetadata(null));
+        DependencyProperty.Register("mEllipseMargin", typeof(Thickness), typeof(uListTodoItem), new PropertyMetadata(new Thickness()));
 
     public bool IsCanSort
     {
@@ -272,7 +272,7 @@ public partial class uListTodoItem : UserControl, INotifyPropertyChanged
         set { SetValue(IsCanSortProperty, value); }
     }
     public static readonly DependencyProperty IsCanSortProperty =
-        DependencyProperty.Register("IsCanSort", typeof(bool), typeof(uListTodoItem), new PropertyMetadata(null));
+        DependencyProperty.Register("IsCanSort", typeof(bool), typeof(uListTodoItem), new PropertyMetadata(false));
 
 
     #endregion

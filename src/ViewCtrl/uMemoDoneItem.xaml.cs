@@ -26,11 +26,11 @@ namespace LorroRix.ViewCtrl
             Utils.ResourceUtils.SetDynamicResourceKey(btnDel, ToolTipProperty, "ButtonDeleteEaasyTip");
         }
 
-        public static readonly DependencyProperty PageLockProperty = DependencyProperty.Register("PageLock", typeof(bool), typeof(uMemoDoneItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty PageLockProperty = DependencyProperty.Register("PageLock", typeof(bool), typeof(uMemoDoneItem), new PropertyMetadata(false));
 
         public static readonly DependencyProperty ClientUpdateTimeStrProperty = DependencyProperty.Register("ClientUpdateTimeStr", typeof(string), typeof(uMemoDoneItem), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty IsTimeVisibleProperty = DependencyProperty.Register("IsTimeVisible", typeof(bool), typeof(uMemoDoneItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty IsTimeVisibleProperty = DependencyProperty.Register("IsTimeVisible", typeof(bool), typeof(uMemoDoneItem), new PropertyMetadata(false));
 
         public static readonly DependencyProperty MemoNameProperty = DependencyProperty.Register("MemoName", typeof(string), typeof(uMemoDoneItem), new PropertyMetadata(MemoNamePropertyChangedCallback));
 
@@ -40,9 +40,9 @@ namespace LorroRix.ViewCtrl
 
         public static readonly DependencyProperty mFontSizeProperty = DependencyProperty.Register("mFontSize", typeof(int), typeof(uMemoDoneItem), new PropertyMetadata(mFontSizePropertyChangedCallback));
 
-        public static readonly DependencyProperty mBoardMarginMainProperty = DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uMemoDoneItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty mBoardMarginMainProperty = DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uMemoDoneItem), new PropertyMetadata(new Thickness()));
 
-        public static readonly DependencyProperty mEllipseMarginProperty = DependencyProperty.Register("mEllipseMargin", typeof(Thickness), typeof(uMemoDoneItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty mEllipseMarginProperty = DependencyProperty.Register("mEllipseMargin", typeof(Thickness), typeof(uMemoDoneItem), new PropertyMetadata(new Thickness()));
 
 
         private void uListMemoItem_Loaded(object sender, RoutedEventArgs e)

@@ -44,13 +44,13 @@ namespace LorroRix.ViewCtrl
             get { return (string)GetValue(BoardIdProperty); }
             set { SetValue(BoardIdProperty, value); }
         }
-        public static readonly DependencyProperty PageLockProperty = DependencyProperty.Register("PageLock", typeof(bool), typeof(uMemoItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty PageLockProperty = DependencyProperty.Register("PageLock", typeof(bool), typeof(uMemoItem), new PropertyMetadata(false));
         public bool PageLock
         {
             get { return (bool)GetValue(PageLockProperty); }
             set { SetValue(PageLockProperty, value); }
         }
-        public static readonly DependencyProperty IsShowControlProperty = DependencyProperty.Register("IsShowControl", typeof(bool), typeof(uMemoItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty IsShowControlProperty = DependencyProperty.Register("IsShowControl", typeof(bool), typeof(uMemoItem), new PropertyMetadata(false));
         public bool IsShowControl
         {
             get { return (bool)GetValue(IsShowControlProperty); }
@@ -126,14 +126,14 @@ namespace LorroRix.ViewCtrl
         }
         #endregion
 
-        public static readonly DependencyProperty mBoardMarginMainProperty = DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uMemoItem), new PropertyMetadata(null));//注册依赖属性与依赖属性变化事件
+        public static readonly DependencyProperty mBoardMarginMainProperty = DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uMemoItem), new PropertyMetadata(new Thickness()));//注册依赖属性与依赖属性变化事件
         public Thickness mBoardMarginMain
         {
             get { return (Thickness)GetValue(mBoardMarginMainProperty); }
             set { SetValue(mBoardMarginMainProperty, value); }
         }
 
-        public static readonly DependencyProperty mEllipseMarginProperty = DependencyProperty.Register("mEllipseMargin", typeof(Thickness), typeof(uMemoItem), new PropertyMetadata(null));//注册依赖属性与依赖属性变化事件
+        public static readonly DependencyProperty mEllipseMarginProperty = DependencyProperty.Register("mEllipseMargin", typeof(Thickness), typeof(uMemoItem), new PropertyMetadata(new Thickness()));//注册依赖属性与依赖属性变化事件
         public Thickness mEllipseMargin
         {
             get { return (Thickness)GetValue(mEllipseMarginProperty); }

@@ -408,7 +408,7 @@ namespace LorroRix.ViewCtrl
         /// PageLock, set by the owner, suppresses the hover buttons.
         /// </summary>
         public static readonly DependencyProperty PageLockProperty =
-                             DependencyProperty.Register("PageLock", typeof(bool), typeof(uScheduleItem), new PropertyMetadata(null));
+                             DependencyProperty.Register("PageLock", typeof(bool), typeof(uScheduleItem), new PropertyMetadata(false));
 
         /// <summary>
         /// A change of text colour repaints the whole entry through InitData.
@@ -423,7 +423,7 @@ namespace LorroRix.ViewCtrl
         /// Margin applied to the root grid through binding.
         /// </summary>
         public static readonly DependencyProperty mBoardMarginMainProperty =
-                     DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uScheduleItem), new PropertyMetadata(null));
+                     DependencyProperty.Register("mBoardMarginMain", typeof(Thickness), typeof(uScheduleItem), new PropertyMetadata(new Thickness()));
 
         /// <summary>
         /// StartTime and EndTime are preformatted strings displayed as given. The control does not
