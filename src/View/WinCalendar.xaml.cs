@@ -149,6 +149,8 @@ namespace LorroRix.View
                 // the window carries on partly initialised.
                 this.modelPlugin = CState.appData.appPluginData.GetFixPluginByBoardId(boardId);
                 this.pluginId = modelPlugin.pluginId;
+                this.SettingMenu.PluginId = this.pluginId;
+                this.WidgetSet.PluginId = this.pluginId;
                 this.SettingMenu.BdMain.CornerRadius = new CornerRadius(0);
                 var theme = new Windows11DarkThemeSettings
                 {

@@ -171,6 +171,13 @@ namespace LorroRix.View
                 this.SetNetworkVisiable();
                 this.SetControlVisiable(System.Windows.Visibility.Hidden);
                 this.SettingMenu.UpdateLockStatus(this.pageLock);
+                // The menus and the style panel act on this widget and its current board.
+                this.SettingMenu.PluginId = this.pluginId;
+                this.WidgetSet.PluginId = this.pluginId;
+                this.ListMenu.UpdateChooseData(this.boardId, this.boardType);
+                this.SettingMenu.UpdateBoardId(this.boardId);
+                this.SettingMenu.UpdateBoardType(this.boardType);
+                this.WidgetSet.UpdateSource(this.boardType);
                 this.InitMenu();
                 this.FitterUi();
                 this.InitData(false);

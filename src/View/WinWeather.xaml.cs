@@ -83,6 +83,10 @@ namespace LorroRix.View
 
                 pluginId = modelPlugin.pluginId;
                 boardType = 1;
+                SettingMenu.PluginId = pluginId;
+                SettingMenu.UpdateBoardType(boardType);
+                WidgetSet.PluginId = pluginId;
+                WidgetSet.UpdateSource(boardType);
 
                 new ResizeWinHelper2(this, new Rectangle[] { ResizeLeft, ResizeRight });
                 InitPageUI(left, top);

@@ -41,6 +41,14 @@ namespace LorroRix.ViewCtrl
             remove { RemoveHandler(BtnDeleteEvent, value); }
         }
 
+        public static readonly DependencyProperty PageLockProperty = DependencyProperty.Register("PageLock", typeof(bool), typeof(uListDoneItem), new PropertyMetadata(null));
+
+        public bool PageLock
+        {
+            get { return (bool)GetValue(PageLockProperty); }
+            set { SetValue(PageLockProperty, value); }
+        }
+
         public uListDoneItem()
         {
             InitializeComponent();
@@ -65,6 +73,8 @@ namespace LorroRix.ViewCtrl
 
         private void uListDoneItem_MouseEnter(object sender, MouseEventArgs e)
         {
+            // A locked widget shows no restore or delete.
+            if (PageLock) return;
             btnDel.Visibility = Visibility.Visible;
             btnChange.Visibility = Visibility.Visible;
         }
@@ -77,6 +87,7 @@ namespace LorroRix.ViewCtrl
 
         private void uListDoneItem_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            if (PageLock) return;
             RaiseEvent(new RoutedEventArgs(DoubleClickEvent, this));
         }
 
