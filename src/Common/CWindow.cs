@@ -1669,10 +1669,19 @@ namespace LorroRix.Common
                 foreach (Window item in Application.Current.Windows)
                 {
                     // Matches only the exact type WinMainItem, so subclasses are skipped. Every
-                    // open instance reloads its tags.
+                    // open instance reloads its tags; one editing an item keeps that item's tags
+                    // checked, since its save reads the checked chips.
                     if (item.GetType() == typeof(WinMainItem))
                     {
-                        ((item as WinMainItem)).InitTag();
+                        WinMainItem winMainItem = item as WinMainItem;
+                        if (winMainItem.modelList != null)
+                        {
+                            winMainItem.InitEditTag(winMainItem.modelList.tag_list);
+                        }
+                        else
+                        {
+                            winMainItem.InitTag();
+                        }
                     }
                 }
             }

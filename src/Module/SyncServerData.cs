@@ -263,8 +263,12 @@ namespace LorroRix.Module
                             CState.loginShare.isExpire = false;
                         }
 
-                        CState.windowControl.UpdateVipStatus();
-                        CState.windowControl.UpdateMemberMask();
+                        // This runs on the sync worker; the windows are updated on the UI thread.
+                        System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            CState.windowControl.UpdateVipStatus();
+                            CState.windowControl.UpdateMemberMask();
+                        });
                     }
                 }
             }

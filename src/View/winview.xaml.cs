@@ -72,7 +72,6 @@ namespace LorroRix.View
             try
             {
                 CMethodWin.SetFormStyle(this, ETypeLayer.normal);
-                titleBar.InitNotice();
                 // The notice request runs on a thread-pool thread so loading does not block the UI
                 // thread. GetAppNoticeAsync catches its own errors.
                 await Task.Run(() =>
@@ -109,14 +108,17 @@ namespace LorroRix.View
                 // must handle null as well as an empty list.
                 CState.appData.noticeList = null;
             }
+            // The title bar shows the notices fetched here, set on the UI thread.
+            System.Windows.Application.Current.Dispatcher.Invoke(() => titleBar.InitNotice());
         }
         private void Window_Closed(object sender, EventArgs e)
         {
             try
             {
-                // Clearing the static reference makes the next Instance read build a new window
-                // instead of returning this closed one.
+                // Clearing the static and shared references makes the next page open build a new
+                // window instead of showing this closed one, however it was closed.
                 _instance = null;
+                CState.windowControl.winView = null;
                 BindingOperations.ClearAllBindings(this);
                 ReleaseResources();
                 this.Loaded -= Window_Loaded;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Collections.Generic;
-using LorroRix.Api;
 using LorroRix.Common;
 using LorroRix.Model;
 using LorroRix.Utils;
@@ -18,8 +17,6 @@ namespace LorroRix.ViewCtrl
     /// </summary>
     public partial class uTitleBar : UserControl
     {
-        ApiV5 apiV5 = new ApiV5();
-
         public uTitleBar()
         {
             InitializeComponent();
@@ -34,13 +31,14 @@ namespace LorroRix.ViewCtrl
         }
 
         /// <summary>
-        /// Callers cannot await this. A null or empty list, or no notice with text in the current
-        /// language, hides the icon and the bar. With two or more usable notices the method never
+        /// Shows CState.appData.noticeList, which WinView fetches off the UI thread. Callers cannot
+        /// await this. A null or empty list, or no notice with text in the current language, hides
+        /// the icon and the bar. With two or more usable notices the method never
         /// returns.
         /// </summary>
         public async void InitNotice()
         {
-            var ticket = apiV5.ApiOther.GetNoticeList();
+            var ticket = CState.appData.noticeList;
             if (ticket != null)
             {
                 if (ticket.Count == 0)

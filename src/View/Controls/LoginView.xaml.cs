@@ -233,9 +233,8 @@ namespace LorroRix.View.Controls
                     {
                         if (result.code == 0)
                         {
-                            // data holds a JSON array of strings, each an integer bit mask of
-                            // providers. bindCount counts entries, not bits, so one entry carrying
-                            // several providers counts once.
+                            // data holds a JSON array of strings, one ETypeLoginNew value per
+                            // linked provider. bindCount counts the entries.
                             var list = JsonConvert.DeserializeObject<List<string>>(result.data.ToString());
                             bindCount = list.Count;
                             BingLoginType(list);
@@ -243,7 +242,7 @@ namespace LorroRix.View.Controls
                         else
                         {
                             bindCount = 0;
-                            // A single "0" entry sets no bit. bindCount stays 0, so the
+                            // A single "0" entry matches no provider. bindCount stays 0, so the
                             // only-one-provider guard on unlinking does not fire after a failed
                             // list call.
                             List<string> list = new List<string>() { "0" };
@@ -321,21 +320,20 @@ namespace LorroRix.View.Controls
                 // A non-numeric entry throws here. The catch in InitLoginStatus logs it, and every
                 // provider item keeps its earlier text and clickable state.
                 int type = Convert.ToInt32(loginType);
-                // Each flag latches once true, so the order of entries does not matter and one
-                // entry may set several flags. bComiBox holds the microsoft bit and bGatePay the
-                // apple bit. bHuawei is tested but does not latch.
+                // Each entry is one ETypeLoginNew value and each flag latches once true.
+                // bComiBox holds microsoft and bGatePay apple.
                 if (!bWx)
-                    bWx = (type & (int)ETypeLoginNew.weixin) == (int)ETypeLoginNew.weixin;
+                    bWx = type == (int)ETypeLoginNew.weixin;
                 if (!bHuawei)
-                    bHuawei = (type & (int)ETypeLoginNew.huawei) == (int)ETypeLoginNew.huawei;
+                    bHuawei = type == (int)ETypeLoginNew.huawei;
                 if (!bQq)
-                    bQq = (type & (int)ETypeLoginNew.qq) == (int)ETypeLoginNew.qq;
+                    bQq = type == (int)ETypeLoginNew.qq;
                 if (!bGoogle)
-                    bGoogle = (type & (int)ETypeLoginNew.google) == (int)ETypeLoginNew.google;
+                    bGoogle = type == (int)ETypeLoginNew.google;
                 if (!bComiBox)
-                    bComiBox = (type & (int)ETypeLoginNew.microsoft) == (int)ETypeLoginNew.microsoft;
+                    bComiBox = type == (int)ETypeLoginNew.microsoft;
                 if (!bGatePay)
-                    bGatePay = (type & (int)ETypeLoginNew.apple) == (int)ETypeLoginNew.apple;
+                    bGatePay = type == (int)ETypeLoginNew.apple;
             }
 
             // A linked provider shows BingText and is not clickable. An unlinked one shows
@@ -592,8 +590,6 @@ namespace LorroRix.View.Controls
                     CState.loginShare.enabled = true;
                     InitLoginStatus();
                     CState.windowControl.winView.InitLoginStatus();
-                    // Sign-out unregisters the hotkeys; signing in registers them again.
-                    CState.hotKeyTask.InitHotKey();
 
                     bool hasLocalData = false;
                     // A first start or a newly created database counts as having no local data
@@ -637,6 +633,9 @@ namespace LorroRix.View.Controls
                         }
                         CState.appDataInit.Init(false);
                     }
+                    // Sign-out unregisters the hotkeys; they are registered again once the
+                    // signed-in user's THotKey rows are loaded above.
+                    CState.hotKeyTask.InitHotKey();
                 }
                 catch (Exception ex)
                 {

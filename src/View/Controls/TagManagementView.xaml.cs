@@ -592,6 +592,8 @@ namespace LorroRix.View.Controls
                 return;
             }
             CState.appData.appTagData.CreateTag(tagItem.tag_name.Trim());
+            // Open item editors show the new tag.
+            CState.windowControl.UpdateTag();
             // InitTag replaces the whole collection, so row objects held from before this call are
             // no longer in the list.
             InitTag();
@@ -604,6 +606,7 @@ namespace LorroRix.View.Controls
         {
             tagItem.modify_timeEx = CMethod.GetDateTimeNow();
             CState.appData.appTagData.ModifyTag(tagItem);
+            CState.windowControl.UpdateTag();
             InitTag();
         }
         /// <summary> 删除标签 </summary>
@@ -619,6 +622,7 @@ namespace LorroRix.View.Controls
             listBingLocalTag.Remove(tagItem);
 
             CState.appData.appTagData.DeleteTag(tagItem);
+            CState.windowControl.UpdateTag();
         }
         #endregion
 

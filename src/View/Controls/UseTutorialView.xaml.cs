@@ -721,25 +721,24 @@ namespace LorroRix.View.Controls
             foreach (var type in loginTypeList)
             {
                 // Each entry must be a numeric string. Convert.ToInt32 throws FormatException for
-                // anything else and OverflowException beyond the Int32 range. The value is tested
-                // as a bit mask, so one entry with several provider bits marks each of those
-                // providers.
+                // anything else and OverflowException beyond the Int32 range. Each entry is one
+                // ETypeLoginNew value.
                 int value = Convert.ToInt32(type);
 
                 // A flag that is true stays true. Later entries can only add providers, never
                 // clear one.
                 if (!isWeixin)
-                    isWeixin = (value & (int)ETypeLoginNew.weixin) == (int)ETypeLoginNew.weixin;
+                    isWeixin = value == (int)ETypeLoginNew.weixin;
                 if (!isGoogle)
-                    isGoogle = (value & (int)ETypeLoginNew.google) == (int)ETypeLoginNew.google;
+                    isGoogle = value == (int)ETypeLoginNew.google;
                 if (!isQQ)
-                    isQQ = (value & (int)ETypeLoginNew.qq) == (int)ETypeLoginNew.qq;
+                    isQQ = value == (int)ETypeLoginNew.qq;
                 if (!isMicrosoft)
-                    isMicrosoft = (value & (int)ETypeLoginNew.microsoft) == (int)ETypeLoginNew.microsoft;
+                    isMicrosoft = value == (int)ETypeLoginNew.microsoft;
                 if (!isHuawei)
-                    isHuawei = (value & (int)ETypeLoginNew.huawei) == (int)ETypeLoginNew.huawei;
+                    isHuawei = value == (int)ETypeLoginNew.huawei;
                 if (!isApple)
-                    isApple = (value & (int)ETypeLoginNew.apple) == (int)ETypeLoginNew.apple;
+                    isApple = value == (int)ETypeLoginNew.apple;
             }
 
 

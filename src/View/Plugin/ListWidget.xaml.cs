@@ -418,7 +418,7 @@ namespace LorroRix.View.Plugin
         private void ItemContainerGenerator_StatusChanged(object sender, EventArgs e)
         {
             // Runs on every generator status change but acts only while a new row is pending. It
-            // waits until the last container and its "txtToDo" box exist, so a change that fires
+            // waits until the last container and its "txtToDo" row exist, so a change that fires
             // too early is skipped. Clearing IsAddStatus after focusing makes later changes do
             // nothing.
             if (this.IsAddStatus)
@@ -431,10 +431,11 @@ namespace LorroRix.View.Plugin
                     {
                         ContentPresenter c = CMethodWin.FindVisualChild<ContentPresenter>(listBoxItem);
                         if (c == null) return;
-                        TextBox textBox = c.ContentTemplate.FindName("txtToDo", c) as TextBox;
-                        if (textBox != null)
+                        // "txtToDo" names the row's uListTodoItem; its TbContent is the text box.
+                        uListTodoItem todoItem = c.ContentTemplate.FindName("txtToDo", c) as uListTodoItem;
+                        if (todoItem != null)
                         {
-                            textBox.Focus();
+                            todoItem.TbContent.Focus();
                             listViewToDo.ScrollIntoView(listBoxItem);
                             this.IsAddStatus = false;
                             this.MainGrid.IsShowControl = true;
