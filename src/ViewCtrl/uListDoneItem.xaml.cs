@@ -41,7 +41,7 @@ namespace LorroRix.ViewCtrl
             remove { RemoveHandler(BtnDeleteEvent, value); }
         }
 
-        public static readonly DependencyProperty PageLockProperty = DependencyProperty.Register("PageLock", typeof(bool), typeof(uListDoneItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty PageLockProperty = DependencyProperty.Register("PageLock", typeof(bool), typeof(uListDoneItem), new PropertyMetadata(false));
 
         public bool PageLock
         {
