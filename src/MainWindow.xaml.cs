@@ -95,6 +95,8 @@ namespace LorroRix
 
                 // 스케줄 시스템 시작
                 Scheduler.SchedulerCenter.Instance.StartSchedule();
+                // Quartz keeps no jobs across runs; the stored reminders are queued again.
+                Scheduler.SchedulerCenter.Instance.AddStoredScheduleJobs(CState.appData.dicModelListAll.Values.ToList());
 
                 // 제3자 알림 폴러 시작
                 ThirdNotificationTask thirdNotificationTask = new ThirdNotificationTask();

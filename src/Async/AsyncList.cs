@@ -49,6 +49,8 @@ namespace LorroRix.Async
                 // dicModelListAll, so they have to be rebuilt after it is reloaded.
                 CState.appData.appListData.RefreshDoneDataSrc();//重建已完成内存记录
                 CState.appData.appPlanData.GetPlanTaskEnd(CState.appData.dicModelListAll); //重建清单对应计划里程碑日期
+                // Reminders of the items the sync brought.
+                Scheduler.SchedulerCenter.Instance.AddStoredScheduleJobs(CState.appData.dicModelListAll.Values.ToList());
 
 
                 //更新界面UI
@@ -155,6 +157,7 @@ namespace LorroRix.Async
                     // The derived data is rebuilt only after every server row has been merged.
                     CState.appData.appPlanData.GetPlanTaskEnd(CState.appData.dicModelListAll); //重建清单对应计划里程碑日期
                     CState.appData.appListData.RefreshDoneDataSrc(); //重建已完成内存记录
+                    Scheduler.SchedulerCenter.Instance.AddStoredScheduleJobs(CState.appData.dicModelListAll.Values.ToList());
                     //更新界面UI
                     if (Application.Current != null)
                     {

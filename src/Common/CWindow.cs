@@ -1466,6 +1466,8 @@ namespace LorroRix.Common
         {
             if (winCanlendar != null)
             {
+                // Applies a changed week start and timeline to the open board.
+                winCanlendar.InitPageData();
                 winCanlendar.InitData();
             }
         }

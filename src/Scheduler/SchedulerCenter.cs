@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using Quartz;
 using Quartz.Impl;
@@ -90,6 +91,21 @@ namespace LorroRix.Scheduler
             catch (Exception ex)
             {
                 WriteLog.Write("SchedulerCenter.AddScheduleJob", ex);
+            }
+        }
+
+        /// <summary>
+        /// Queues the stored reminders of the undone items (Quartz keeps its jobs only in memory):
+        /// at start and after a sync. AddScheduleJob keeps only those still ahead.
+        /// </summary>
+        public void AddStoredScheduleJobs(IEnumerable<ModelList> items)
+        {
+            foreach (ModelList item in items)
+            {
+                if (item.state == (int)Cenums.TodoListState.UnCollected)
+                {
+                    AddScheduleJob(item);
+                }
             }
         }
 

@@ -126,9 +126,8 @@ namespace LorroRix.ViewCtrl
             // either button works.
             if (!string.IsNullOrEmpty(TbCount.Text))
             {
-                // Rejects any step that would land on MinNumber or below. With MinNumber 1 and a
-                // shown value of 2, 2 - 1 = 1 <= 1, so the value can never go down to 1 itself.
-                if (((int)System.Convert.ToInt32(TbCount.Text) - 1) <= MinNumber)
+                // Rejects any step that would go below MinNumber.
+                if (((int)System.Convert.ToInt32(TbCount.Text) - 1) < MinNumber)
                 {
                     return;
                 }
@@ -141,9 +140,8 @@ namespace LorroRix.ViewCtrl
         {
             if (!string.IsNullOrEmpty(TbCount.Text))
             {
-                // Rejects any step that would land on MaxNumber or above. With MaxNumber 10, a
-                // shown 9 gives 10 >= 10, so 10 is never reached.
-                if (((int)System.Convert.ToInt32(TbCount.Text) + 1) >= MaxNumber)
+                // Rejects any step that would go above MaxNumber.
+                if (((int)System.Convert.ToInt32(TbCount.Text) + 1) > MaxNumber)
                 {
                     return;
                 }

@@ -75,5 +75,20 @@ namespace LorroRix.Tests
             SchedulerCenter.Instance.AddScheduleJob(none);
             Assert.Null(await scheduler.GetJobDetail(new JobKey(none.list_id, "remind")));
         }
+
+        [Fact]
+        public async Task StoredRemindersAreQueuedForUndoneItemsOnly()
+        {
+            ModelList undone = NewItem(DateTime.Now.AddDays(1), "undone");
+            undone.state = 0;
+            ModelList done = NewItem(DateTime.Now.AddDays(1), "done");
+            done.state = 1;
+            SchedulerCenter.Instance.AddStoredScheduleJobs(new[] { undone, done });
+
+            IScheduler scheduler = await GetScheduler();
+            Assert.NotNull(await scheduler.GetJobDetail(new JobKey(undone.list_id, "remind")));
+            Assert.Null(await scheduler.GetJobDetail(new JobKey(done.list_id, "remind")));
+            SchedulerCenter.Instance.DelScheduleJob(undone.list_id);
+        }
     }
 }

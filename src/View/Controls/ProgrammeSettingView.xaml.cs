@@ -527,6 +527,7 @@ namespace LorroRix.View.Controls
                         // Only the countdown board setting changes here; the schedule board filter
                         // is not saved.
                         countDownBoardSetting.DisplayHoliday = this.DisplayHolidayChk.IsChecked.Value;
+                        CState.appData.appFixBoard.UpdateBoardSetting(CString.countdown, countDownBoardSetting);
                     }
                 }
             }
