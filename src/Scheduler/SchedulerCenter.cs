@@ -95,8 +95,8 @@ namespace LorroRix.Scheduler
         }
 
         /// <summary>
-        /// Queues the stored reminders of the undone items (Quartz keeps its jobs only in memory):
-        /// at start and after a sync. AddScheduleJob keeps only those still ahead.
+        /// Queues the stored reminders of the undone items (Quartz keeps its jobs only in memory) and
+        /// drops those of done items: at start and after a sync. AddScheduleJob keeps only those still ahead.
         /// </summary>
         public void AddStoredScheduleJobs(IEnumerable<ModelList> items)
         {
@@ -105,6 +105,11 @@ namespace LorroRix.Scheduler
                 if (item.state == (int)Cenums.TodoListState.UnCollected)
                 {
                     AddScheduleJob(item);
+                }
+                else
+                {
+                    // Done here or on another device: its reminder no longer fires.
+                    DelScheduleJob(item.list_id);
                 }
             }
         }

@@ -82,6 +82,8 @@ namespace LorroRix.Tests
             ModelList undone = NewItem(DateTime.Now.AddDays(1), "undone");
             undone.state = 0;
             ModelList done = NewItem(DateTime.Now.AddDays(1), "done");
+            SchedulerCenter.Instance.AddScheduleJob(done);
+            // Done on another device: the sync brings it back done.
             done.state = 1;
             SchedulerCenter.Instance.AddStoredScheduleJobs(new[] { undone, done });
 
