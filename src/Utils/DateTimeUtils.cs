@@ -4,6 +4,7 @@ using System.Linq;
 using Ical.Net;
 using Ical.Net.CalendarComponents;
 using Ical.Net.DataTypes;
+using Ical.Net.Evaluation;
 
 namespace LorroRix.Utils {
     public static class DateTimeUtils {
@@ -28,19 +29,23 @@ namespace LorroRix.Utils {
         }
 
         /// <summary>
-        ///     Floating CalDateTime (wall-clock time, no zone); Ical.Net refuses DateTimeKind.Local
+        ///     CalDateTime in the machine's time zone, so a UTC UNTIL is compared in local time; Ical.Net refuses DateTimeKind.Local
         /// </summary>
         /// <param name="dt"></param>
         /// <returns></returns>
         public static CalDateTime ToCalDateTime(DateTime dt) {
-            return new CalDateTime(DateTime.SpecifyKind(dt, DateTimeKind.Unspecified));
+            return new CalDateTime(DateTime.SpecifyKind(dt, DateTimeKind.Unspecified), TimeZoneInfo.Local.Id);
         }
 
         /// <summary>
-        ///     Occurrences that start from start and before end, as a set (the form the callers read)
+        ///     Occurrences that start from start and before end, as a set (the form the callers read); none for a rule that can never occur
         /// </summary>
         public static HashSet<Occurrence> GetOccurrences(this RecurringComponent component, DateTime start, DateTime end) {
-            return component.GetOccurrences(ToCalDateTime(start)).TakeWhileBefore(ToCalDateTime(end)).ToHashSet();
+            try {
+                return component.GetOccurrences(ToCalDateTime(start)).TakeWhileBefore(ToCalDateTime(end)).ToHashSet();
+            } catch (EvaluationOutOfRangeException) {
+                return new HashSet<Occurrence>();
+            }
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Ical.Net;
@@ -127,6 +128,11 @@ namespace LorroRix.Utils {
                 }
 
                 // 有多个星期 如:FREQ=MONTHLY;BYDAY=1TU;BYDAY=2TU;BYDAY=4TU;INTERVAL=15;
+                // BYSETPOS picks from all the listed weekdays together, so it holds positions of one weekday only;
+                // mixed ones (1MO,2TU) stay in BYDAY as they are
+                if (pattern.ByDay.Any(day => day.Offset == null || day.DayOfWeek != pattern.ByDay[0].DayOfWeek)) {
+                    return rule;
+                }
                 var atlist = new System.Collections.Generic.List<int>();
                 foreach (WeekDay day in pattern.ByDay) {
                     if (day.Offset != null) {

@@ -787,7 +787,8 @@ namespace LorroRix.View
             // The frequency text must hold an integer, because Convert.ToInt32 throws on anything
             // else.
             pattern.Interval = Convert.ToInt32(TbFreq.TbFreqNum.Text);
-            if (EndDateTime.HasValue && EndDateTime != null) pattern.Until = DateTimeUtils.ToCalDateTime(EndDateTime.Value);
+            // UNTIL is floating (wall-clock time): Ical.Net takes no zone on it.
+            if (EndDateTime.HasValue && EndDateTime != null) pattern.Until = new CalDateTime(DateTime.SpecifyKind(EndDateTime.Value, DateTimeKind.Unspecified));
 
             if (TbDay.IsChecked())
             {

@@ -38,6 +38,8 @@ namespace Syncfusion.UI.Xaml.Scheduler
         public string IsAllDay { get; set; }
         public string StartTimeZone { get; set; }
         public string EndTimeZone { get; set; }
+        public string RecurrenceRule { get; set; }
+        public string RecurrenceExceptions { get; set; }
     }
 
     /// <summary>
@@ -213,12 +215,18 @@ namespace Syncfusion.UI.Xaml.Scheduler
     public class ViewPanel : Control
     {
         public Control HeaderControl { get; set; }
+        internal DayViewControl ViewControl { get; } = new DayViewControl();
     }
 
     public class ScrollPanel : Control
     {
+        internal ViewPanel MainView { get; } = new ViewPanel();
     }
 
+    /// <summary>
+    /// The current view; AllDayPanelHeight is how far down from the scheduler's top its all-day area
+    /// reaches while an appointment is dragged.
+    /// </summary>
     public class DayViewControl : Control
     {
         public double AllDayPanelHeight { get; set; }

@@ -1,7 +1,7 @@
 // Stand-in for Syncfusion.SfScheduler.WPF's SfScheduler (the scheduler control).
 // A plain stand-in: it lays out the ItemsSource appointments of the displayed range by the
-// AppointmentMapping names, heads each month-view day with the MonthViewSettings selector's
-// template, and raises the events the app handles.
+// AppointmentMapping names (each occurrence of a recurring one, through Ical.Net), heads each
+// month-view day with the MonthViewSettings selector's template, and raises the events the app handles.
 
 using System;
 using System.Collections;
@@ -19,6 +19,10 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Ical.Net;
+using Ical.Net.CalendarComponents;
+using Ical.Net.DataTypes;
+using Ical.Net.Evaluation;
 
 namespace Syncfusion.UI.Xaml.Scheduler
 {
@@ -79,6 +83,9 @@ namespace Syncfusion.UI.Xaml.Scheduler
         private double slotMinutes = 60;
         // The timed day columns (resizes end on them).
         private readonly List<KeyValuePair<FrameworkElement, Func<Point, DateTime>>> slotAreas = new List<KeyValuePair<FrameworkElement, Func<Point, DateTime>>>();
+        // The time of the cell the dragged appointment was pressed on, and the days views' all-day strip.
+        private DateTime pressTime;
+        private AllDayAppointmentViewControl allDayStrip;
 
         public SfScheduler()
         {
@@ -140,6 +147,9 @@ namespace Syncfusion.UI.Xaml.Scheduler
         }
 
         public DaysViewSettings DaysViewSettings { get; } = new DaysViewSettings();
+
+        // The view parts the app reads by reflection (the all-day area's extent, when it handles a drop).
+        private ScrollPanel ScrollPanel { get; } = new ScrollPanel();
 
         public TimelineViewSettings TimelineViewSettings { get; } = new TimelineViewSettings();
 
@@ -222,7 +232,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
             List<DateTime> dates = GetVisibleDates();
             DateTime rangeStart = dates[0];
             DateTime rangeEnd = dates[dates.Count - 1].AddDays(1);
-            List<ScheduleAppointment> appointments = ReadAppointments()
+            List<ScheduleAppointment> appointments = ReadAppointments(rangeStart, rangeEnd)
                 .Where(a => a.StartTime < rangeEnd && DayEnd(a) > rangeStart)
                 .OrderByDescending(a => a.IsAllDay)
                 .ThenBy(a => a.StartTime)
@@ -464,6 +474,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
             }
 
             var allDay = CellTemplate.Apply(new AllDayAppointmentViewControl { BorderBrush = lineBrush, BorderThickness = new Thickness(0, 1, 0, 1), MinHeight = 25 });
+            allDayStrip = allDay;
             var allDayGrid = new Grid();
             allDayGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(RulerWidth) });
             allDay.Content = allDayGrid;
@@ -645,6 +656,7 @@ namespace Syncfusion.UI.Xaml.Scheduler
                 {
                     pressedAppointment = appointment;
                     pressPoint = e.GetPosition(root);
+                    pressTime = time;
                     AppointmentTapped?.Invoke(this, new AppointmentTappedArgs());
                     e.Handled = true;
                 }
@@ -731,6 +743,11 @@ namespace Syncfusion.UI.Xaml.Scheduler
                 Mouse.OverrideCursor = Cursors.SizeAll;
                 root.CaptureMouse();
             }
+            // A drop at a point no lower than this is on the all-day area. The month view has no strip of its
+            // own: its day cells take an all-day appointment whole and a timed one at its time of day.
+            ScrollPanel.MainView.ViewControl.AllDayPanelHeight = ViewType != SchedulerViewType.Month
+                ? allDayStrip.TranslatePoint(new Point(0, allDayStrip.ActualHeight), this).Y
+                : (pressedAppointment.IsAllDay ? ActualHeight : 0);
             AppointmentDragOver?.Invoke(this, new AppointmentDragOverEventArgs { DraggingPoint = e.GetPosition(this) });
         }
 
@@ -764,8 +781,10 @@ namespace Syncfusion.UI.Xaml.Scheduler
             }
             else if (time.HasValue)
             {
-                // The handlers move the item; its change notifications redraw it.
-                AppointmentDropping?.Invoke(this, new AppointmentDroppingEventArgs { Appointment = appointment, DropTime = time.Value });
+                // The handlers move the item; its change notifications redraw it. A month cell is a day: the
+                // appointment moves by the days dragged and keeps its time of day.
+                DateTime dropTime = ViewType == SchedulerViewType.Month ? appointment.StartTime + (time.Value.Date - pressTime.Date) : time.Value;
+                AppointmentDropping?.Invoke(this, new AppointmentDroppingEventArgs { Appointment = appointment, DropTime = dropTime });
             }
             Rebuild(false);
         }
@@ -824,9 +843,10 @@ namespace Syncfusion.UI.Xaml.Scheduler
         }
 
         /// <summary>
-        /// The ItemsSource items as appointments, read through the AppointmentMapping names.
+        /// The ItemsSource items as appointments, read through the AppointmentMapping names; a recurring
+        /// item gives one for each occurrence from rangeStart until before rangeEnd.
         /// </summary>
-        private List<ScheduleAppointment> ReadAppointments()
+        private List<ScheduleAppointment> ReadAppointments(DateTime rangeStart, DateTime rangeEnd)
         {
             var list = new List<ScheduleAppointment>();
             if (ItemsSource == null)
@@ -846,18 +866,48 @@ namespace Syncfusion.UI.Xaml.Scheduler
                 {
                     continue;
                 }
-                list.Add(new ScheduleAppointment
+                TimeSpan length = (end is DateTime endTime ? endTime : startTime) - startTime;
+                string rule = Read(item, mapping.RecurrenceRule) as string;
+                List<DateTime> starts = string.IsNullOrEmpty(rule) ? new List<DateTime> { startTime } : GetOccurrences(rule, startTime, rangeStart - length, rangeEnd);
+                // An occurrence on an exception date is not drawn.
+                List<DateTime> exceptions = (Read(item, mapping.RecurrenceExceptions) as IEnumerable)?.OfType<DateTime>().Select(d => d.Date).ToList() ?? new List<DateTime>();
+                foreach (DateTime occurrence in starts.Where(s => string.IsNullOrEmpty(rule) || !exceptions.Contains(s.Date)))
                 {
-                    Data = item,
-                    Subject = Read(item, mapping.Subject)?.ToString(),
-                    StartTime = startTime,
-                    EndTime = end is DateTime endTime ? endTime : startTime,
-                    IsAllDay = Read(item, mapping.IsAllDay) is bool allDay && allDay,
-                    AppointmentBackground = ToBrush(Read(item, mapping.AppointmentBackground)),
-                    Foreground = ToBrush(Read(item, mapping.Foreground))
-                });
+                    list.Add(new ScheduleAppointment
+                    {
+                        Data = item,
+                        Subject = Read(item, mapping.Subject)?.ToString(),
+                        StartTime = occurrence,
+                        EndTime = occurrence + length,
+                        IsAllDay = Read(item, mapping.IsAllDay) is bool allDay && allDay,
+                        AppointmentBackground = ToBrush(Read(item, mapping.AppointmentBackground)),
+                        Foreground = ToBrush(Read(item, mapping.Foreground))
+                    });
+                }
             }
             return list;
+        }
+
+        /// <summary>
+        /// The starts of a rule's occurrences from from until before to, by Ical.Net, with start as the
+        /// first one in the machine's time zone (so a UTC UNTIL is compared in local time); a rule that
+        /// can never occur has none.
+        /// </summary>
+        private static List<DateTime> GetOccurrences(string rule, DateTime start, DateTime from, DateTime to)
+        {
+            string zone = TimeZoneInfo.Local.Id;
+            var calendarEvent = new CalendarEvent { Start = new CalDateTime(DateTime.SpecifyKind(start, DateTimeKind.Unspecified), zone), RecurrenceRule = new RecurrencePattern(rule) };
+            try
+            {
+                return calendarEvent.GetOccurrences(new CalDateTime(DateTime.SpecifyKind(from, DateTimeKind.Unspecified), zone))
+                    .TakeWhileBefore(new CalDateTime(DateTime.SpecifyKind(to, DateTimeKind.Unspecified), zone))
+                    .Select(o => o.Period.StartTime.Value)
+                    .ToList();
+            }
+            catch (EvaluationOutOfRangeException)
+            {
+                return new List<DateTime>();
+            }
         }
 
         private object Read(object item, string propertyName)

@@ -1,5 +1,12 @@
+using System;
+using System.Linq;
+using Ical.Net.CalendarComponents;
+using Ical.Net.DataTypes;
 using LorroRix.Utils;
 using Xunit;
+
+// One test sets the process's time zone; no other test may run meanwhile.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LorroRix.Tests
 {
@@ -19,6 +26,45 @@ namespace LorroRix.Tests
             // 1st, 2nd and 4th Tuesday every 15 months, not every Tuesday.
             Assert.Equal("FREQ=MONTHLY;INTERVAL=15;BYDAY=TU,TU,TU;BYSETPOS=1,2,4",
                 StringUtil.ConvertToSyncfusionFormat("FREQ=MONTHLY;BYDAY=1TU,2TU,4TU;INTERVAL=15"));
+        }
+
+        [Fact]
+        public void MixedPositionsGiveEachWeekdayItsOwnPosition()
+        {
+            // First Monday and second Tuesday: in April 2025 the 7th and the 8th.
+            string rule = StringUtil.ConvertToSyncfusionFormat("FREQ=MONTHLY;BYDAY=1MO,2TU");
+            Assert.Equal(new[] { 7, 8 }, Days(rule, new DateTime(2025, 4, 1, 9, 0, 0), new DateTime(2025, 4, 1), new DateTime(2025, 5, 1)));
+        }
+
+        [Fact]
+        public void UtcUntilIsComparedInLocalTime()
+        {
+            // Daily at 09:00 in China until 01:00 UTC on the 15th, which is 09:00 there: the 15th is the last day.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Shanghai");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.Equal(new[] { 12, 13, 14, 15 }, Days("FREQ=DAILY;UNTIL=20250315T010000Z", new DateTime(2025, 3, 12, 9, 0, 0), new DateTime(2025, 3, 10), new DateTime(2025, 3, 20)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
+        public void RuleThatCanNeverOccurHasNoOccurrences()
+        {
+            Assert.Empty(Days("FREQ=YEARLY;BYMONTH=4;BYMONTHDAY=31", new DateTime(2025, 1, 1, 9, 0, 0), new DateTime(2025, 1, 1), new DateTime(2026, 1, 1)));
+        }
+
+        private static int[] Days(string rule, DateTime begin, DateTime start, DateTime end)
+        {
+            var calendarEvent = new CalendarEvent { Start = DateTimeUtils.ToCalDateTime(begin) };
+            calendarEvent.RecurrenceRules.Add(new RecurrencePattern(rule));
+            return calendarEvent.GetOccurrences(start, end).Select(o => o.Period.StartTime.Value.Day).OrderBy(d => d).ToArray();
         }
 
         [Fact]
