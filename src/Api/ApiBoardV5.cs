@@ -40,10 +40,10 @@ namespace LorroRix.Api
                             }
                         }
                     }
-
+                    return true;
                 }
             }
-            return true;
+            return false;
         }
 
         public bool QueryBoardSort(out ModelBoardSort mlist)
@@ -65,7 +65,10 @@ namespace LorroRix.Api
                     if (get.data != null)
                     {
                         mlist = JsonConvert.DeserializeObject<ModelBoardSort>(get.data.ToString());
-                        mlist.board_sort_result_list = JsonConvert.DeserializeObject<List<string>>(mlist.board_sort_result);
+                        if (mlist.board_sort_result != null)
+                        {
+                            mlist.board_sort_result_list = JsonConvert.DeserializeObject<List<string>>(mlist.board_sort_result);
+                        }
                         if (mlist.board_sort_result_list == null)
                         {
                             mlist.board_sort_result_list = new List<string>();
