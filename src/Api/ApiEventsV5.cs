@@ -35,7 +35,7 @@ namespace LorroRix.Api
                     };
                     eventList = JsonConvert.DeserializeObject<List<ModelEvents>>(getCompress.data.ToString(), config);
                 }
-                isExecSuccess = true;
+                isExecSuccess = getCompress != null && getCompress.code == 0;
                 return isExecSuccess;
             }
             catch
