@@ -29,7 +29,7 @@ namespace LorroRix.Api
 
             //如果服务端还没有支持getCompress方法，则还是调用原来的api方法getlist
             if (string.IsNullOrEmpty(result))
-                return GetAllPlanNormal(dicModel);
+                return GetAllPlanNormal(out dicModel);
 
             try
             {
@@ -63,17 +63,17 @@ namespace LorroRix.Api
             }
             catch
             {
-                // The out parameter is passed by value here, so whatever GetAllPlanNormal builds
-                // is not seen by the caller and dicModel stays null.
-                return GetAllPlanNormal(dicModel);
+                // The plain list call fills the out parameter, so the caller receives its result.
+                return GetAllPlanNormal(out dicModel);
             }
         }
         /// <summary>
-        /// Plain list call used when the compressed one returns nothing or fails. The dictionary it
-        /// fills is local to this method, and it always returns true.
+        /// Plain list call used when the compressed one returns nothing or fails. dicModel stays
+        /// null when the request fails, and it always returns true.
         /// </summary>
-        public bool GetAllPlanNormal(Dictionary<string, ModelPlan> dicModel)
+        public bool GetAllPlanNormal(out Dictionary<string, ModelPlan> dicModel)
         {
+            dicModel = null;
 
             var queryCondition = GetFullQueryCondition();
             // 获取计划，增加15秒超时时间（计划数据可能较大）
