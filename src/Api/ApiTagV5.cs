@@ -30,7 +30,7 @@ namespace LorroRix.Api
 
             //如果服务端还没有支持getlistByCompress方法，则还是调用原来的api方法getlist
             if (string.IsNullOrEmpty(result))
-                return GetAllTagNormal(dicModel);
+                return GetAllTagNormal(out dicModel);
 
             try
             {
@@ -73,13 +73,14 @@ namespace LorroRix.Api
             catch
             {
                 //避免后续会兼容，如果上面getlistByCompress方法走失败后就走旧的方法简接过渡
-                return GetAllTagNormal(dicModel);
+                return GetAllTagNormal(out dicModel);
             }
         }
 
         //此代码一般不会走，除非服务器还没有支持getlistByCompress方法
-        private bool GetAllTagNormal(Dictionary<string, ModelTag> dicModel)
+        private bool GetAllTagNormal(out Dictionary<string, ModelTag> dicModel)
         {
+            dicModel = null;
             // Mirrors GetAllTag's parsing and 10703 handling, without the try, so a parse error
             // here propagates to the caller.
             var queryCondition = GetFullQueryCondition();
