@@ -59,7 +59,7 @@ namespace LorroRix.Async
                     return;
                 }
 
-                if (this.localDb.TBoardSortOperationLog.HasNotSuccessRecord())
+                if (!this.localDb.TBoardSortOperationLog.HasNotSuccessRecord())
                 {
                     if (server_sort != null)
                     {
