@@ -39,8 +39,11 @@ namespace LorroRix.Async
                 //将本地数据载入内存
                 localDb.THoliday.GetAllHoliday(out CState.appData.holidayList);
             }
-            catch
+            catch (System.Exception ex)
             {
+                Module.WriteLog.Write("AsyncHoliday.SyncAllData", ex);
+                //下载失败时仍将本地数据载入内存
+                localDb.THoliday.GetAllHoliday(out CState.appData.holidayList);
             }
         }
 
