@@ -74,6 +74,9 @@ namespace LorroRix
                     if (sc != null)
                     {
                         workingArea = new Rect() { X = sc.WorkingArea.X, Y = sc.WorkingArea.Y, Width = sc.WorkingArea.Width, Height = sc.WorkingArea.Height };
+                        var source = PresentationSource.FromVisual(win);
+                        if (source != null && source.CompositionTarget != null)
+                            workingArea.Transform(source.CompositionTarget.TransformFromDevice);
                     }
                     else
                     {
