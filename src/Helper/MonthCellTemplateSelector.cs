@@ -75,6 +75,8 @@ namespace LorroRix.Helper
                         holidayResult isHoliday = new CMethod().IsHoliday(monthCell.DateTime.Date);
                         if (isHoliday.res == -1)
                         {
+                            monthCell.Uid = string.Empty;
+                            monthCell.ToolTip = null;
                             try
                             {
                                 return DisplayWeather(monthCell) ? MonthCellWithWeatherNormalTemplate : MonthCellWithNormalTemplate;
