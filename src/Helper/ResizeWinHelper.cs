@@ -60,6 +60,10 @@ namespace LorroRix.Helper
                     // short keeps negative values from monitors left of or above the primary.
                     mousePoint.X = (short)(lParam.ToInt32() & 0xffff);
                     mousePoint.Y = (short)((lParam.ToInt32() >> 16) & 0xffff);
+                    // Convert from physical pixels to device-independent units to match the window bounds.
+                    var source = PresentationSource.FromVisual(win);
+                    if (source != null && source.CompositionTarget != null)
+                        mousePoint = source.CompositionTarget.TransformFromDevice.Transform(mousePoint);
                     //resize左上角
                     if ((mousePoint.Y - win.Top) <= ResizeBorderAGWidth
                         && (mousePoint.X - win.Left) <= ResizeBorderAGWidth)
