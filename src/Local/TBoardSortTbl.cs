@@ -35,8 +35,8 @@ namespace LorroRix.Local
         }
 
         /// <summary>
-        /// Reads rows for uid 0 and, when logged in, the current user; with several matches the row
-        /// taken is not fixed because the query has no order. With no row, m stays a default model.
+        /// Reads rows for uid 0 and, when logged in, the current user; with several matches the
+        /// current user's row is taken before the uid 0 row. With no row, m stays a default model.
         /// </summary>
         public void GetBoardSort(out ModelBoardSort m)
         {
@@ -48,6 +48,7 @@ namespace LorroRix.Local
                 sqlBuilder.AppendFormat(" and uid in (0,{0})", CState.loginShare.myUid);
             else
                 sqlBuilder.AppendFormat(" and uid in (0)");
+            sqlBuilder.Append(" order by (uid = 0)");
             var dt = HandleDBSelect(sqlBuilder.ToString());
             if (dt == null) return;
             if (dt.Rows.Count > 0)
