@@ -53,9 +53,8 @@ namespace LorroRix.Local
         }
 
         /// <summary>
-        /// Ordered by create_time so retries replay in the order the changes were made. Times are
-        /// stored as text, so this order is only right if ToDateTimeStr writes a form that sorts
-        /// correctly as a string.
+        /// Ordered by ID so retries replay in the order the changes were queued. ID autoincrements,
+        /// so this order does not depend on how times are stored as text.
         /// </summary>
         public void GetNotSuccessList(out List<ModelListLog> listLogs)
         {
@@ -65,7 +64,7 @@ namespace LorroRix.Local
             sb.Append("1=1");
             sb.AppendFormat(" and uid = {0}", CState.loginShare.myUid);
             sb.AppendFormat(" and submit_state = {0}", (int)EnumClass.SubmitState.Failure);
-            sb.Append(" order by create_time ASC");
+            sb.Append(" order by ID ASC");
             DataTable dt = HandleDBSelect(sb.ToString());
             if (dt == null)
             {
