@@ -83,13 +83,13 @@ namespace LorroRix.Local
         {
             memoLogs = new List<ModelMemoLog>();
             StringBuilder strSql = new StringBuilder();
-            // The result is ordered by create_time, ascending, so retries replay in the order the
+            // The result is ordered by ID, ascending, so retries replay in the order the
             // operations happened.
             strSql.Append("Select ID,uid,memo_id,board_id,content,memo_type,memo_name,tag_list,state,format(create_time,'yyyy-mm-dd HH:mm:ss') as create_time,operation,submit_state from TMemoOperationLog where ");
             strSql.Append("1=1");
             strSql.AppendFormat(" and uid = {0}", CState.loginShare.myUid);
             strSql.AppendFormat(" and submit_state = {0}", 0);
-            strSql.Append(" order by create_time ASC");
+            strSql.Append(" order by ID ASC");
 
             DataTable dt = HandleDBSelect(strSql.ToString());
             if (dt == null)
