@@ -236,9 +236,7 @@ namespace LorroRix.Local
             // value is always formatted.
             dicPair.Add("create_time", $"'{(item.create_timeEx == null ? "" : TimeCov.ToDateTimeStr(item.create_timeEx, true))}'");
             dicPair.Add("modify_time", $"'{(item.modify_timeEx == null ? "" : TimeCov.ToDateTimeStr(item.modify_timeEx, true))}'");
-            // plan_name has its braces doubled before storage; readers reverse this only for
-            // plan_condition, so a stored name such as "a{{b}}" comes back still doubled.
-            string plan_name = item.plan_name.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+            string plan_name = item.plan_name.Replace("'", "''");
             dicPair.Add("plan_name", $"'{plan_name}'");
             dicPair.Add("plan_create_note_time", $"'{(item.plan_create_note_time == null ? "" : TimeCov.ToDateTimeStr(item.plan_create_note_time, true))}'");
             dicPair.Add("state", $"'{item.state}'");
@@ -248,9 +246,7 @@ namespace LorroRix.Local
             string plan_condition = String.Empty;
             if (!string.IsNullOrEmpty(item.plan_condition))
             {
-                // Braces are doubled on write and undone on read in GetAllPlan and GetPlanById, so
-                // "{x}" is stored as "{{x}}".
-                plan_condition = item.plan_condition.Replace("{", "{{").Replace("}", "}}");
+                plan_condition = item.plan_condition;
             }
             dicPair.Add("plan_condition", $"'{plan_condition.Replace("'", "''")}'");
             // Columns and values are built from the same dictionary in one pass, so names and
@@ -263,10 +259,8 @@ namespace LorroRix.Local
                     sbSql_2.AppendFormat(",");
                 }
                 sbSql_1.AppendFormat($"{item_Pair.Key}");
-                sbSql_2.AppendFormat($"{item_Pair.Value}");
+                sbSql_2.Append(item_Pair.Value);
             }
-            // The {0} and {1} placeholders are filled with column and value lists that already had
-            // their braces doubled, so those doubled braces reach the SQL text unchanged.
             sbSql.AppendFormat("({0}) values ({1})", sbSql_1, sbSql_2);
 
             return HandleDB(sbSql.ToString());
@@ -294,7 +288,7 @@ namespace LorroRix.Local
                 dicPair.Add("plan_id", $"'{item.plan_id?.Replace("'", "''")}'");
                 dicPair.Add("create_time", $"'{(item.create_timeEx == null ? "" : TimeCov.ToDateTimeStr(item.create_timeEx, true))}'");
                 dicPair.Add("modify_time", $"'{(item.modify_timeEx == null ? "" : TimeCov.ToDateTimeStr(item.modify_timeEx, true))}'");
-                string plan_name = item.plan_name.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                string plan_name = item.plan_name.Replace("'", "''");
                 dicPair.Add("plan_name", $"'{plan_name}'");
                 dicPair.Add("plan_create_note_time", $"'{(item.plan_create_note_time == null ? "" : TimeCov.ToDateTimeStr(item.plan_create_note_time, true))}'");
                 dicPair.Add("state", $"'{item.state}'");
@@ -304,7 +298,7 @@ namespace LorroRix.Local
                 string plan_condition = String.Empty;
                 if (!string.IsNullOrEmpty(item.plan_condition))
                 {
-                    plan_condition = item.plan_condition.Replace("{", "{{").Replace("}", "}}");
+                    plan_condition = item.plan_condition;
                 }
                 dicPair.Add("plan_condition", $"'{plan_condition.Replace("'", "''")}'");
                 foreach (KeyValuePair<string, string> item_Pair in dicPair)
@@ -315,7 +309,7 @@ namespace LorroRix.Local
                         sbSql_2.AppendFormat(",");
                     }
                     sbSql_1.AppendFormat($"{item_Pair.Key}");
-                    sbSql_2.AppendFormat($"{item_Pair.Value}");
+                    sbSql_2.Append(item_Pair.Value);
                 }
                 sbSql.AppendFormat("({0}) values ({1})", sbSql_1, sbSql_2);
                 sqlList.Add(sbSql.ToString());
