@@ -168,7 +168,7 @@ namespace LorroRix.Local
                     sbSql_2.AppendFormat(",");
                 }
                 sbSql_1.AppendFormat($"{item_Pair.Key}");
-                sbSql_2.AppendFormat($"{item_Pair.Value}");
+                sbSql_2.Append(item_Pair.Value);
             }
             sbSql.AppendFormat("({0}) values ({1})", sbSql_1, sbSql_2);
             return HandleDB(sbSql.ToString());
