@@ -113,8 +113,8 @@ namespace LorroRix.Local
                     sbSql_1.AppendFormat(",");
                     sbSql_2.AppendFormat(",");
                 }
-                sbSql_1.AppendFormat($"{item_Pair.Key}");
-                sbSql_2.AppendFormat($"{item_Pair.Value}");
+                sbSql_1.Append(item_Pair.Key);
+                sbSql_2.Append(item_Pair.Value);
             }
             sbSql.AppendFormat("({0}) values ({1})", sbSql_1, sbSql_2);
             HandleDB(sbSql.ToString());
@@ -124,15 +124,13 @@ namespace LorroRix.Local
         /// </summary>
         public bool ModifyProgramme(ModelSchedule item)
         {
-            // content and tag_list are escaped here before GetPair, while the other fields pass
-            // through unescaped.
             string sqlStr =
                 "update " + TProgramme + " set "
-                + GetPair("content", item.content.Replace("'", "''")) + ","
+                + GetPair("content", item.content) + ","
                 + GetPair("target_date", item.target_date) + ","
                 + GetPair("remind_date", item.remind_date) + ","
                 + GetPair("remind_time", item.remind_time) + ","
-                + GetPair("tag_list", CMethod.SerializeJson(item.tag_list).Replace("'", "''")) + ","
+                + GetPair("tag_list", CMethod.SerializeJson(item.tag_list)) + ","
                 + GetPair("list_begin_time", item.list_begin_time) + ","
                 + GetPair("list_end_time", item.list_end_time) + ","
                 + GetPair("list_all_day", item.list_all_day) + ","
@@ -183,7 +181,7 @@ namespace LorroRix.Local
                 {
                     calendar_id = string.Format("{0}", dr["calendar_id"]),
                     event_id = string.Format("{0}", dr["event_id"]),
-                    content = $"{dr["content"]}".Replace("'", "''"),
+                    content = string.Format("{0}", dr["content"]),
                     tag_list = CMethod.DeserializeJson(string.Format("{0}", dr["tag_list"])),
                     target_date = string.Format("{0}", dr["target_date"]),
                     remind_date = string.Format("{0}", dr["remind_date"]),
