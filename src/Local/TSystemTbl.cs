@@ -119,7 +119,10 @@ namespace LorroRix.Local
             if (dt.Rows.Count == 0)
             {
                 // A user with no row gets the defaults inserted, then the row is read again.
-                CreateInitData();
+                if (!CreateInitData())
+                {
+                    return null;
+                }
                 return GetSystemData();
             }
             DataRow dr = dt.Rows[0];
