@@ -11,10 +11,10 @@ namespace LorroRix.Login
         public static String Return_url = "http://login.notesapp.example/login";
 
         /// <summary>
-        /// Fixed state value; Get_Code strips exactly "&amp;state=test", so both must change
-        /// together.
+        /// Random state value chosen once per process; Get_Code requires it in the callback
+        /// and strips "&amp;state=" followed by it.
         /// </summary>
-        public static String state = "test";
+        public static String state = Guid.NewGuid().ToString("N");
 
         public static string GetUrl()
         {
@@ -31,7 +31,11 @@ namespace LorroRix.Login
             if (url.Contains("authorization_code="))
             {
                 // Any other parameter following the code would remain in the returned text.
-                url = url.Replace("&state=test", "");
+                if (!url.Contains("state=" + state))
+                {
+                    return null;
+                }
+                url = url.Replace("&state=" + state, "");
                 int num = url.IndexOf("authorization_code=") + 19;
                 string text2 = url.Substring(num);
                 string text = Uri.UnescapeDataString(text2);
