@@ -152,6 +152,8 @@ namespace LorroRix.Module
                         reqStream.Close();
                         reqStream.Dispose();
                     }
+                    // The request is sent only when the response is asked for.
+                    webRequest_loginIn.GetResponse().Dispose();
                 }
                 catch
                 {
@@ -159,7 +161,7 @@ namespace LorroRix.Module
                 }
                 finally
                 {
-                    // The response is never read; Abort releases the connection whether or not the
+                    // The response body is not read; Abort releases the connection whether or not the
                     // write succeeded.
                     webRequest_loginIn.Abort();
                 }
