@@ -200,7 +200,7 @@ namespace LorroRix.Module
                 // string.
                 webRequest_loginIn.ContentLength = postBytes.Length;
 
-                // Errors are ignored and the response is never read, so the caller cannot tell
+                // Errors are ignored and the response body is never read, so the caller cannot tell
                 // whether the report got through.
                 try
                 {
@@ -211,6 +211,8 @@ namespace LorroRix.Module
                         reqStream.Close();
                         reqStream.Dispose();
                     }
+                    // The request is sent only when the response is asked for.
+                    webRequest_loginIn.GetResponse().Dispose();
                 }
                 catch
                 {
