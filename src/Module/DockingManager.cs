@@ -152,6 +152,7 @@ namespace LorroRix.Module
             // tried.
             if (isLeftRightDock)
             {
+                Update(boardId, w);
                 return isLeftRightDock;
             }
 
