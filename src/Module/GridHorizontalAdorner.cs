@@ -122,11 +122,11 @@ namespace LorroRix.Module
             {
                 right = adornedElement.Margin.Right;
                 left = adornedElement.Margin.Left + e.HorizontalChange;
-                // At leftmost the left margin is pinned and the width is left unchanged.
+                // At leftmost the left margin is pinned and the width grows only by the distance moved to it.
                 if (left < leftmost)
                 {
                     left = leftmost;
-                    width = adornedElement.Width;
+                    width = (double.IsNaN(adornedElement.Width) ? adornedElement.ActualWidth : adornedElement.Width) + (adornedElement.Margin.Left - leftmost);
                 }
                 else
                 {
@@ -288,7 +288,7 @@ namespace LorroRix.Module
                 if (_top < 0)
                 {
                     top = 0;
-                    height = adornedElement.Height;
+                    height = (double.IsNaN(adornedElement.Height) ? adornedElement.ActualHeight : adornedElement.Height) + adornedElement.Margin.Top;
                 }
                 else
                 {
