@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net;
 using System.Text;
 using LorroRix.Api;
 using LorroRix.Model;
@@ -34,9 +35,9 @@ namespace LorroRix.Module
         /// <returns></returns>
         public string GetPostPayUrl(ModelPaypal PayObj)
         {
-            // The return URL and the notify URL are both set to the server notify endpoint, which
-            // overwrites any values the caller passed.
-            PayObj.return_url = notifyUrl;
+            // The notify URL is set to the server notify endpoint; the return URL keeps the caller's
+            // value and only falls back to that endpoint when none was passed.
+            PayObj.return_url = string.IsNullOrEmpty(PayObj.return_url) ? notifyUrl : PayObj.return_url;
             PayObj.notify_url = notifyUrl;
             string param = GroupPayParam(PayObj);
             return action + "?" + param;
@@ -48,20 +49,19 @@ namespace LorroRix.Module
         /// <returns></returns>
         public string GroupPayParam(ModelPaypal PayObj)
         {
-            // Values are appended without URL encoding, so an item name or custom value containing
-            // &, = or spaces changes the query. The order of the parameters has no effect on their
-            // meaning.
+            // Free-text values are URL encoded before they are appended. The order of the parameters
+            // has no effect on their meaning.
             StringBuilder Sr_Param = new StringBuilder();
             Sr_Param.Append("amount=").Append(PayObj.amount);
             Sr_Param.Append("&").Append("business=").Append(bussiness);
             Sr_Param.Append("&").Append("charset=").Append(charset);
             Sr_Param.Append("&").Append("currency_code=").Append(PayObj.currency_code);
             Sr_Param.Append("&").Append("cancel_return=").Append(PayObj.cancel_return);
-            Sr_Param.Append("&").Append("return=").Append(PayObj.return_url);
-            Sr_Param.Append("&").Append("notify_url=").Append(PayObj.notify_url);
+            Sr_Param.Append("&").Append("return=").Append(WebUtility.UrlEncode(PayObj.return_url));
+            Sr_Param.Append("&").Append("notify_url=").Append(WebUtility.UrlEncode(PayObj.notify_url));
             Sr_Param.Append("&").Append("quantity=").Append(PayObj.quantity);
-            Sr_Param.Append("&").Append("custom=").Append(PayObj.custom);
-            Sr_Param.Append("&").Append("item_name=").Append(PayObj.item_name);
+            Sr_Param.Append("&").Append("custom=").Append(WebUtility.UrlEncode(PayObj.custom));
+            Sr_Param.Append("&").Append("item_name=").Append(WebUtility.UrlEncode(PayObj.item_name));
             Sr_Param.Append("&").Append("cmd=").Append(PayObj.cmd);
 
             return Sr_Param.ToString();
@@ -76,7 +76,7 @@ namespace LorroRix.Module
             var Sr_Param = new StringBuilder();
             foreach (var item in Dt_PayParam)
             {
-                Sr_Param.Append("&").Append(item.Key).Append("=").Append(item.Value);
+                Sr_Param.Append("&").Append(WebUtility.UrlEncode(item.Key)).Append("=").Append(WebUtility.UrlEncode(item.Value));
             }
             // Drops the leading "&" from the first pair. An empty dictionary makes Substring(1)
             // throw on the empty string.
