@@ -397,7 +397,7 @@ namespace LorroRix.Module
             int leapMonth = ChLunCal.GetLeapMonth(year);
 
             int lunarMonth = ChLunCal.GetMonth(dt);
-            if (leapMonth > 0 && lunarMonth > leapMonth)
+            if (leapMonth > 0 && lunarMonth >= leapMonth)
             {
                 lunarMonth--;
             }
