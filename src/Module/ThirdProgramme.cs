@@ -200,9 +200,8 @@ namespace LorroRix.Module
                     var occurrenceDateTimes = GetRuleTimes(schedule.rule_text, (DateTime)schedule.begin_time, start, end);
                     if (occurrenceDateTimes.Count > 0)
                     {
-                        // end_time is cast without a check, so a repeating schedule with no end
-                        // throws.
-                        TimeSpan ts = ((DateTime)schedule.end_time).Subtract((DateTime)schedule.begin_time);
+                        // A schedule with no end_time gets a zero-length duration.
+                        TimeSpan ts = (schedule.end_time ?? (DateTime)schedule.begin_time).Subtract((DateTime)schedule.begin_time);
 
                         TimeSpan? remindTs = null;
                         if (schedule.remind != null)
@@ -358,7 +357,7 @@ namespace LorroRix.Module
                         var occurrenceDateTimes = GetRuleTimes(schedule.rule_text, (DateTime)schedule.begin_time, start, end);
                         if (occurrenceDateTimes.Count > 0)
                         {
-                            TimeSpan ts = ((DateTime)schedule.end_time).Subtract((DateTime)schedule.begin_time);
+                            TimeSpan ts = (schedule.end_time ?? (DateTime)schedule.begin_time).Subtract((DateTime)schedule.begin_time);
                             TimeSpan remindTs = ((DateTime)schedule.remind).Subtract((DateTime)schedule.begin_time);
 
                             foreach (DateTime dateTime in occurrenceDateTimes)
