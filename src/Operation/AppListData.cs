@@ -165,19 +165,18 @@ namespace LorroRix.Operation {
 				var tempDate = CMethod.GetDateTimeNow();
 				for (int i = 0; i < list.Count; i++) {
 					if (i == 0) {
-						// Date headers are grouped by modify_timeEx rather than done_timeEx. A
-						// null modify_timeEx throws here and is caught below, leaving the previous
-						// list in place.
-						tempDate = list[i].modify_timeEx.Value.ConversionTimeZone().Date;
+						// Date headers are grouped by done_timeEx, the same time the list is
+						// ordered by.
+						tempDate = list[i].done_timeEx.Value.ConversionTimeZone().Date;
 						list[i].isTimeVisible = true;
 					} else {
 						// Only the first item of each run of same-day items shows its time. For
 						// example, dates 5,5,4 give visible, hidden, visible.
-						if ((list[i].modify_timeEx.Value.ConversionTimeZone().Date - tempDate).Days == 0) {
+						if ((list[i].done_timeEx.Value.ConversionTimeZone().Date - tempDate).Days == 0) {
 							list[i].isTimeVisible = false;
 						} else {
 							list[i].isTimeVisible = true;
-							tempDate = list[i].modify_timeEx.Value.ConversionTimeZone().Date;
+							tempDate = list[i].done_timeEx.Value.ConversionTimeZone().Date;
 						}
 					}
 				}
