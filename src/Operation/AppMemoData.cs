@@ -307,7 +307,7 @@ namespace LorroRix.Operation
                     else
                     {
                         //判断是否是同一天
-                        if ((TimeZoneUtils.ConversionTimeZone(listArchive[i].modify_timeEx.Value.Date) - sensitiveDate).Days == 0)
+                        if ((TimeZoneUtils.ConversionTimeZone(listArchive[i].modify_timeEx.Value).Date - sensitiveDate).Days == 0)
                         {
                             listArchive[i].isTimeVisible = false;
                         }
