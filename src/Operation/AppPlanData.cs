@@ -295,10 +295,10 @@ namespace LorroRix.Operation {
                             int currentYear = calendar.GetYear(dateNow0);
                             int leapMonth = calendar.GetLeapMonth(currentYear);
                             currentMonth = calendar.GetMonth(dateNow0);
-                            // Same leap-month adjustment as SolarToLunarByMonth: months after the
-                            // leap month are shifted back by one, so they compare with the month
-                            // stored in the rule.
-                            if (leapMonth > 0 && currentMonth > leapMonth) { // 如果闰月大于0  月数大于闰月 则-1
+                            // Same leap-month adjustment as SolarToLunarByMonth: the leap month and
+                            // the months after it are shifted back by one, so they compare with the
+                            // month stored in the rule.
+                            if (leapMonth > 0 && currentMonth >= leapMonth) {
                                 currentMonth -= 1;
                             }
                             currentDay = calendar.GetDayOfMonth(dateNow0);
@@ -768,10 +768,10 @@ namespace LorroRix.Operation {
             int month = calendar.GetMonth(dt);
             // In a lunar year with a leap month, the months after it are numbered one higher by
             // ChineseLunisolarCalendar. Subtracting one maps them back to ordinary month numbers,
-            // so the rule's month matches. The leap month itself keeps its raw number, which
-            // equals the ordinary month after it. For example, with leapMonth 7 the raw month 8
-            // becomes 7.
-            if (leapMonth > 0 && month > leapMonth) {
+            // so the rule's month matches. The leap month itself is also shifted back, so it
+            // takes the number of the ordinary month it repeats. For example, with leapMonth 7
+            // the raw month 8 becomes 7.
+            if (leapMonth > 0 && month >= leapMonth) {
                 month -= 1;
             }
             return month;
