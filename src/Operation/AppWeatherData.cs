@@ -326,7 +326,7 @@ namespace LorroRix.Operation
             }
             // With no cached forecast, a full refresh is needed instead, since the first entry
             // cannot be replaced.
-            if (CState.appData.weatherList == null || CState.appData.weatherList.Count == 0)
+            if (CState.appData.weatherList == null || CState.appData.weatherList.Count == 0 || weathers.Count == 0)
             {
                 RefreshWeatherList(weathers);
                 return;
