@@ -15,6 +15,7 @@ namespace LorroRix.Utils {
             lock (_lockObj) {
                 var span = curTime - lastClickTime;
                 if (lastClickTime == 0) {
+                    lastClickTime = curTime;
                     return true;
                 }
 
