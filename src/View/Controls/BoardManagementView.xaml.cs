@@ -285,8 +285,12 @@ namespace LorroRix.View.Controls
         /// </summary>
         private void CommitBoard_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // Stores with the empty-name check, then goes back to the board list.
+            // Stores with the empty-name check; an empty name keeps this view open.
             this.UpdateBoardData(true);
+            if (string.IsNullOrEmpty(TxtBoardName.Text.Trim()))
+            {
+                return;
+            }
             CState.windowControl.ShowBoardManagementList();
         }
 
@@ -534,6 +538,7 @@ namespace LorroRix.View.Controls
                 {
                     TbForHideFocus.Focus();
                     TextBoxHelper.SetWatermarkForeground(TxtBoardName, Brushes.Red);
+                    return;
                 }
             }
             this.modelBoard.modify_timeEx = CMethod.GetDateTimeNow();
