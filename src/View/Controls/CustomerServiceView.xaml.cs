@@ -264,7 +264,7 @@ namespace LorroRix.View.Controls
             finally
             {
                 // 移除"检索中"提示
-                RemoveLastChat();
+                chatList?.Remove(searchingChat);
 
                 // 显示回复
                 AddChatList(responseChat);
