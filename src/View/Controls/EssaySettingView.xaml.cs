@@ -365,9 +365,10 @@ namespace LorroRix.View.Controls
                     // isInit is raised around each uncheck, so if setting IsChecked raises
                     // IsCheckedChange, Tag_IsCheckedChange skips UpdateBoardSetting instead of
                     // saving once per chip.
+                    bool wasInit = isInit;
                     isInit = true;
                     item.IsChecked = false;
-                    isInit = false;
+                    isInit = wasInit;
                 }
 
                 this.TbInfomation.Text = string.Empty;
