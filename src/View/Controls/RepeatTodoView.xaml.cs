@@ -1326,7 +1326,7 @@ namespace LorroRix.View.Controls
             switch (ComboEnd.SelectedIndex)
             {
                 case 0:
-                    EndDateTime = StartDateTime.Value.AddMinutes(30);
+                    EndDateTime = StartDateTime.Value.AddMinutes(15);
                     break;
                 case 1:
                     EndDateTime = StartDateTime.Value.AddHours(1);
@@ -3174,7 +3174,7 @@ namespace LorroRix.View.Controls
                             case 0:
                                 if (remindDateTime.HasValue)
                                 {
-                                    modelPlanCondition.list_end_time = remindDateTime.Value.AddMinutes(30).ToString("yyyy-MM-dd HH:mm");
+                                    modelPlanCondition.list_end_time = remindDateTime.Value.AddMinutes(15).ToString("yyyy-MM-dd HH:mm");
                                 }
                                 break;
                             case 1:
