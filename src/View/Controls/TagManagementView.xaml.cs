@@ -49,14 +49,19 @@ namespace LorroRix.View.Controls
             // StatusChanged fires whenever containers are generated. The handler uses it to focus
             // a newly added row once its template exists.
             listViewToDo.ItemContainerGenerator.StatusChanged += this.ItemContainerGenerator_StatusChanged;
+            this.Unloaded -= Window_Unloaded;
+            this.Unloaded += Window_Unloaded;
+            BtnAddTag.Background = GlobalGdiResources.GetBrush("NAddWhite");
+            if (CState.sysArea)
+                GridHelp.Background = GlobalGdiResources.GetBrush("help");
             InitTag();
         }
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
             BindingOperations.ClearAllBindings(this);  // 清除绑定
             ReleaseResources();        // 释放资源
-            // Detaches this control's own Loaded and Unloaded handlers once it is unloaded.
-            this.Loaded -= TagMgr_Loaded;   // 移除事件处理
+            // Detaches the generator and Unloaded handlers once it is unloaded; Loaded attaches them again.
+            listViewToDo.ItemContainerGenerator.StatusChanged -= this.ItemContainerGenerator_StatusChanged;   // 移除事件处理
             this.Unloaded -= Window_Unloaded;
             GC.SuppressFinalize(this);        // 通知垃圾回收器不要调用终止器
         }
