@@ -169,7 +169,9 @@ namespace LorroRix.View.Plugin
 
                 Dictionary<string, ModelHolidayRange> holidayDic = new Dictionary<string, ModelHolidayRange>();
                 var now = CMethod.GetDateTimeNow();
-                // Entries of this year and next year that share a name merge into one range. Start
+                // Entries of this year that share a name merge into one range. A next-year entry
+                // extends this year's range only when it follows on directly, replaces it once it
+                // has passed, and is skipped otherwise. Start
                 // stays at the first entry met and end moves to the last one met, so the range is
                 // right only when entries for a name come in date order. Only entries with
                 // is_holiday equal to 0 are grouped.
@@ -192,7 +194,15 @@ namespace LorroRix.View.Plugin
                         {
                             if (holidayDic.ContainsKey(item.name))
                             {
-                                holidayDic[item.name].end = item.dateTime.Value;
+                                var range = holidayDic[item.name];
+                                if (range.start.Year != now.Year || item.dateTime.Value.Date <= range.end.Date.AddDays(1))
+                                {
+                                    range.end = item.dateTime.Value;
+                                }
+                                else if (range.end.Date < now.Date)
+                                {
+                                    holidayDic[item.name] = new ModelHolidayRange() { start = item.dateTime.Value, end = item.dateTime.Value };
+                                }
                             }
                             else
                             {
