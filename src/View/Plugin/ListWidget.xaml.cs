@@ -132,6 +132,11 @@ namespace LorroRix.View.Plugin
         /// <param name="param"></param>
         public void InitOrRefreshData(string param = null)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action(() => InitOrRefreshData(param)));
+                return;
+            }
             if (param != null)
             {
                 boardId = param;
@@ -291,9 +296,9 @@ namespace LorroRix.View.Plugin
                 {
                     isSame = true;
                 }
-                else if (item.tag_list == null && filterTags.Contains(CState.noTag))
+                else if (item.tag_list == null)
                 {
-                    isSame = true;
+                    isSame = filterTags.Contains(CState.noTag);
                 }
                 else if (item.tag_list.Count == 0 && filterTags.Contains(CState.noTag))
                 {
@@ -335,9 +340,9 @@ namespace LorroRix.View.Plugin
                 {
                     isSame = true;
                 }
-                else if (item.tag_list == null && filterTags.Contains(CState.noTag))
+                else if (item.tag_list == null)
                 {
-                    isSame = true;
+                    isSame = filterTags.Contains(CState.noTag);
                 }
                 else if (item.tag_list.Count == 0 && filterTags.Contains(CState.noTag))
                 {
@@ -383,9 +388,9 @@ namespace LorroRix.View.Plugin
                 {
                     isSame = true;
                 }
-                else if (item.tag_list == null && filterTags.Contains(CState.noTag))
+                else if (item.tag_list == null)
                 {
-                    isSame = true;
+                    isSame = filterTags.Contains(CState.noTag);
                 }
                 else if (item.tag_list.Count == 0 && filterTags.Contains(CState.noTag))
                 {
