@@ -361,7 +361,8 @@ namespace LorroRix.View.Plugin
             //1.通过排序表中筛选出物料，并根据排序表的下标
             var query = data
                 .SelectMany(item => sortList, (item, item2) => new { item, item2 })
-                .Where(a => a.item2 == a.item.memo_id && (a.item.stick_timeEx == null || a.item.stick_timeEx.Value <= CState.dateNull))
+                .Where(a => a.item2 == a.item.memo_id && (a.item.stick_timeEx == null || a.item.stick_timeEx.Value <= CState.dateNull)
+                    && IsShowInCurrentList(filterTags, a.item))
                 .OrderBy(a => sortList.IndexOf(a.item2)) // 使用 sortList.IndexOf() 排序
                 .Select(a => a.item);
 
