@@ -1477,9 +1477,9 @@ namespace LorroRix.View
                 {
                     isAdd = true;
                 }
-                else if (model.tag_list == null && containTagList.Contains(CState.noTag))
+                else if (model.tag_list == null)
                 {
-                    isAdd = true;
+                    isAdd = containTagList.Contains(CState.noTag);
                 }
                 else if (model.tag_list.Count == 0 && containTagList.Contains(CState.noTag))
                 {
@@ -3468,10 +3468,13 @@ namespace LorroRix.View
                     PropertyInfo viewControlInfo = mainView.GetType().GetProperty("ViewControl", System.Reflection.BindingFlags.NonPublic | BindingFlags.Instance);
                     if (viewControlInfo != null)
                     {
-                        // The cast assumes the main view is a DayViewControl. That holds for the
-                        // day-based view types, which are where the header strip exists.
-                        DayViewControl viewControlControl = (DayViewControl)viewControlInfo.GetValue(mainView);
-                        return viewControlControl.AllDayPanelHeight;
+                        // Only a DayViewControl has the header strip. It exists in the day-based
+                        // view types; other views fall through to 0.
+                        DayViewControl viewControlControl = viewControlInfo.GetValue(mainView) as DayViewControl;
+                        if (viewControlControl != null)
+                        {
+                            return viewControlControl.AllDayPanelHeight;
+                        }
                     }
                 }
             }
