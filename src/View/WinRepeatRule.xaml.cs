@@ -228,6 +228,7 @@ namespace LorroRix.View
                 if (pattern.ByMonthDay != null && pattern.ByMonthDay.Count > 0)
                 {
                     int day = pattern.ByMonthDay.First();
+                    day = Math.Min(day, DateTime.DaysInMonth(StartDateTime.Value.Year, StartDateTime.Value.Month));
                     DateTime dt = new DateTime(StartDateTime.Value.Year, StartDateTime.Value.Month, day);
                     MonthDateTime = dt;
                 }
