@@ -990,7 +990,7 @@ namespace LorroRix.View
         /// </summary>
         private void Window_MouseEnter(object sender, MouseEventArgs e)
         {
-            if (modelPlugin.Opacity == 0)
+            if (modelPlugin != null && modelPlugin.Opacity == 0)
             {
                 MainBd.Background = solidBrushChange;
             }
@@ -1007,7 +1007,7 @@ namespace LorroRix.View
             // pointer leaves during a drag.
             if (e.LeftButton == MouseButtonState.Released)
             {
-                if (modelPlugin.Opacity == 0)
+                if (modelPlugin != null && modelPlugin.Opacity == 0)
                 {
                     MainBd.Background = solidBrushBg;
                 }
