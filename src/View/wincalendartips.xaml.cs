@@ -45,8 +45,8 @@ namespace LorroRix.View
                     remindTb.Text = item.remindText;
                 }
                 
-                // The begin and end texts are left as they were when a time is missing, so an
-                // earlier item's time can still show.
+                // The begin and end texts are cleared when a time is missing, so an earlier
+                // item's time does not show.
                 if(item.begin_time != null)
                 {
                     if(item.begin_time != null)
@@ -54,6 +54,8 @@ namespace LorroRix.View
                         beginTb.Text = ((DateTime)item.begin_time).ToString("MM-dd HH:mm");
                     }
                 }
+                else
+                    beginTb.Text = String.Empty;
                 
                 if(item.end_time != null)
                 {
@@ -62,6 +64,8 @@ namespace LorroRix.View
                         endTb.Text = ((DateTime)item.end_time).ToString("MM-dd HH:mm");
                     }
                 }
+                else
+                    endTb.Text = String.Empty;
                 // Turning Topmost off and on again brings the window in front of other topmost
                 // windows when it is shown again.
                 this.Topmost = false;
