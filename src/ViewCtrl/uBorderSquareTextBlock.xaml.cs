@@ -20,8 +20,8 @@ namespace LorroRix.ViewCtrl
         SolidColorBrush ChooseBrush = new SolidColorBrush(Color.FromArgb(255, 255, 136, 8));
         private bool _IsChecked = false;
         /// <summary>
-        /// The field mirrors IsCanChange and starts true, while the dependency property defaults to
-        /// false; until IsCanChange is set, the field governs.
+        /// The field mirrors IsCanChange and starts true, matching the dependency property's
+        /// default.
         /// </summary>
         public bool _IsCanChange = true;
         public uBorderSquareTextBlock()
@@ -83,7 +83,7 @@ namespace LorroRix.ViewCtrl
         }
 
         public static readonly DependencyProperty IsCanChangeProperty =
-        DependencyProperty.Register("IsCanChange", typeof(bool), typeof(uBorderSquareTextBlock), new PropertyMetadata(IsCanChangeChangedCallback));
+        DependencyProperty.Register("IsCanChange", typeof(bool), typeof(uBorderSquareTextBlock), new PropertyMetadata(true, IsCanChangeChangedCallback));
         private static void IsCanChangeChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var us = sender as uBorderSquareTextBlock;
