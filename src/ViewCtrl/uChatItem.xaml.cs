@@ -15,6 +15,12 @@ namespace LorroRix.ViewCtrl
         public uChatItem()
         {
             InitializeComponent();
+            Unloaded += (s, e) => StopLoadingAnimation();
+            Loaded += (s, e) =>
+            {
+                if (ShowType == 3 && _loadingTimer == null)
+                    StartLoadingAnimation();
+            };
         }
 
         public int ShowType
