@@ -288,7 +288,7 @@ namespace LorroRix.ViewCtrl
 
         #region 自定义事件
         public static readonly RoutedEvent EventDayClickEvent =
-                EventManager.RegisterRoutedEvent("EventDayClickEvent", RoutingStrategy.Bubble, typeof(RoutedPropertyChangedEventArgs<object>), typeof(int));
+                EventManager.RegisterRoutedEvent("EventDayClickEvent", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(uDate));
 
         public event RoutedEventHandler EventDayClick
         {
