@@ -19,8 +19,8 @@ namespace LorroRix.ViewCtrl
         public string TextContent
         {
             get { return (string)GetValue(TextContentProperty); }
-            // Bindings and styles call SetValue directly and skip this setter, so TbText is only
-            // updated when code assigns the property.
+            // Bindings and styles call SetValue directly and skip this setter, so TbText is
+            // updated by the property-changed callback.
             set
             {
                 TbText.Text = value;
@@ -28,7 +28,13 @@ namespace LorroRix.ViewCtrl
             }
         }
         public static readonly DependencyProperty TextContentProperty =
-            DependencyProperty.Register("TextContent", typeof(string), typeof(uIconTextBox));
+            DependencyProperty.Register("TextContent", typeof(string), typeof(uIconTextBox),
+                new PropertyMetadata(null, OnTextContentChanged));
+
+        private static void OnTextContentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((uIconTextBox)d).TbText.Text = (string)e.NewValue;
+        }
 
         /// <summary>
         /// Both the icon and the text route here, so a click on either raises ChooseClick; the text
