@@ -641,7 +641,7 @@ namespace LorroRix.ViewCtrl
             {
                 int startIndex = TxtMemoTitle.CaretIndex;
                 TxtMemoTitle.Text = TxtMemoTitle.Text.Insert(startIndex, "\r\n");
-                TxtMemoTitle.CaretIndex = startIndex + 1;
+                TxtMemoTitle.CaretIndex = startIndex + 2;
                 e.Handled = false;
                 return;
             }
@@ -670,7 +670,7 @@ namespace LorroRix.ViewCtrl
             {
                 int startIndex = TxtMemoContent.CaretIndex;
                 TxtMemoContent.Text = TxtMemoContent.Text.Insert(startIndex, "\r\n");
-                TxtMemoContent.CaretIndex = startIndex + 1;
+                TxtMemoContent.CaretIndex = startIndex + 2;
                 e.Handled = false;
                 return;
             }
