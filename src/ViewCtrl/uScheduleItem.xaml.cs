@@ -209,6 +209,10 @@ namespace LorroRix.ViewCtrl
                                 {
                                     GdWeatherIcon.Visibility = Visibility.Collapsed;
                                 }
+                                else
+                                {
+                                    GdWeatherIcon.Visibility = Visibility.Visible;
+                                }
                             }
                             else
                             {
