@@ -532,6 +532,7 @@ namespace LorroRix.ViewCtrl
             // Each id found in listBingObsTag is added to the same tags field that Loaded fills.
             // IsTagSelected only tests membership, so the result depends on which ids are present,
             // not how many times.
+            tags.Clear();
             foreach (string s in this.Tags)
             {
                 if (acc.ContainsKey(s))
