@@ -659,6 +659,10 @@ namespace LorroRix
                 {
                     frmShortCut frm = new frmShortCut(frmMainPara);
                     frm.ShowDialog();
+                    listKeySys.Clear();
+                    listKeySys.AddRange(CState.listKeySys);
+                    listKeyUser.Clear();
+                    listKeyUser.AddRange(CState.listKeyUser);
                     // The labels are read back from the global lists, because the shortcut dialog
                     // works on the main window's state.
                     string keyStr = CMethod.GetHotKeyText(CState.listKeySys, CState.listKeyUser);
