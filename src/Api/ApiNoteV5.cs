@@ -15,8 +15,8 @@ namespace LorroRix.Api
     public class ApiNoteV5 : ApiBase
     {
         /// <summary>
-        /// Returns false only when the login is not valid. dicModel stays null unless the reply has
-        /// code 0. Unlike the memo list, code 10703 does not clear the login here, and there is no
+        /// Returns true only when the reply has code 0; otherwise dicModel stays null.
+        /// Unlike the memo list, code 10703 does not clear the login here, and there is no
         /// compressed attempt or empty reply check.
         /// </summary>
         public bool GetAllNote(out Dictionary<string, ModelNote> dicModel)
@@ -53,9 +53,10 @@ namespace LorroRix.Api
                         }
                     }
                 }
+                return true;
             }
 
-            return true;
+            return false;
         }
 
         /// <summary>
