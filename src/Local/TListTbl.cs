@@ -324,7 +324,7 @@ namespace LorroRix.Local
             dicKeyValue.Add("plan_id", string.Format("'{0}'", EscapeLiteral(item.plan_id)));
             // The key carries a trailing space, but that is harmless inside a column list. SQLite
             // ignores the whitespace, so the column still resolves to tag_list.
-            dicKeyValue.Add("tag_list ", string.Format("'{0}'", CMethod.SerializeJson(item.tag_list).Replace("'", "''")));
+            dicKeyValue.Add("tag_list ", string.Format("'{0}'", CMethod.SerializeJson(item.tag_list).Replace("'", "''").Replace("{", "{{").Replace("}", "}}")));
 
             dicKeyValue.Add("target_date", string.Format("'{0}'", EscapeLiteral(item.target_date)));
             dicKeyValue.Add("remind_date", string.Format("'{0}'", EscapeLiteral(item.remind_date)));
@@ -355,9 +355,9 @@ namespace LorroRix.Local
                 }
                 sqlSB1.AppendFormat(kv.Key);
                 // Keys and values are passed to AppendFormat as format strings, so any value with
-                // single braces throws here. Only content, describe and position have their braces
-                // doubled above, so braces in target_date, plan_id, list_color or the JSON
-                // tag_list would throw.
+                // single braces throws here. Only content, describe, position and tag_list have
+                // their braces doubled above, so braces in target_date, plan_id or list_color
+                // would throw.
                 sqlSB2.AppendFormat(kv.Value);
             }
 
@@ -403,7 +403,7 @@ namespace LorroRix.Local
                 dicKeyValue.Add("content", string.Format("'{0}'", $"{str}"));
                 dicKeyValue.Add("state", string.Format("'{0}'", item.state));
                 dicKeyValue.Add("plan_id", string.Format("'{0}'", EscapeLiteral(item.plan_id)));
-                dicKeyValue.Add("tag_list ", string.Format("'{0}'", CMethod.SerializeJson(item.tag_list).Replace("'", "''")));
+                dicKeyValue.Add("tag_list ", string.Format("'{0}'", CMethod.SerializeJson(item.tag_list).Replace("'", "''").Replace("{", "{{").Replace("}", "}}")));
 
                 dicKeyValue.Add("target_date", string.Format("'{0}'", EscapeLiteral(item.target_date)));
                 dicKeyValue.Add("remind_date", string.Format("'{0}'", EscapeLiteral(item.remind_date)));
