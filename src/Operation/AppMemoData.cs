@@ -294,27 +294,26 @@ namespace LorroRix.Operation
                 //计算时间展示逻辑
                 DateTime sensitiveDate = CMethod.GetDateTimeNow();
                 // isTimeVisible marks the first memo of each day so the view shows one date header
-                // per group. Days are taken from modify_timeEx, while the sort uses done_timeEx.
+                // per group. Days are taken from done_timeEx, the same time the sort uses.
                 for (int i = 0; i < listArchive.Count; i++)
                 {
-                    // A modify_timeEx without a value throws here and stops the whole refresh.
                     if (i == 0)
                     {
                         //第一个，显示日期
-                        sensitiveDate = TimeZoneUtils.ConversionTimeZone(listArchive[i].modify_timeEx.Value).Date;
+                        sensitiveDate = TimeZoneUtils.ConversionTimeZone(listArchive[i].done_timeEx.Value).Date;
                         listArchive[i].isTimeVisible = true;
                     }
                     else
                     {
                         //判断是否是同一天
-                        if ((TimeZoneUtils.ConversionTimeZone(listArchive[i].modify_timeEx.Value).Date - sensitiveDate).Days == 0)
+                        if ((TimeZoneUtils.ConversionTimeZone(listArchive[i].done_timeEx.Value).Date - sensitiveDate).Days == 0)
                         {
                             listArchive[i].isTimeVisible = false;
                         }
                         else
                         {
                             listArchive[i].isTimeVisible = true;
-                            sensitiveDate = TimeZoneUtils.ConversionTimeZone(listArchive[i].modify_timeEx.Value).Date;
+                            sensitiveDate = TimeZoneUtils.ConversionTimeZone(listArchive[i].done_timeEx.Value).Date;
                         }
                     }
                 }
