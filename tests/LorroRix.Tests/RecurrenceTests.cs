@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Ical.Net.CalendarComponents;
 using Ical.Net.DataTypes;
+using LorroRix.Model;
+using LorroRix.Module;
 using LorroRix.Utils;
 using Xunit;
 
@@ -58,6 +62,18 @@ namespace LorroRix.Tests
         public void RuleThatCanNeverOccurHasNoOccurrences()
         {
             Assert.Empty(Days("FREQ=YEARLY;BYMONTH=4;BYMONTHDAY=31", new DateTime(2025, 1, 1, 9, 0, 0), new DateTime(2025, 1, 1), new DateTime(2026, 1, 1)));
+        }
+
+        [Fact]
+        public void LeapMonthIsNotTakenForTheMonthAfterIt()
+        {
+            // Lunar 2025 has a leap sixth month (2025-07-25 to 2025-08-22): the seventh month's 10th is
+            // 2025-09-01, the leap sixth month's 10th (2025-08-03) is no seventh month.
+            var plan = new ModelPlan { plan_type = CString.Plan_Type_Solar_Alarm, plan_rule = "FREQ=YEARLY;BYMONTH=7;BYMONTHDAY=10" };
+            var condition = new ModelPlanCondition { target_date = "2025-01-01" };
+            MethodInfo method = typeof(RepeatPlanSupport).GetMethod("GetIsVirtualCreate", BindingFlags.NonPublic | BindingFlags.Instance);
+            var dates = (List<DateTime>)method.Invoke(new RepeatPlanSupport(), new object[] { plan, condition, new DateTime(2025, 7, 1), new DateTime(2025, 9, 30) });
+            Assert.Equal(new[] { new DateTime(2025, 9, 1) }, dates);
         }
 
         private static int[] Days(string rule, DateTime begin, DateTime start, DateTime end)
