@@ -602,10 +602,10 @@ namespace LorroRix.View
             int year = chineseCal.GetYear(dt);
             int chineseMonthLeap = chineseCal.GetLeapMonth(year);
             int month = chineseCal.GetMonth(dt);
-            // GetMonth counts a leap month as its own month in the lunar year, so months after it
-            // are shifted back by one. With a leap month value of 7, a GetMonth result of 9
-            // becomes 8.
-            if (chineseMonthLeap > 0 && month > chineseMonthLeap) month -= 1;
+            // GetMonth counts a leap month as its own month in the lunar year, so the leap month
+            // and the months after it are shifted back by one. With a leap month value of 7, a
+            // GetMonth result of 9 becomes 8 and the leap month 7 becomes 6.
+            if (chineseMonthLeap > 0 && month >= chineseMonthLeap) month -= 1;
             ChineseDateMonth = month;
             int day = chineseCal.GetDayOfMonth(dt);
             ChineseDateDay = day;
@@ -620,7 +620,7 @@ namespace LorroRix.View
             int chineseMonthLeap = chineseCal.GetLeapMonth(year);
             int month = chineseCal.GetMonth(dt);
             // Same month adjustment as in SolarToLunarByEnglish.
-            if (chineseMonthLeap > 0 && month > chineseMonthLeap) month -= 1;
+            if (chineseMonthLeap > 0 && month >= chineseMonthLeap) month -= 1;
             ChineseDateMonth = month;
             int day = chineseCal.GetDayOfMonth(dt);
             ChineseDateDay = day;
