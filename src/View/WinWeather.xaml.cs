@@ -932,7 +932,7 @@ namespace LorroRix.View
             int leapMonth = chineseCalendar.GetLeapMonth(year);
             int month = chineseCalendar.GetMonth(dt);
 
-            if (leapMonth > 0 && month > leapMonth)
+            if (leapMonth > 0 && month >= leapMonth)
             {
                 month--;
             }
