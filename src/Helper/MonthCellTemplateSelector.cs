@@ -277,11 +277,10 @@ namespace LorroRix.Helper
             int year = cal.GetYear(dt);
             int leap = cal.GetLeapMonth(year);
             int month = cal.GetMonth(dt);
-            // Months after the leap month are shifted back by one to get the traditional month
-            // number. For example, with leap = 5 the returned month 7 becomes 6. The leap month
-            // itself (month == leap) is not shifted, so it displays as the month after its base
-            // month.
-            if (leap > 0 && month > leap)
+            // The leap month and the months after it are shifted back by one to get the traditional
+            // month number. For example, with leap = 5 the returned month 7 becomes 6, and the leap
+            // month itself (month == leap) takes its base month's number 4.
+            if (leap > 0 && month >= leap)
             {
                 month--;
             }
