@@ -1394,7 +1394,7 @@ namespace LorroRix.View
             switch (ComboEnd.SelectedIndex)
             {
                 case 0:
-                    EndDateTime = StartDateTime.Value.AddMinutes(30);
+                    EndDateTime = StartDateTime.Value.AddMinutes(15);
                     break;
                 case 1:
                     EndDateTime = StartDateTime.Value.AddHours(1);
@@ -2292,7 +2292,7 @@ namespace LorroRix.View
 
                                             if (DateTime_1 != null && DateTime_1.HasValue)
                                             {
-                                                modelList.list_end_time = $"{DateTime_1.Value.AddMinutes(30).ToString("yyyy-MM-dd HH:mm")}";
+                                                modelList.list_end_time = $"{DateTime_1.Value.AddMinutes(15).ToString("yyyy-MM-dd HH:mm")}";
                                             }
                                             break;
                                         case 1:
@@ -2555,7 +2555,7 @@ namespace LorroRix.View
                                         case 0:
                                             if (DateTime_1 != null && DateTime_1.HasValue)
                                             {
-                                                modelList.list_end_time = $"{DateTime_1.Value.AddMinutes(30).ToString("yyyy-MM-dd HH:mm")}";
+                                                modelList.list_end_time = $"{DateTime_1.Value.AddMinutes(15).ToString("yyyy-MM-dd HH:mm")}";
                                             }
                                             break;
                                         case 1:
