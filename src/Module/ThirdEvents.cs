@@ -59,8 +59,8 @@ namespace LorroRix.Module
                 return result;
             }
 
-            // begin_time and end_time are cast to DateTime below, so an event with either one null
-            // throws here.
+            // begin_time is cast to DateTime below, so an event without it throws here; an event
+            // without end_time repeats with a zero-length duration.
             foreach(ModelEvents events in selectArray)
             {
                 if(events.begin_time >= start && events.begin_time <= end)
@@ -75,7 +75,7 @@ namespace LorroRix.Module
                 {
                     // Each repeat keeps the original length. An event from 09:00 to 10:30 gives ts
                     // = 1:30, so a repeat at 14:00 ends at 15:30.
-                    TimeSpan ts = ((DateTime)events.end_time).Subtract((DateTime)events.begin_time);
+                    TimeSpan ts = (events.end_time ?? (DateTime)events.begin_time).Subtract((DateTime)events.begin_time);
                     TimeSpan? remindTs = null;
                     if (events.remind != null)
                     {
@@ -316,7 +316,7 @@ namespace LorroRix.Module
                         var occurrenceDateTimes = GetRuleTimes(events.freq, (DateTime)events.begin_time, start, end);
                         if (occurrenceDateTimes.Count > 0)
                         {
-                            TimeSpan ts = ((DateTime)events.end_time).Subtract((DateTime)events.begin_time);
+                            TimeSpan ts = (events.end_time ?? (DateTime)events.begin_time).Subtract((DateTime)events.begin_time);
                             TimeSpan remindTs = ((DateTime)events.remind).Subtract((DateTime)events.begin_time);
 
                             foreach (DateTime dateTime in occurrenceDateTimes)
