@@ -34,7 +34,9 @@ namespace LorroRix.Utils {
 
             // Windows 时区名称
             var localTimeZone = TimeZoneInfo.Local;
-            var utcTimeZone = TimeZoneInfo.FindSystemTimeZoneById("China Standard Time");
+            var utcTimeZone = dt.Kind == DateTimeKind.Utc
+                ? TimeZoneInfo.Utc
+                : TimeZoneInfo.FindSystemTimeZoneById("China Standard Time");
             return TimeZoneInfo.ConvertTime(dt, utcTimeZone, localTimeZone)
                 .ToString("yyyy-MM-dd HH:mm:ss");
         }
