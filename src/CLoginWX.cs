@@ -13,7 +13,7 @@ namespace LorroRix
     /// </summary>
     class CLoginWX
     {
-        private static string state = "test";
+        private static string state = Guid.NewGuid().ToString("N");
         private static string client_id = "YOUR_WECHAT_APP_ID";
         private static string appKey = "YOUR_WECHAT_APP_SECRET";
         private static string Return_url = "http://auth.notes.example";
@@ -28,11 +28,11 @@ namespace LorroRix
 
         public string Get_Code(string url)
         {
-            // Returns null when the URL carries no "code=".
-            if (url.Contains("code="))
+            // Returns null when the URL carries no "code=" or not this process's state.
+            if (url.Contains("code=") && url.Contains("state=" + state))
             {
                 // Takes exactly the 32 characters after the first "code="; for example "...?code="
-                // followed by 32 characters and then "&state=test" gives just those 32 characters.
+                // followed by 32 characters and then "&state=..." gives just those 32 characters.
                 string strCode = url.Substring(url.IndexOf("code=") + 5, 32);
                 return strCode;
             }
