@@ -11,7 +11,7 @@ namespace LorroRix
     /// </summary>
     class CLoginQQ
     {
-        private static string state = "test";
+        private static string state = Guid.NewGuid().ToString("N");
         private static string client_id = "YOUR_QQ_APP_ID";
         private static string appKey = "YOUR_QQ_APP_KEY";
         public static string Return_url = "https://login.notesapp.example/login";
@@ -23,14 +23,15 @@ namespace LorroRix
         }
 
         /// <summary>
-        /// The code of the redirect, or null when the URL carries none.
+        /// The code of the redirect, or null when the URL carries none or not this process's state.
         /// </summary>
         public string Get_Code(string url)
         {
             if (url.Contains("code="))
             {
                 Uri urlWithParam = new Uri(url);
-                return HttpUtility.ParseQueryString(urlWithParam.Query)["code"];
+                var query = HttpUtility.ParseQueryString(urlWithParam.Query);
+                return query["state"] == state ? query["code"] : null;
             }
             return null;
         }
