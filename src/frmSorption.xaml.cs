@@ -20,6 +20,11 @@ namespace LorroRix
             // The screen under the cursor is used, not the note's screen, so the tab docks on
             // whichever monitor the mouse is on.
             var sc = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point(System.Windows.Forms.Cursor.Position.X, System.Windows.Forms.Cursor.Position.Y));
+            // The work area is in physical pixels; Left and Top are device-independent units.
+            Rect workArea = new Rect(sc.WorkingArea.X, sc.WorkingArea.Y, sc.WorkingArea.Width, sc.WorkingArea.Height);
+            var source = PresentationSource.FromVisual(fmain);
+            if (source != null && source.CompositionTarget != null)
+                workArea.Transform(source.CompositionTarget.TransformFromDevice);
             // Values other than 0, 1 or 2 do nothing, and the note stays visible.
             switch (value)
             {
@@ -31,7 +36,7 @@ namespace LorroRix
                     gridRight.Visibility = Visibility.Hidden;
                     // Only one edge coordinate comes from the work area; the other axis keeps the
                     // note's own position, so the tab sits level with where the note was.
-                    this.Left = sc.WorkingArea.Left;
+                    this.Left = workArea.Left;
                     this.Top = top;
                     this.Visibility = Visibility.Visible;
                     fmain.Visibility = Visibility.Hidden;
@@ -43,7 +48,7 @@ namespace LorroRix
                     gridTop.Visibility = Visibility.Visible;
                     gridRight.Visibility = Visibility.Hidden;
                     this.Left = left;
-                    this.Top = sc.WorkingArea.Top;
+                    this.Top = workArea.Top;
                     this.Visibility = Visibility.Visible;
                     fmain.Visibility = Visibility.Hidden;
                     break;
@@ -55,7 +60,7 @@ namespace LorroRix
                     gridRight.Visibility = Visibility.Visible;
                     // The width must be set before this line, because the right edge is worked out
                     // from it: a 1920-wide work area gives Left = 1896.
-                    this.Left = sc.WorkingArea.Right - this.Width;
+                    this.Left = workArea.Right - this.Width;
                     this.Top = top;
                     this.Visibility = Visibility.Visible;
                     fmain.Visibility = Visibility.Hidden;
