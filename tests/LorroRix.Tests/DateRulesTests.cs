@@ -29,6 +29,14 @@ namespace LorroRix.Tests
         }
 
         [Fact]
+        public void UtcTimeIsShownInLocalTime()
+        {
+            DateTime utc = new DateTime(2026, 1, 15, 0, 30, 0, DateTimeKind.Utc);
+            Assert.Equal(utc.ToLocalTime(), TimeZoneUtils.ConversionTimeZone(utc));
+            Assert.Equal(utc.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss"), TimeZoneUtils.ConversionTimeZoneEx(utc));
+        }
+
+        [Fact]
         public void MissingOrLocalTimesAreNotShifted()
         {
             Assert.Equal(string.Empty, TimeZoneUtils.ConversionTimeZoneByStr(""));
