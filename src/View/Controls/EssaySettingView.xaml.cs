@@ -441,9 +441,12 @@ namespace LorroRix.View.Controls
 
         private void CommitBoard_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // The list is shown even if the save returned early, so a new board with a blank name
-            // is dropped.
+            // A blank name keeps this view open with the red watermark.
             UpdateBoardSetting(true);
+            if (string.IsNullOrEmpty(this.TxtNoteName.Text.Trim()))
+            {
+                return;
+            }
             CState.windowControl.ShowEaasyManagementList();
         }
 
@@ -521,6 +524,7 @@ namespace LorroRix.View.Controls
                 // restores the colour only when text is present.
                 this.TbForHideFocus.Focus();
                 TextBoxHelper.SetWatermarkForeground(this.TxtNoteName, Brushes.Red);
+                return;
             }
             if (!IsCanSave)
             {
