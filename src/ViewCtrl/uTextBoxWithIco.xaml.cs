@@ -195,7 +195,7 @@ namespace LorroRix.ViewCtrl
                 int index = txb.CaretIndex;
                 // Assigning Text moves the caret, so the saved index is restored on the next line.
                 txb.Text = txb.Text.Insert(index, "\r\n");
-                txb.CaretIndex = index + 1;
+                txb.CaretIndex = index + 2;
             }
             else
             {
