@@ -523,7 +523,7 @@ public partial class uListTodoItem : UserControl, INotifyPropertyChanged
         {
             int VarPosition = TbContent.CaretIndex;
             TbContent.Text = TbContent.Text.Insert(VarPosition, "\r\n");
-            TbContent.CaretIndex = VarPosition + 1;
+            TbContent.CaretIndex = VarPosition + 2;
             e.Handled = false;
         }
         else if (e.Key == Key.Return || e.Key == Key.Return)
