@@ -222,7 +222,7 @@ namespace LorroRix.ViewCtrl
                 t.Text = t.Text.Insert(caretIndex, "\r\n");
 
                 //保证光标停在原来的地方
-                t.CaretIndex = caretIndex + 1;
+                t.CaretIndex = caretIndex + 2;
 
             }
             else if (e.Key == Key.Return)
