@@ -147,6 +147,11 @@ namespace LorroRix.View.Plugin
         /// </summary>
         public void InitOrRefreshData(string param = null)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action(() => InitOrRefreshData(param)));
+                return;
+            }
             if (param != null)
             {
                 boardId = param;
