@@ -142,6 +142,11 @@ namespace LorroRix.View.Plugin
 
         public void InitOrRefreshData(ArchiveFilterEventArgs args = null)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action(() => InitOrRefreshData(args)));
+                return;
+            }
             if (args != null)
             {
                 this.IsTodoFilter = args.IsTodoFilter;
