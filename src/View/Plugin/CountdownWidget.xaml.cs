@@ -95,6 +95,11 @@ namespace LorroRix.View.Plugin
 
         public void InitOrRefreshData()
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(new Action(() => InitOrRefreshData()));
+                return;
+            }
             listBingObs.Clear();
 
             // Only open items (state 0) with a target date are shown, pinned first and then
