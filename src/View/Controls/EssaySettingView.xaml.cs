@@ -365,9 +365,10 @@ namespace LorroRix.View.Controls
                     // isInit is raised around each uncheck, so if setting IsChecked raises
                     // IsCheckedChange, Tag_IsCheckedChange skips UpdateBoardSetting instead of
                     // saving once per chip.
+                    bool wasInit = isInit;
                     isInit = true;
                     item.IsChecked = false;
-                    isInit = false;
+                    isInit = wasInit;
                 }
 
                 this.TbInfomation.Text = string.Empty;
@@ -440,9 +441,12 @@ namespace LorroRix.View.Controls
 
         private void CommitBoard_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // The list is shown even if the save returned early, so a new board with a blank name
-            // is dropped.
+            // A blank name keeps this view open with the red watermark.
             UpdateBoardSetting(true);
+            if (string.IsNullOrEmpty(this.TxtNoteName.Text.Trim()))
+            {
+                return;
+            }
             CState.windowControl.ShowEaasyManagementList();
         }
 
@@ -520,6 +524,7 @@ namespace LorroRix.View.Controls
                 // restores the colour only when text is present.
                 this.TbForHideFocus.Focus();
                 TextBoxHelper.SetWatermarkForeground(this.TxtNoteName, Brushes.Red);
+                return;
             }
             if (!IsCanSave)
             {
