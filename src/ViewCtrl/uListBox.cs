@@ -24,7 +24,7 @@ namespace LorroRix.ViewCtrl
             // With no subscribers nothing is raised.
             if (this.PropertyChanged != null)
             {
-                this.PropertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
+                this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 

@@ -710,7 +710,7 @@ namespace LorroRix.View.Plugin
         /// <param name="e"></param>
         private void MemoItem_BtnStick(object sender, RoutedEventArgs e)
         {
-            ListOperationEventArgs ax = (object)e as ListOperationEventArgs;
+            ListOperationEventArgs ax = e as ListOperationEventArgs;
 
             uMemoItem main = sender as uMemoItem;
 
@@ -739,7 +739,7 @@ namespace LorroRix.View.Plugin
         /// <param name="e"></param>
         private void MemoItem_ContentKeyDown(object sender, RoutedEventArgs e)
         {
-            ListOperationEventArgs ax = (object)e as ListOperationEventArgs;
+            ListOperationEventArgs ax = e as ListOperationEventArgs;
             if (ax.KeyDownType == 1)
             {
                 // Focus is moved to the list for a moment so the item loses keyboard focus. Its
