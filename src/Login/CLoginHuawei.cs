@@ -36,10 +36,7 @@ namespace LorroRix.Login
                     return null;
                 }
                 url = url.Replace("&state=" + state, "");
-                int num = url.IndexOf("authorization_code=") + 19;
-                string text2 = url.Substring(num);
-                string text = Uri.UnescapeDataString(text2);
-                return text;
+                return Uri.UnescapeDataString(url.Substring(url.IndexOf("authorization_code=") + 19));
             }
             return null;
 
