@@ -314,17 +314,14 @@ namespace LorroRix.Local
             dicKeyValue.Add("modify_time", string.Format("'{0}'", !item.modify_timeEx.HasValue ? "" : item.modify_timeEx.ToDateTimeStr(true)));
             dicKeyValue.Add("done_time", string.Format("'{0}'", !item.done_timeEx.HasValue ? "" : item.done_timeEx.ToDateTimeStr(true)));
             dicKeyValue.Add("stick_time", string.Format("'{0}'", !item.stick_timeEx.HasValue ? "" : item.stick_timeEx.ToDateTimeStr(true)));
-            // Doubling quotes keeps the SQL literal intact. Braces are doubled as well because the
-            // whole values string later goes through AppendFormat as a format string, where a lone
-            // "{" or "}" would throw FormatException. Text like "a{b}" therefore reaches the table
-            // unchanged. This line throws if content is null.
-            string str = item.content.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+            // Doubling quotes keeps the SQL literal intact. This line throws if content is null.
+            string str = item.content.Replace("'", "''");
             dicKeyValue.Add("content", string.Format("'{0}'", $"{str}"));
             dicKeyValue.Add("state", string.Format("'{0}'", item.state));
             dicKeyValue.Add("plan_id", string.Format("'{0}'", EscapeLiteral(item.plan_id)));
             // The key carries a trailing space, but that is harmless inside a column list. SQLite
             // ignores the whitespace, so the column still resolves to tag_list.
-            dicKeyValue.Add("tag_list ", string.Format("'{0}'", CMethod.SerializeJson(item.tag_list).Replace("'", "''").Replace("{", "{{").Replace("}", "}}")));
+            dicKeyValue.Add("tag_list ", string.Format("'{0}'", CMethod.SerializeJson(item.tag_list).Replace("'", "''")));
 
             dicKeyValue.Add("target_date", string.Format("'{0}'", EscapeLiteral(item.target_date)));
             dicKeyValue.Add("remind_date", string.Format("'{0}'", EscapeLiteral(item.remind_date)));
@@ -336,13 +333,13 @@ namespace LorroRix.Local
             string describe = string.Empty;
             if (!string.IsNullOrEmpty(item.describe))
             {
-                describe = item.describe.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                describe = item.describe.Replace("'", "''");
             }
             dicKeyValue.Add("describe", string.Format("'{0}'", describe));
             string position = string.Empty;
             if (!string.IsNullOrEmpty(item.position))
             {
-                position = item.position.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                position = item.position.Replace("'", "''");
             }
             dicKeyValue.Add("position", string.Format("'{0}'", position));
 
@@ -353,12 +350,8 @@ namespace LorroRix.Local
                     sqlSB1.AppendFormat($",");
                     sqlSB2.AppendFormat($",");
                 }
-                sqlSB1.AppendFormat(kv.Key);
-                // Keys and values are passed to AppendFormat as format strings, so any value with
-                // single braces throws here. Only content, describe, position and tag_list have
-                // their braces doubled above, so braces in target_date, plan_id or list_color
-                // would throw.
-                sqlSB2.AppendFormat(kv.Value);
+                sqlSB1.Append(kv.Key);
+                sqlSB2.Append(kv.Value);
             }
 
             sqlSB.AppendFormat("({0}) values ({1})", sqlSB1, sqlSB2);
@@ -399,11 +392,11 @@ namespace LorroRix.Local
                 dicKeyValue.Add("modify_time", string.Format("'{0}'", !item.modify_timeEx.HasValue ? "" : item.modify_timeEx.ToDateTimeStr(true)));
                 dicKeyValue.Add("done_time", string.Format("'{0}'", !item.done_timeEx.HasValue ? "" : item.done_timeEx.ToDateTimeStr(true)));
                 dicKeyValue.Add("stick_time", string.Format("'{0}'", !item.stick_timeEx.HasValue ? "" : item.stick_timeEx.ToDateTimeStr(true)));
-                string str = item.content.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                string str = item.content.Replace("'", "''");
                 dicKeyValue.Add("content", string.Format("'{0}'", $"{str}"));
                 dicKeyValue.Add("state", string.Format("'{0}'", item.state));
                 dicKeyValue.Add("plan_id", string.Format("'{0}'", EscapeLiteral(item.plan_id)));
-                dicKeyValue.Add("tag_list ", string.Format("'{0}'", CMethod.SerializeJson(item.tag_list).Replace("'", "''").Replace("{", "{{").Replace("}", "}}")));
+                dicKeyValue.Add("tag_list ", string.Format("'{0}'", CMethod.SerializeJson(item.tag_list).Replace("'", "''")));
 
                 dicKeyValue.Add("target_date", string.Format("'{0}'", EscapeLiteral(item.target_date)));
                 dicKeyValue.Add("remind_date", string.Format("'{0}'", EscapeLiteral(item.remind_date)));
@@ -415,13 +408,13 @@ namespace LorroRix.Local
                 string describe = string.Empty;
                 if (!string.IsNullOrEmpty(item.describe))
                 {
-                    describe = item.describe.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                    describe = item.describe.Replace("'", "''");
                 }
                 dicKeyValue.Add("describe", string.Format("'{0}'", describe));
                 string position = string.Empty;
                 if (!string.IsNullOrEmpty(item.position))
                 {
-                    position = item.position.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                    position = item.position.Replace("'", "''");
                 }
                 dicKeyValue.Add("position", string.Format("'{0}'", position));
 
@@ -432,8 +425,8 @@ namespace LorroRix.Local
                         sqlSB1.AppendFormat($",");
                         sqlSB2.AppendFormat($",");
                     }
-                    sqlSB1.AppendFormat(kv.Key);
-                    sqlSB2.AppendFormat(kv.Value);
+                    sqlSB1.Append(kv.Key);
+                    sqlSB2.Append(kv.Value);
                 }
 
                 sqlSB.AppendFormat("({0}) values ({1})", sqlSB1, sqlSB2);
@@ -478,16 +471,16 @@ namespace LorroRix.Local
         {
             if (item == null) { return false; }
 
-            string content = item.content == null ? "" : item.content.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+            string content = item.content;
             string describe = string.Empty;
             if (!string.IsNullOrEmpty(item.describe))
             {
-                describe = item.describe.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                describe = item.describe;
             }
             string position = string.Empty;
             if (!string.IsNullOrEmpty(item.position))
             {
-                position = item.position.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                position = item.position;
             }
             // The uid is overwritten with the current user, so editing a shared uid-0 row claims
             // it for this user. Times go through the GetPair overloads for nullable values. The
@@ -501,7 +494,7 @@ namespace LorroRix.Local
                 GetPair("content", content) + "," +
                 GetPair("state", item.state) + "," +
                 GetPair("plan_id", EscapeLiteral(item.plan_id)) + "," +
-                GetPair("tag_list", CMethod.SerializeJson(item.tag_list).Replace("'", "''")) + "," +
+                GetPair("tag_list", CMethod.SerializeJson(item.tag_list)) + "," +
                 GetPair("target_date", EscapeLiteral(item.target_date)) + "," +
                 GetPair("remind_date", EscapeLiteral(item.remind_date)) + "," +
                 GetPair("remind_time", EscapeLiteral(item.remind_time)) + "," +
@@ -531,18 +524,16 @@ namespace LorroRix.Local
             List<string> sqlList = new List<string>();
             foreach (var model in items.Values)
             {
-                // Unlike ModifyList, a null content throws here and aborts the whole batch before
-                // anything is written.
-                string content = model.content.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                string content = model.content;
                 string describe = string.Empty;
                 if (!string.IsNullOrEmpty(model.describe))
                 {
-                    describe = model.describe.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                    describe = model.describe;
                 }
                 string position = string.Empty;
                 if (!string.IsNullOrEmpty(model.position))
                 {
-                    position = model.position.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                    position = model.position;
                 }
                 // Only the list_id is matched, not the uid, so an id present under several users
                 // updates all of those rows.
@@ -555,7 +546,7 @@ namespace LorroRix.Local
                     GetPair("content", content) + "," +
                     GetPair("state", model.state) + "," +
                     GetPair("plan_id", EscapeLiteral(model.plan_id)) + "," +
-                    GetPair("tag_list", CMethod.SerializeJson(model.tag_list).Replace("'", "''")) + "," +
+                    GetPair("tag_list", CMethod.SerializeJson(model.tag_list)) + "," +
                     GetPair("target_date", EscapeLiteral(model.target_date)) + "," +
                     GetPair("remind_date", EscapeLiteral(model.remind_date)) + "," +
                     GetPair("remind_time", EscapeLiteral(model.remind_time)) + "," +
