@@ -246,7 +246,9 @@ namespace LorroRix.Local
             string plan_condition = String.Empty;
             if (!string.IsNullOrEmpty(item.plan_condition))
             {
-                plan_condition = item.plan_condition;
+                // Braces are doubled on write and undone on read in GetAllPlan and GetPlanById, so
+                // "{x}" is stored as "{{x}}".
+                plan_condition = item.plan_condition.Replace("{", "{{").Replace("}", "}}");
             }
             dicPair.Add("plan_condition", $"'{plan_condition.Replace("'", "''")}'");
             // Columns and values are built from the same dictionary in one pass, so names and
@@ -298,7 +300,7 @@ namespace LorroRix.Local
                 string plan_condition = String.Empty;
                 if (!string.IsNullOrEmpty(item.plan_condition))
                 {
-                    plan_condition = item.plan_condition;
+                    plan_condition = item.plan_condition.Replace("{", "{{").Replace("}", "}}");
                 }
                 dicPair.Add("plan_condition", $"'{plan_condition.Replace("'", "''")}'");
                 foreach (KeyValuePair<string, string> item_Pair in dicPair)
@@ -324,7 +326,7 @@ namespace LorroRix.Local
         /// </summary>
         public bool ModifyPlan(ModelPlan item)
         {
-            string plan_name = item.plan_name.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+            string plan_name = item.plan_name;
             string plan_condition = String.Empty;
             if (!string.IsNullOrEmpty(item.plan_condition))
             {
@@ -358,7 +360,7 @@ namespace LorroRix.Local
             var sqlList = new List<string>();
             foreach (var item in items.Values)
             {
-                string plan_name = item.plan_name.Replace("'", "''").Replace("{", "{{").Replace("}", "}}");
+                string plan_name = item.plan_name;
                 string plan_condition = String.Empty;
                 if (!string.IsNullOrEmpty(item.plan_condition))
                 {
