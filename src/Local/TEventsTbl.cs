@@ -106,8 +106,7 @@ namespace LorroRix.Local
         }
 
         /// <summary>
-        /// event_color is not written here; a new event keeps NULL until ModifyEventColor sets it,
-        /// and it reads back as an empty string.
+        /// event_color is written as given; a null colour reads back as an empty string.
         /// </summary>
         public bool CreateEvents(ModelEvents item)
         {
@@ -136,6 +135,7 @@ namespace LorroRix.Local
             dicValue.Add(ModelEvents.TableColumns.describe, string.Format("'{0}'", item.describe?.Replace("'", "''")));
             dicValue.Add(ModelEvents.TableColumns.position, string.Format("'{0}'", item.position?.Replace("'", "''")));
             dicValue.Add(ModelEvents.TableColumns.freq, string.Format("'{0}'", item.freq?.Replace("'", "''")));
+            dicValue.Add(ModelEvents.TableColumns.event_color, string.Format("'{0}'", item.event_color?.Replace("'", "''")));
 
             foreach (var kv in dicValue)
             {
