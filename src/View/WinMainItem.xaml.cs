@@ -591,13 +591,13 @@ namespace LorroRix.View
                     }
                     if (DateTime.TryParse(m.list_end_time, out DateTime dt_2))
                     {
+                        ComboEnd.SelectedIndex = 4;                                 //事件时长:自定义
                         EndDateTime = dt_2;
                         EndTimeValue = null;
                         TbEndDate.TbText.Text = EndDateTime.Value.ToString("yyyy-MM-dd");
                         TbEndDate.Width = 200;
                         TxtEndTime.TbText.Text = string.Empty;
                         TbEndDate.Visibility = Visibility.Visible;
-                        ComboEnd.SelectedIndex = 4;                                 //事件时长:自定义
                         ComboEnd.Visibility = Visibility.Collapsed;
                         TxtEndTime.Visibility = Visibility.Collapsed;
                     }
@@ -619,11 +619,11 @@ namespace LorroRix.View
                     }
                     if (DateTime.TryParse(m.list_end_time, out DateTime dt_2))
                     {
+                        ComboEnd.SelectedIndex = 4;                                 //事件时长:自定义
                         EndDateTime = dt_2;
                         EndTimeValue = dt_2;
                         TbEndDate.TbText.Text = EndDateTime.Value.ToString("yyyy-MM-dd");
                         TxtEndTime.TbText.Text = EndTimeValue.Value.ToString("HH:mm");
-                        ComboEnd.SelectedIndex = 4;                                 //事件时长:自定义
                         ComboEnd.Visibility = Visibility.Collapsed;
                         TbEndDate.Visibility = Visibility.Visible;
                         TxtEndTime.Visibility = Visibility.Visible;
@@ -966,13 +966,13 @@ namespace LorroRix.View
                     TbStartDate.Width = 200;
                     TxtStartTime.TbText.Text = string.Empty;
                     TxtStartTime.Visibility = Visibility.Collapsed;
+                    ComboEnd.SelectedIndex = 4;                                 //事件时长:自定义
                     EndDateTime = dt_2;
                     EndTimeValue = null;
                     TbEndDate.TbText.Text = EndDateTime.Value.ToString("yyyy-MM-dd");
                     TbEndDate.Width = 200;
                     TxtEndTime.TbText.Text = string.Empty;
                     TbEndDate.Visibility = Visibility.Visible;
-                    ComboEnd.SelectedIndex = 4;                                 //事件时长:自定义
                     ComboEnd.Visibility = Visibility.Collapsed;
                     TxtEndTime.Visibility = Visibility.Collapsed;
                     AllDayChk.IsChecked = true;
@@ -988,11 +988,11 @@ namespace LorroRix.View
                     TxtStartTime.TbText.Text = StartTimeValue.Value.ToString("HH:mm");
                     TxtStartTime.Visibility = Visibility.Visible;
                     TxtStartTime.Visibility = Visibility.Visible;
+                    ComboEnd.SelectedIndex = 4;                                 //事件时长:自定义
                     EndDateTime = dt_2;
                     EndTimeValue = dt_2;
                     TbEndDate.TbText.Text = EndDateTime.Value.ToString("yyyy-MM-dd");
                     TxtEndTime.TbText.Text = EndTimeValue.Value.ToString("HH:mm");
-                    ComboEnd.SelectedIndex = 4;                                 //事件时长:自定义
                     ComboEnd.Visibility = Visibility.Collapsed;
                     TbEndDate.Visibility = Visibility.Visible;
                     TxtEndTime.Visibility = Visibility.Visible;
