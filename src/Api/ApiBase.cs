@@ -201,12 +201,12 @@ namespace LorroRix.Api
                 json = JsonConvert.SerializeObject(t, Formatting.None, config);
             }
 
-            string url = string.Format("{0}/{1}", GetSecretUrlFront(eVer, EnumClass.EClass.none), eMethod.ToString());
+            string url = string.Format("{0}/{1}", GetUrlFront(eVer, EnumClass.EClass.none), eMethod.ToString());
 
             string result = Helper.MyHttpHelper.HttpPostJsonAndHeader(url, json, CState.loginShare.token, 15000);
             if (string.IsNullOrEmpty(result))
             {
-                result = Helper.MyHttpHelper.HttpPostJsonAndHeader(string.Format("{0}/{1}", GetSecretIpUrlFront(eVer, EnumClass.EClass.none), eMethod.ToString()), json, CState.loginShare.token, 15000);
+                result = Helper.MyHttpHelper.HttpPostJsonAndHeader(string.Format("{0}/{1}", GetIpUrlFront(eVer, EnumClass.EClass.none), eMethod.ToString()), json, CState.loginShare.token, 15000);
             }
 
             return result;
