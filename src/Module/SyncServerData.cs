@@ -502,6 +502,11 @@ namespace LorroRix.Module
                     {
                         client.DownloadFile(downloadUrl, tempFile);
                     }
+                    // 未通过 Authenticode 签名校验的安装包不运行，按下载失败处理
+                    if (!Helper.WinTrustHelper.IsSignatureTrusted(tempFile))
+                    {
+                        throw new System.Security.SecurityException("Installer signature is not trusted: " + tempFile);
+                    }
                     e.Result = tempFile;
                 }
                 catch (Exception ex)

@@ -139,6 +139,11 @@ namespace LorroRix.ViewCtrl
                             {
                                 wc.DownloadFile(CState.upgradeEntity.DownloadUrl, setupPath);
                             }
+                            // 未通过 Authenticode 签名校验的安装包不运行，由下面的 catch 回退到浏览器
+                            if (!Helper.WinTrustHelper.IsSignatureTrusted(setupPath))
+                            {
+                                throw new System.Security.SecurityException("Installer signature is not trusted: " + setupPath);
+                            }
 
                             // 静默启动新安装包，关闭主程序
                             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(setupPath)
@@ -150,7 +155,7 @@ namespace LorroRix.ViewCtrl
                         }
                         catch (Exception ex)
                         {
-                            // 下载/启动失败 → 回退到浏览器手动升级
+                            // 下载/签名校验/启动失败 → 回退到浏览器手动升级
                             WriteLog.Write("手动升级下载", ex);
                             System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://www.memo-app.example/%e6%9b%b4%e6%96%b0%e6%97%a5%e5%bf%97/") { UseShellExecute = true });
                         }
