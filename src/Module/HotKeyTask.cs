@@ -399,8 +399,9 @@ namespace LorroRix.Module
 
         void HotKey_OnHotKey_Board()
         {
-            // When both boards report visible, they are set Visible again; in every other case
-            // both are hidden. The plugin boards toggle on their own state, independent of this.
+            // The getters give true for a hidden (or absent) board: when both are hidden they are
+            // shown; in every other case both are hidden. The plugin boards toggle on their own
+            // state, independent of this.
             bool canlendar = CState.windowControl.GetWinCanlendarVisibility();
             bool wether = CState.windowControl.GetWinWeatherVisibility();
 
